@@ -1,0 +1,85 @@
+using UnityEngine;
+using PriveLio;
+using PriveLio.Diagnostics;
+
+
+public static class CommonFunc
+{
+    public static float GetBannerHeightInWorld(float _offsetMilli)
+    {
+        Camera cam = Scene.SceneCamera;
+        if (cam == null)
+        {
+            Debug.Log("camera not found. use mainCamera");
+            cam = Camera.main;
+            Debugger.Assert(cam != null, "mainCamera is null");
+            // Falling back to Camera.main only triggers the assert; the banner height still comes
+            // back as 0.
+            return 0.0f;
+        }
+        float addLength = BMTool.ConvertMillimeterToWorldLength(cam, _offsetMilli);
+
+        float bannerHeight = 0;
+        bannerHeight = AdManagerV3.GetBannerHeightInPixel();
+		// The banner's pixel height plus a margin given in millimetres, both turned into world
+		// units.
+		float resultBannerHeight = BMTool.ConvertPixelToWorldLength(cam, bannerHeight) + addLength;
+		return resultBannerHeight;
+    }
+
+    /// <summary>
+    /// Returns the smaller of the width and height scales so the board fits both ways.
+    /// </summary>
+    public static float GetBoardRatio(float boardWidth, float boardHeight, float bannerHeight)
+    {
+        Camera cam = Scene.SceneCamera;
+        tk2dCamera tk2dcam = cam.gameObject.GetComponent("tk2dCamera") as tk2dCamera;
+        Rect extents = tk2dcam.ScreenExtents;
+
+        float usableHeight = extents.height;
+        float usableWidth = extents.width;
+        if ((int)GameData.GameMode == (int)GAME_MODE.BOMB)
+        {
+            // Bomb mode keeps 10% of the width as a margin.
+            usableWidth = extents.width * 0.9f;
+        }
+
+        // For example, height 16 with banner 1 leaves 16 - 1 - 2.5 - 5 = 7.5 units for the board.
+        float boardAvailableHeight = usableHeight - bannerHeight - ConstData.PLAY_TOP_HEIGHT - ConstData.PLAY_BOTTOM_HEIGHT;
+        float ratioByWidth = usableWidth / boardWidth;
+        float ratioByHeight = boardAvailableHeight / boardHeight;
+
+        float resultBoardRatio = 1.0f;
+        if (ratioByWidth > ratioByHeight) resultBoardRatio = ratioByHeight;
+        else resultBoardRatio = ratioByWidth;
+
+        return resultBoardRatio;
+    }
+
+    public static float GetBoardRatioForTutorial(float boardWidth, float boardHeight, float bannerHeight, int sizeX)
+    {
+        Camera cam = Scene.SceneCamera;
+        tk2dCamera tk2dcam = cam.gameObject.GetComponent("tk2dCamera") as tk2dCamera;
+        Rect extents = tk2dcam.ScreenExtents;
+
+        float usableHeight = extents.height;
+        float usableWidth = extents.width * 0.9f;
+        // Narrower tutorial boards use less of the width so they do not blow up: 55% for width 3,
+        // 35% for width 2.
+        if (sizeX == 3)
+            usableWidth = extents.width * 0.55f;
+        else if (sizeX == 2)
+            usableWidth = extents.width * 0.35f;
+
+        float boardAvailableHeight = usableHeight - bannerHeight - ConstData.PLAY_TOP_HEIGHT - ConstData.PLAY_BOTTOM_HEIGHT;
+        float ratioByWidth = usableWidth / boardWidth;
+        float ratioByHeight = boardAvailableHeight / boardHeight;
+
+        float resultBoardRatio = 1.0f;
+        if (ratioByWidth > ratioByHeight) resultBoardRatio = ratioByHeight;
+        else resultBoardRatio = ratioByWidth;
+
+        return resultBoardRatio;
+    }
+
+}
