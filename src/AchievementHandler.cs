@@ -22,7 +22,7 @@ public static class AchievementHandler
 		string leaderboardID = null;
 		int score = -1;
 
-		if (GameData.GameMode == GAME_MODE.CLASSIC)
+		if (GameData.GameMode == GAME_MODE.NORMAL)
 		{
 			leaderboardID = SocialPlatformBase.leaderboards[ 0 ].id;
 			score = GameData.BlockNormalMode.bestScore;
@@ -125,7 +125,7 @@ public static class AchievementHandler
     {
         if ( score <= 10 )
         {
-            if ( GameData.GameMode == GAME_MODE.CLASSIC )
+            if ( GameData.GameMode == GAME_MODE.NORMAL )
                 ReportAchievement( 32 );
             else if ( GameData.GameMode == GAME_MODE.BOMB )
                 ReportAchievement( 56 );
@@ -139,7 +139,7 @@ public static class AchievementHandler
     public static void ReportScoreAchievement( int score )
     {
         int startID = -1;
-        if ( GameData.GameMode == GAME_MODE.CLASSIC )
+        if ( GameData.GameMode == GAME_MODE.NORMAL )
             startID = 33/*fisrt achievement id*/;
         else if ( GameData.GameMode == GAME_MODE.BLOCK3 )
             startID = 48/*fisrt achievement id*/;

@@ -904,7 +904,7 @@ public class Board : MonoBehaviour
 		// Height is measured centre to centre plus one full tile: with 9 rows, 0.75*8+1 = 7.
 		boardHeight = 0.75f * (Size.y - 1) + 1;
 
-		float bannerHeight = CommonFunc.GetBannerHeightInWorld();
+		float bannerHeight = CommonFunc.GetBannerHeightInWorld(0);
 
 		if (!isTutorial)
 			boardRatio = CommonFunc.GetBoardRatio(boardWidth, boardHeight, bannerHeight);

@@ -26,15 +26,15 @@ public class BoardSizePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		// Any item name other than the three sizes leaves the popup open.
 		if (item.name == "Size3")
 		{
-			Scene.ClosePopup("3");
+			Scene.ClosePopup("BoardSizePopup", "3");
 		}
 		else if (item.name == "Size4")
 		{
-			Scene.ClosePopup("4");
+			Scene.ClosePopup("BoardSizePopup", "4");
 		}
 		else if (item.name == "Size5")
 		{
-			Scene.ClosePopup("5");
+			Scene.ClosePopup("BoardSizePopup", "5");
 		}
 	}
 }

@@ -414,7 +414,7 @@ public class ClearPopupHandler : BaseClearPopup, IHandlerBase, IPopupWnd
 			image = "icon_share_And";
 			shareIcon.SetSprite(image);
 		}
-		else if(platform == PlatformContext.StoreType.iTunesStore)
+		else if(platform == PlatformContext.StoreType.AppleStore)
 		{
 			image = "icon_share_iOS";
 			shareIcon.SetSprite(image);

@@ -120,7 +120,7 @@ public class Director : MonoBehaviour
     /// </summary>
     private void UpdateAdStatus()
     {
-        if (!UncleBill.IsRich)
+        if (!PriveLio.Store.UncleBill.IsRich)
         {
             if (!AdManager.Running)
                 AdManager.Run();

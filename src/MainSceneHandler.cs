@@ -382,7 +382,7 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
 			{
 				// Only the newest message is shown on each scene entry; older ones stay queued for
 				// later entries.
-				Msg msg = Director.pushMessages[Director.pushMessages.Count - 1];
+				ControlCenter.Msg msg = Director.pushMessages[Director.pushMessages.Count - 1];
 				Director.pushMessages.Remove(msg);
 				
 			    Scene.QueuePopup("PushNotiPopup", msg, delegate(object result) {

@@ -202,7 +202,7 @@ public class Make7 : MonoBehaviour
 	public void ContinueGame()
 	{
 		this.tapTutorial.SetActive = false;
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			this.SetDifficultyBySet(GameData.BlockNormalMode.currentDifficulty);
 		}
@@ -218,7 +218,7 @@ public class Make7 : MonoBehaviour
 		this.board.GenerateEmptyTiles(this.BOARD_SIZE);
 		this.FillSavedTiles();
 		this.blockManager.TurnOnForSave();
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			this.currentScore = GameData.BlockNormalMode.currentScore;
 			this.useOfWastebasket = GameData.BlockNormalMode.currentUseWastebasketCount;
@@ -342,7 +342,7 @@ public class Make7 : MonoBehaviour
 
 	public void Undo()
 	{
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			// In normal mode the block shown at undo time is stored for two tiles, so the same
 			// next block can be restored.
@@ -357,7 +357,7 @@ public class Make7 : MonoBehaviour
 		this.board.GenerateEmptyTiles(this.BOARD_SIZE);
 		this.FillPrevBoardTiles();
 		this.blockManager.TurnOnForUndo();
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			this.currentScore = GameData.BlockNormalMode.scoreForUndo;
 		}
@@ -427,7 +427,7 @@ public class Make7 : MonoBehaviour
 		this.blockManager.SetGameMode(gameMode);
 		this.board.mode = PLAY_MODE.PLAY;
 		this.item_mode = ITEM_MODE.NONE;
-		if (gameMode == GAME_MODE.BLOCK5)
+		if (gameMode == GAME_MODE.NORMAL)
 		{
 			this.wastebasket = this.normalWasteBasket;
 		}
@@ -922,7 +922,7 @@ public class Make7 : MonoBehaviour
 			{
 				Make7.OnUpdateUndoButton(true);
 			}
-			if (this.gameMode == GAME_MODE.BLOCK5)
+			if (this.gameMode == GAME_MODE.NORMAL)
 			{
 				if (!this.board.CanPlaceableBlockTileForBombRotationMode(this.blockManager.GetBlocks))
 				{
@@ -972,7 +972,7 @@ public class Make7 : MonoBehaviour
 		else
 		{
 			this.selectedBlock = null;
-			if (AdManager.IsPossibleToShowVideo() && !this.haveSeenResumeAd && this.gameMode == GAME_MODE.BLOCK5)
+			if (AdManager.IsPossibleToShowVideo() && !this.haveSeenResumeAd && this.gameMode == GAME_MODE.NORMAL)
 			{
 				Scene.ShowPopup("ResumePopup", null, delegate(object parm)
 				{
@@ -1071,7 +1071,7 @@ public class Make7 : MonoBehaviour
 		float tileMergeAniTime1 = 0f;
 		float tileMergeAniTime2 = 0f;
 		float tileMergeResultAniTime = 0f;
-		if (GameData.GameMode == GAME_MODE.BLOCK5)
+		if (GameData.GameMode == GAME_MODE.NORMAL)
 		{
 			tileMergeAniTime1 = 0.2f;
 			tileMergeAniTime2 = 0.17f;
@@ -1184,7 +1184,7 @@ public class Make7 : MonoBehaviour
 		if (targetType == Tile.TYPE.MAX)
 		{
 			int explosion7Count = 0;
-			if (this.gameMode == GAME_MODE.BLOCK5)
+			if (this.gameMode == GAME_MODE.NORMAL)
 			{
 				explosion7Count = GameData.BlockNormalMode.explosion7Count + 1;
 			}
@@ -1209,9 +1209,9 @@ public class Make7 : MonoBehaviour
 			this.blockManager.AddCanUseType(targetType);
 			_pivot.SetTile(targetType, false);
 			// The make counters are indexed from TWO, so a result of TWO lands in slot 0.
-			int index = (int)(targetType - Tile.TYPE.TWO);
+			int index = (int)(targetType - Tile.TYPE.NO2);
 			int makeCount = 0;
-			if (this.gameMode == GAME_MODE.BLOCK5)
+			if (this.gameMode == GAME_MODE.NORMAL)
 			{
 				makeCount = GameData.BlockNormalMode.makeCount[index] + 1;
 			}
@@ -1228,7 +1228,7 @@ public class Make7 : MonoBehaviour
 			this.PlayMergeSound(targetType);
 			_pivot.AnimateMergeResult();
 			yield return new WaitForSeconds(tileMergeResultAniTime);
-			if (targetType > Tile.TYPE.ONE)
+			if (targetType > Tile.TYPE.NO1)
 			{
 				AchievementHandler.ReportMakeAchievement((int)targetType);
 			}
@@ -1490,7 +1490,7 @@ public class Make7 : MonoBehaviour
 		AchievementHandler.ReportPlayedBombModeSevenTime();
 		AchievementHandler.ReportUnderScoreAchievement(this.currentScore);
 		int bestScore = 0;
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			bestScore = GameData.BlockNormalMode.bestScore;
 		}
@@ -1518,7 +1518,7 @@ public class Make7 : MonoBehaviour
 		}
 		AchievementHandler.ReportScoredOver7000inAllmodesinSevenDays();
 		int playCount = 0;
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			playCount = GameData.BlockNormalMode.playCount + 1;
 		}
@@ -1785,7 +1785,7 @@ public class Make7 : MonoBehaviour
 	private void FillSavedTiles()
 	{
 		GameData.BlockData blockData = null;
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			blockData = GameData.BlockNormalMode;
 		}
@@ -1828,7 +1828,7 @@ public class Make7 : MonoBehaviour
 	private void FillPrevBoardTiles()
 	{
 		GameData.BlockData blockData = null;
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			blockData = GameData.BlockNormalMode;
 		}
@@ -1867,7 +1867,7 @@ public class Make7 : MonoBehaviour
 	protected void PlayMergeSound(Tile.TYPE tileType)
 	{
 		string name = "merge0";
-		name += (int)(tileType - Tile.TYPE.ONE);
+		name += (int)(tileType - Tile.TYPE.NO1);
 		BMSoundHelper.Play(name, false, 1f);
 	}
 
@@ -1916,7 +1916,7 @@ public class Make7 : MonoBehaviour
 
 	private void UpdateSaveData()
 	{
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			this.UpdateSaveDataForNormalMode();
 		}
@@ -1969,7 +1969,7 @@ public class Make7 : MonoBehaviour
 	private void SetDifficultyBySet(int savedDifficulty)
 	{
 		GameData.BlockData blockData = null;
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			blockData = GameData.BlockNormalMode;
 		}
@@ -2021,7 +2021,7 @@ public class Make7 : MonoBehaviour
 	private void CheckDifficulty()
 	{
 		GameData.BlockData blockData = null;
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			blockData = GameData.BlockNormalMode;
 		}
@@ -2328,7 +2328,7 @@ public class Make7 : MonoBehaviour
 
 	public bool IsAvailableUndo()
 	{
-		if (this.gameMode == GAME_MODE.BLOCK5)
+		if (this.gameMode == GAME_MODE.NORMAL)
 		{
 			return this.IsAvailableUndoForNormalMode();
 		}

@@ -254,7 +254,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	private void OnEscape()
 	{
 		// Escape is ignored while a platform recover point is pending.
-		if(Context.BMPlatform.recoverPoint != null) {
+		if(PriveLio.Context.BMPlatform.recoverPoint != null) {
 			return;
 		}
 		
@@ -286,7 +286,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		}
 		
 		if(paused) {
-			if(Context.BMPlatform.recoverPoint != null) {
+			if(PriveLio.Context.BMPlatform.recoverPoint != null) {
 				isRecoverPoint = true;
 			}
 			
@@ -523,7 +523,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	
 	private void UpdateGameUI(GAME_MODE mode)
 	{
-		if(mode == GAME_MODE.CLASSIC)
+		if(mode == GAME_MODE.NORMAL)
 		{
 			normalModeUI.SetActive(true);
 			block3ModeUI.SetActive(false);
@@ -619,6 +619,8 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		
 	}
 	
+	private void OnUpdateBestScore() { OnUpdateBestScore(true); }
+
 	private void OnUpdateBestScore(bool isAnimation = true)
 	{
 		int bestScore = 0;
@@ -689,7 +691,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	{		
 		// At most two achievement overlays are shown per session, only while the social platform
 		// is not authenticated and no overlay is already open.
-		if(Director.achievementByOneSession < 2 && !Context.SocialPlatformBase.Authenticated && OverlayQue.isOpenedOverlay == false)
+		if(Director.achievementByOneSession < 2 && !PriveLio.Context.SocialPlatformBase.Authenticated && OverlayQue.isOpenedOverlay == false)
 		{
 			Director.achievementByOneSession++;
 			

@@ -50,7 +50,7 @@ public class RandomBoxManager : MonoBehaviour {
     public static void ShowRandomBox()
     {
         // No box is shown, or counted, unless a video ad can play.
-        if (Context.AdManager.IsPossibleToShowVideo() == false)
+        if (PriveLio.Context.AdManager.IsPossibleToShowVideo() == false)
             return;
 
         // At most 15 boxes per day; ResetRandomBoxRestrictions resets the count.

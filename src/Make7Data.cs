@@ -1,0 +1,6 @@
+/// <summary>
+/// Imported by AchievementHandler and Block; nothing in it is used yet.
+/// </summary>
+namespace Make7Data
+{
+}

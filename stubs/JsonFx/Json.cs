@@ -1,0 +1,24 @@
+// Stand-in for JsonFx (JsonFx.Json): the static writer and reader, handed on to System.Text.Json
+// with public fields included.
+using System.Text.Json;
+
+namespace JsonFx.Json
+{
+	public static class JsonWriter
+	{
+		public static string Serialize(object value)
+		{
+			return JsonSerializer.Serialize(value, JsonReader.Options);
+		}
+	}
+
+	public static class JsonReader
+	{
+		internal static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
+
+		public static T Deserialize<T>(string value)
+		{
+			return JsonSerializer.Deserialize<T>(value, Options);
+		}
+	}
+}

@@ -1,0 +1,143 @@
+// Stand-in for 2D Toolkit (tk2d): sprites, sliced sprites, text meshes and the camera. Nothing is
+// drawn; they keep the state the game reads and writes (colour, scale, sprite name, text).
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>A sprite of the shared sprite collection, by name; ids are given to names as they are first asked for.</summary>
+public abstract class tk2dBaseSprite : MonoBehaviour
+{
+	static readonly List<string> spriteNames = new List<string>();
+	static readonly Dictionary<string, int> spriteIds = new Dictionary<string, int>();
+
+	static tk2dBaseSprite()
+	{
+		Engine.Resetting += () =>
+		{
+			spriteNames.Clear();
+			spriteIds.Clear();
+		};
+	}
+
+	Color spriteColor = Color.white;
+	Vector3 spriteScale = Vector3.one;
+	int currentId = -1;
+	string currentName;
+
+	public Color color
+	{
+		get { return spriteColor; }
+		set { spriteColor = value; }
+	}
+
+	public Vector3 scale
+	{
+		get { return spriteScale; }
+		set { spriteScale = value; }
+	}
+
+	/// <summary>The name of the sprite shown (for the player's screen); null until one is set. A view file may set it.</summary>
+	public string spriteName
+	{
+		get { return currentName; }
+		internal set { SetSprite(value); }
+	}
+
+	public int spriteId
+	{
+		get { return currentId; }
+		set
+		{
+			currentId = value;
+			currentName = value >= 0 && value < spriteNames.Count ? spriteNames[value] : null;
+		}
+	}
+
+	public int GetSpriteIdByName(string name)
+	{
+		int id;
+		if (name == null)
+		{
+			return -1;
+		}
+		if (!spriteIds.TryGetValue(name, out id))
+		{
+			id = spriteNames.Count;
+			spriteNames.Add(name);
+			spriteIds[name] = id;
+		}
+		return id;
+	}
+
+	public void SetSprite(string name)
+	{
+		spriteId = GetSpriteIdByName(name);
+	}
+}
+
+public class tk2dSprite : tk2dBaseSprite
+{
+}
+
+public class tk2dSlicedSprite : tk2dBaseSprite
+{
+	Vector2 size = new Vector2(100, 100);
+
+	/// <summary>The sprite's size in pixels of its art.</summary>
+	public Vector2 dimensions
+	{
+		get { return size; }
+		set { size = value; }
+	}
+}
+
+public class tk2dTextMesh : MonoBehaviour
+{
+	string shownText = "";
+	Color textColor = Color.white;
+	Vector3 textScale = Vector3.one;
+
+	public string text
+	{
+		get { return shownText; }
+		set { shownText = value; }
+	}
+
+	public Color color
+	{
+		get { return textColor; }
+		set { textColor = value; }
+	}
+
+	public Vector3 scale
+	{
+		get { return textScale; }
+		set { textScale = value; }
+	}
+
+	/// <summary>Builds the mesh from the text; here the text is already what is shown.</summary>
+	public void Commit()
+	{
+	}
+}
+
+/// <summary>The 2D camera: ScreenExtents is the world rectangle that the camera shows.</summary>
+public class tk2dCamera : MonoBehaviour
+{
+	/// <summary>From this object's camera, else the main one: its orthographic size, aspect and position.</summary>
+	public Rect ScreenExtents
+	{
+		get
+		{
+			var cam = gameObject.GetComponent(typeof(Camera), false) as Camera;
+			if (cam == null)
+			{
+				cam = Camera.main;
+			}
+			float halfHeight = cam != null ? cam.orthographicSize : 8f;
+			float aspect = cam != null ? cam.aspect : (float)Screen.width / Screen.height;
+			Vector3 center = cam != null ? cam.transform.position : Vector3.zero;
+			float halfWidth = halfHeight * aspect;
+			return new Rect(center.x - halfWidth, center.y - halfHeight, halfWidth * 2, halfHeight * 2);
+		}
+	}
+}

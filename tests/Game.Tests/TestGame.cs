@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The game on a data folder of its own, started as the player starts it. Starting again on the
+/// same folder is a new process for the game: its static state starts over.
+/// </summary>
+public class TestGame
+{
+	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	public Session Session { get; private set; }
+
+	public TestGame()
+	{
+		Directory.CreateDirectory(DataDir);
+		NewProcess();
+	}
+
+	public TestGame Launch()
+	{
+		Session = new Session();
+		return this;
+	}
+
+	/// <summary>Quits and starts the game again on the same data folder.</summary>
+	public TestGame Relaunch()
+	{
+		Session.Quit();
+		NewProcess();
+		return Launch();
+	}
+
+	public string Run(params string[] commands)
+	{
+		return string.Concat(commands.Select(c => Session.Execute(c)));
+	}
+
+	static Dictionary<FieldInfo, object> initial;
+
+	/// <summary>The game's statics back to what a new process has, and the engine forgotten.</summary>
+	public void NewProcess()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+		Engine.Reset();
+		UnityEngine.Random.InitState(7);
+		if (initial == null)
+		{
+			// Taken before any game code runs: plain values as they are, objects by the type to make anew.
+			initial = new Dictionary<FieldInfo, object>();
+			foreach (var t in typeof(Director).Assembly.GetTypes().Where(t => !t.IsDefined(typeof(CompilerGeneratedAttribute)) && !t.ContainsGenericParameters))
+			{
+				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+				{
+					object v = f.GetValue(null);
+					initial[f] = v == null || v is string || v is Array || v.GetType().IsValueType ? v : v.GetType();
+				}
+			}
+		}
+		foreach (var kv in initial)
+			kv.Key.SetValue(null, kv.Value is Type ? Activator.CreateInstance((Type)kv.Value) : kv.Value is Array ? ((Array)kv.Value).Clone() : kv.Value);
+	}
+}
