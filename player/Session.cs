@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
@@ -158,14 +159,27 @@ public class Session
 			Put(grid, row, col - (text.Length - 1) / 2, text);
 			texts.Add(new KeyValuePair<Component, string>(c, text));
 		}
-		sb.AppendLine("+" + new string('-', Columns) + "+");
+		// Rulers: world y of each row on the left, world x every fourth column below.
+		sb.AppendLine("      +" + new string('-', Columns) + "+");
 		for (int r = 0; r < Rows; r++)
 		{
-			sb.Append('|');
+			float y = Camera.main.ScreenToWorldPoint(new Vector3(0, (Rows - r - 0.5f) * Screen.height / Rows, 0)).y;
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "{0,5:0.0} |", y));
 			for (int c = 0; c < Columns; c++) sb.Append(grid[r, c]);
 			sb.AppendLine("|");
 		}
-		sb.AppendLine("+" + new string('-', Columns) + "+");
+		sb.AppendLine("      +" + new string('-', Columns) + "+");
+		var ruler = new StringBuilder(new string(' ', Columns + 10));
+		float leftX = Camera.main.ScreenToWorldPoint(Vector3.zero).x, rightX = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0, 0)).x;
+		for (int x = (int)Math.Ceiling(leftX); x <= rightX; x++)
+		{
+			if (x % 2 != 0) continue;
+			string label = x.ToString(CultureInfo.InvariantCulture);
+			int col = 7 + (int)((x - leftX) / (rightX - leftX) * Columns) - (label.Length - 1) / 2;
+			ruler.Remove(col, label.Length).Insert(col, label);
+		}
+		var rulerText = ruler;
+		sb.AppendLine(rulerText.ToString().TrimEnd());
 		foreach (var t in texts)
 		{
 			Vector3 p = t.Key.transform.position;
@@ -177,7 +191,8 @@ public class Session
 	static string TextOf(Component c)
 	{
 		string text = c is tk2dTextMesh ? ((tk2dTextMesh)c).text : c is TextMesh ? ((TextMesh)c).text : null;
-		return string.IsNullOrEmpty(text) ? null : text.Replace("\n", " ");
+		// Without the inline colour codes (^CRRGGBBAA) of the text meshes.
+		return string.IsNullOrEmpty(text) ? null : Regex.Replace(text, "\\^C[0-9A-Fa-f]{8}", "").Replace("\n", " ");
 	}
 
 	static void Put(char[,] grid, int row, int col, string s)

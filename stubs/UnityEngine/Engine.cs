@@ -299,18 +299,18 @@ namespace UnityEngine
 					JsonElement n;
 					int count = e.HasValue && e.Value.TryGetProperty("count", out n) ? n.GetInt32() : 0;
 					var arr = Array.CreateInstance(ft.GetElementType(), count);
-					for (int i = 0; i < count; i++) arr.SetValue(Make(ft.GetElementType(), path + "." + i, f.Name + i, true), i);
+					for (int i = 0; i < count; i++) arr.SetValue(Make(ft.GetElementType(), path + "." + i, f.Name + i, true, owner.gameObject), i);
 					f.SetValue(owner, arr);
 					arrays[path] = arr;
 				}
-				else if (IsReference(ft)) f.SetValue(owner, Make(ft, path, f.Name, false));
+				else if (IsReference(ft)) f.SetValue(owner, Make(ft, path, f.Name, false, owner.gameObject));
 			}
 
 			/// <summary>
 			/// The object for a path: none, the same one another path names, the game's part that the tree
 			/// already holds (array items and "new" get their own), a nested prefab, or a new blank one.
 			/// </summary>
-			Object Make(Type type, string path, string objectName, bool item)
+			Object Make(Type type, string path, string objectName, bool item, GameObject owner)
 			{
 				Object o;
 				if (made.TryGetValue(path, out o)) return o;
@@ -328,17 +328,17 @@ namespace UnityEngine
 					{
 						var nested = LoadPrefab(type.Name, type);
 						nested.name = objectName;
-						nested.transform.SetParentInternal(root.transform);
+						nested.transform.SetParentInternal(owner.transform);
 						o = nested.GetComponent(type);
 					}
 					else if (o == null)
 					{
-						o = Child(objectName).AddComponent(type);
+						o = Child(owner, objectName).AddComponent(type);
 						pending.Enqueue(((Component)o, path + "."));
 					}
 				}
-				else if (type == typeof(GameObject)) o = Child(objectName);
-				else if (typeof(Component).IsAssignableFrom(type)) o = Child(objectName).GetComponent(type, true);
+				else if (type == typeof(GameObject)) o = Child(owner, objectName);
+				else if (typeof(Component).IsAssignableFrom(type)) o = Child(owner, objectName).GetComponent(type, true);
 				else o = (Object)Activator.CreateInstance(type, true);
 				if (o != null && o.name == null) o.name = objectName;
 				made[path] = o;
@@ -352,10 +352,10 @@ namespace UnityEngine
 				return type == typeof(GameObject) ? go : go.GetComponent(type, true);
 			}
 
-			GameObject Child(string objectName)
+			static GameObject Child(GameObject owner, string objectName)
 			{
 				var go = new GameObject(objectName) { placeholder = true };
-				go.transform.SetParentInternal(root.transform);
+				go.transform.SetParentInternal(owner.transform);
 				return go;
 			}
 
