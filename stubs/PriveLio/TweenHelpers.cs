@@ -9,15 +9,14 @@ using Holoville.HOTween.Core;
 using Holoville.HOTween.Plugins;
 using UnityEngine;
 
-/// <summary>On a text mesh: counts its number up (or down) to a value over a time, a frame at a time.</summary>
+/// <summary>On a text mesh: counts its number up (or down) to a value over a time, as a tween.</summary>
 public class CountAnimation : MonoBehaviour
 {
-	float from, to, duration, elapsed;
-	bool counting;
 	bool known;
 	int shown;
 	string suffix = "";
 	string format = "#,##0";
+	Tweener count;
 
 	/// <summary>
 	/// Counts from the number shown (from 0 with fromZero) to value in duration seconds; each frame
@@ -25,25 +24,33 @@ public class CountAnimation : MonoBehaviour
 	/// </summary>
 	public void Do(int value, float duration = 0.5f, bool fromZero = false, string suffix = "", string format = "#,##0")
 	{
-		from = fromZero ? 0 : Shown();
-		to = value;
-		this.duration = Math.Max(0f, duration);
+		float from = fromZero ? 0 : Shown();
 		this.suffix = suffix ?? "";
 		this.format = string.IsNullOrEmpty(format) ? "#,##0" : format;
-		elapsed = 0;
-		counting = true;
-		if (this.duration <= 0)
+		Stop();
+		Current = from;
+		if (duration <= 0)
 		{
-			Show(value);
-			counting = false;
+			Current = value;
+			return;
 		}
+		count = HOTween.To(this, duration, new TweenParms().Prop("Current", (float)value).Ease(EaseType.Linear));
 	}
 
 	/// <summary>Stops counting and shows 0.</summary>
 	public void Reset()
 	{
-		counting = false;
-		Show(0);
+		Stop();
+		Current = 0;
+	}
+
+	void Stop()
+	{
+		if (count != null)
+		{
+			count.Kill();
+			count = null;
+		}
 	}
 
 	int Shown()
@@ -53,41 +60,25 @@ public class CountAnimation : MonoBehaviour
 			return shown;
 		}
 		int n;
-		var text = Text;
+		var text = GetComponent<tk2dTextMesh>();
 		string digits = text == null || text.text == null ? "" : text.text.Replace(",", "").Trim();
 		return int.TryParse(digits, out n) ? n : 0;
 	}
 
-	tk2dTextMesh Text
+	/// <summary>The number counted so far, shown rounded.</summary>
+	float Current
 	{
-		get { return GetComponent<tk2dTextMesh>(); }
-	}
-
-	void Show(int value)
-	{
-		shown = value;
-		known = true;
-		var text = Text;
-		if (text != null)
+		get { return shown; }
+		set
 		{
-			text.text = value.ToString(format) + suffix;
+			shown = (int)Math.Round(value);
+			known = true;
+			var text = GetComponent<tk2dTextMesh>();
+			if (text != null)
+			{
+				text.text = shown.ToString(format) + suffix;
+			}
 		}
-	}
-
-	void Update()
-	{
-		if (!counting)
-		{
-			return;
-		}
-		elapsed += Time.deltaTime;
-		if (elapsed >= duration - 1e-4f)
-		{
-			counting = false;
-			Show((int)to);
-			return;
-		}
-		Show((int)Math.Round(from + (to - from) * (elapsed / duration)));
 	}
 }
 

@@ -43,6 +43,28 @@ public class TestGame
 		return string.Concat(commands.Select(c => Session.Execute(c)));
 	}
 
+	/// <summary>
+	/// A game of that mode saved as the game saves one, to be continued; rows from the bottom, one
+	/// character a cell: '#' hidden, '.' empty, a digit the number. The tutorial and the first daily
+	/// reward count as done, so the next launch opens the main menu.
+	/// </summary>
+	public TestGame SaveGame(GAME_MODE mode, string[] rows, int[] block, int score = 0, int maxUseNumber = 6)
+	{
+		DataContainer<Data.Root>.Data.gameData.record.isDataMigration = true;
+		GameData.SetGameMode(mode);
+		GameData.saveData.savedBoard = rows.SelectMany(r => r.Select(c => c == '#' ? -1 : c == '.' ? 0 : c - '0')).ToArray();
+		GameData.saveData.currentBlock = block;
+		GameData.saveData.currentScore = score;
+		GameData.saveData.maxUseNumber = maxUseNumber;
+		GameData.saveData.currentDifficulty = (int)DIFFICULTY.MEDIUM;
+		GameData.SaveBlock();
+		PlayerPrefs.SetInt("IsFirstTutorial", 1);
+		PlayerPrefs.SetString("REWARD_START", DateTime.Now.ToString());
+		PlayerPrefs.SetString("REWARD_TIME", DateTime.Now.ToString());
+		PlayerPrefs.Save();
+		return this;
+	}
+
 	static Dictionary<FieldInfo, object> initial;
 
 	/// <summary>The game's statics back to what a new process has, and the engine forgotten.</summary>

@@ -1,0 +1,159 @@
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The normal game as the player plays it: a saved game is continued from the main menu and the
+/// candidate piece is dragged onto the board.
+/// </summary>
+public class NormalGameTests
+{
+	static readonly string[] Empty = { "#...#", "....#", ".....", "....#", "#...#" };
+
+	internal static Make7 Game { get { return UnityEngine.Object.FindObjectsOfType<Make7>().Single(m => m.GetType() == typeof(Make7)); } }
+
+	internal static BoardTile At(int x, int y) { return Game.board.GetTile(x, y); }
+
+	internal static string Label(string screen, string name)
+	{
+		return screen.Split('\n').Where(l => l.Contains("/" + name + " \"")).Select(l => l.Split('"')[1]).FirstOrDefault();
+	}
+
+	static string Xy(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
+
+	/// <summary>The drag that lands the candidate's first tile on board tile (x, y): the piece is held one tile above the finger.</summary>
+	internal static string DragTo(int x, int y)
+	{
+		Block b = Game.blockManager.CurrentBlock;
+		Vector3 from = b.transform.position;
+		Vector3 end = At(x, y).transform.position - (b.Tiles[0].transform.position - from) - new Vector3(0, Game.board.boardRatio, 0);
+		return "drag " + Xy(from) + " " + Xy(end);
+	}
+
+	static TestGame Play(string[] rows, int[] block, int score = 0)
+	{
+		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, rows, block, score).Launch();
+		g.Run("send OnClickPlay");
+		return g;
+	}
+
+	[Fact]
+	public void ThreeEqualNumbersMergeIntoTheNextOnThePlacedTile()
+	{
+		var g = Play(new[] { "#...#", "....#", ".11..", "....#", "#...#" }, new[] { 1, 0 });
+		string screen = g.Run(DragTo(3, 2), "show");
+
+		Assert.Equal(global::Tile.TYPE.NO2, At(3, 2).Type);
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(1, 2).Type);
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(2, 2).Type);
+		Assert.Equal("3", Label(screen, "currentScoreLabel"));
+		Assert.Contains("container/BoardTile/numberText \"2\"", screen);
+		Assert.Single(Game.blockManager.GetBlocks);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TwoEqualNumbersStayAndScoreNothing()
+	{
+		var g = Play(new[] { "#...#", "....#", "..1..", "....#", "#...#" }, new[] { 1, 0 });
+		string screen = g.Run(DragTo(3, 2), "show");
+
+		Assert.Equal(global::Tile.TYPE.NO1, At(2, 2).Type);
+		Assert.Equal(global::Tile.TYPE.NO1, At(3, 2).Type);
+		Assert.Equal("0", Label(screen, "currentScoreLabel"));
+	}
+
+	[Fact]
+	public void CascadedMergesChainAndScoreAsAChain()
+	{
+		// 1+1+1 makes a 2 beside two 2s, which makes a 3: (1*3 + 2*3) * 2! = 18, the second merge a combo.
+		var g = Play(new[] { "#...#", "....#", ".11.2", "...2#", "#...#" }, new[] { 1, 0 });
+		string screen = g.Run(DragTo(3, 2), "show");
+
+		Assert.Equal(global::Tile.TYPE.NO3, At(3, 2).Type);
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(4, 2).Type);
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(3, 3).Type);
+		Assert.Equal("18", Label(screen, "currentScoreLabel"));
+		Assert.Equal(1, GameData.BlockNormalMode.makeCount[1]);
+	}
+
+	[Fact]
+	public void TwoGroupsOfOnePlacementScoreAsCombo()
+	{
+		// A 2-3 piece completes a group of 2s, whose 3 joins the group of 3s: (2*3 + 3*4) * 2! = 36.
+		var g = Play(new[] { "#2..#", "2..3#", "...3.", "....#", "#...#" }, new[] { 2, 3 });
+		string screen = g.Run(DragTo(1, 1), "show");
+
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(1, 1).Type);
+		Assert.Equal(global::Tile.TYPE.NO4, At(2, 1).Type);
+		Assert.Equal("36", Label(screen, "currentScoreLabel"));
+	}
+
+	[Fact]
+	public void MergedSevensExplodeTheirNeighbours()
+	{
+		var g = Play(new[] { "#...#", "....#", ".77.3", "...5#", "#...#" }, new[] { 7, 0 });
+		string screen = g.Run(DragTo(3, 2), "show");
+
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(3, 2).Type);
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(4, 2).Type);
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(3, 3).Type);
+		Assert.Equal("50", Label(screen, "currentScoreLabel"));
+		Assert.Equal(1, GameData.BlockNormalMode.explosion7Count);
+		Assert.False(Scene.IsLocked);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AFullBoardEndsTheGameWithItsRewardAndRetryStartsAnew()
+	{
+		var g = Play(new[] { "#444#", "4444#", "444.4", "4444#", "#444#" }, new[] { 1, 0 }, 100);
+		string screen = g.Run(DragTo(3, 2), "show");
+
+		Assert.Contains("popups: ClearPopup", screen);
+		Assert.Equal("100", Label(screen, "currentScoreText"));
+		Assert.Equal("33", Label(screen, "coinText"));
+		Assert.Equal(33, PriveLio.Wallet.GetItemCount("coin"));
+		Assert.Equal(100, GameData.BlockNormalMode.bestScore);
+
+		screen = g.Run("send OnClickRetry", "show");
+		Assert.Contains("popups: \n", screen);
+		Assert.Equal(19, Game.board.Tiles.Count(t => t.Type == global::Tile.TYPE.EMPTY));
+		Assert.Equal("0", Label(screen, "currentScoreLabel"));
+		Assert.Equal("100", Label(screen, "bestScoreLabel"));
+
+		screen = g.Relaunch().Run("show");
+		Assert.Equal("100", Label(screen, "classicBestScoreText"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AGameLeftHalfWayContinuesOnTheNextLaunch()
+	{
+		var g = Play(new[] { "#...#", "..3.#", ".1...", "....#", "#.5.#" }, new[] { 2, 4 }, 12);
+		g.Run(DragTo(3, 2));
+		int[] board = Game.board.Tiles.Select(t => (int)t.Type).ToArray();
+		int[] candidate = Game.blockManager.CurrentBlock.Tiles.Select(t => (int)t.Type).ToArray();
+
+		string screen = g.Relaunch().Run("send OnClickPlay", "show");
+
+		Assert.Equal(board, Game.board.Tiles.Select(t => (int)t.Type).ToArray());
+		Assert.Equal(candidate, Game.blockManager.CurrentBlock.Tiles.Select(t => (int)t.Type).ToArray());
+		Assert.Equal("12", Label(screen, "currentScoreLabel"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TwoLowScoreGamesMakeTheNextOneEasy()
+	{
+		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, new[] { "#444#", "4444#", "444.4", "4444#", "#444#" }, new[] { 1, 0 }, 40);
+		GameData.saveData.lowerScoreCount = 1;
+		GameData.SaveBlock();
+		g.Launch().Run("send OnClickPlay");
+		g.Run(DragTo(3, 2), "send OnClickRetry");
+
+		Assert.Same(Game.blockManager.tileTypeProbabilityForEasy, Game.blockManager.tileTypeProbability);
+		Assert.Equal(0, GameData.BlockNormalMode.lowerScoreCount);
+	}
+}
