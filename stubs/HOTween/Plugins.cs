@@ -394,15 +394,17 @@ namespace Holoville.HOTween.Plugins
 		}
 	}
 
-	/// <summary>Tweens only the x of a Vector3 (the other axes stay free for other tweens).</summary>
-	public class PlugVector3X : ABSTweenPlugin
+	/// <summary>Tweens one axis of a Vector3 (the other axes stay free for other tweens).</summary>
+	public abstract class PlugVector3Axis : ABSTweenPlugin
 	{
-		readonly float value;
+		readonly int axis;
+		readonly float endValue;
 		float start, end;
 
-		public PlugVector3X(float p_endVal, EaseType p_easeType, bool p_isRelative = false)
+		internal PlugVector3Axis(int axis, float p_endVal, EaseType p_easeType, bool p_isRelative)
 		{
-			value = p_endVal;
+			this.axis = axis;
+			endValue = p_endVal;
 			ease = p_easeType;
 			relative = p_isRelative;
 		}
@@ -412,61 +414,37 @@ namespace Holoville.HOTween.Plugins
 			return type == typeof(Vector3);
 		}
 
+		float Axis
+		{
+			get { Vector3 v = (Vector3)Value; return axis == 0 ? v.x : v.y; }
+			set { Vector3 v = (Vector3)Value; if (axis == 0) v.x = value; else v.y = value; Value = v; }
+		}
+
 		internal override void Capture()
 		{
-			start = ((Vector3)Value).x;
-			end = relative ? start + value : value;
+			start = Axis;
+			end = relative ? start + endValue : endValue;
 		}
 
 		internal override void CaptureFrom()
 		{
-			end = ((Vector3)Value).x;
-			start = relative ? end + value : value;
+			end = Axis;
+			start = relative ? end + endValue : endValue;
 		}
 
 		internal override void Apply(float e)
 		{
-			Vector3 v = (Vector3)Value;
-			v.x = Lerp(start, end, e);
-			Value = v;
+			Axis = Lerp(start, end, e);
 		}
 	}
 
-	/// <summary>Tweens only the y of a Vector3 (the other axes stay free for other tweens).</summary>
-	public class PlugVector3Y : ABSTweenPlugin
+	public class PlugVector3X : PlugVector3Axis
 	{
-		readonly float value;
-		float start, end;
+		public PlugVector3X(float p_endVal, EaseType p_easeType, bool p_isRelative = false) : base(0, p_endVal, p_easeType, p_isRelative) { }
+	}
 
-		public PlugVector3Y(float p_endVal, EaseType p_easeType, bool p_isRelative = false)
-		{
-			value = p_endVal;
-			ease = p_easeType;
-			relative = p_isRelative;
-		}
-
-		internal override bool Accepts(Type type)
-		{
-			return type == typeof(Vector3);
-		}
-
-		internal override void Capture()
-		{
-			start = ((Vector3)Value).y;
-			end = relative ? start + value : value;
-		}
-
-		internal override void CaptureFrom()
-		{
-			end = ((Vector3)Value).y;
-			start = relative ? end + value : value;
-		}
-
-		internal override void Apply(float e)
-		{
-			Vector3 v = (Vector3)Value;
-			v.y = Lerp(start, end, e);
-			Value = v;
-		}
+	public class PlugVector3Y : PlugVector3Axis
+	{
+		public PlugVector3Y(float p_endVal, EaseType p_easeType, bool p_isRelative = false) : base(1, p_endVal, p_easeType, p_isRelative) { }
 	}
 }
