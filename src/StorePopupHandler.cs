@@ -32,6 +32,7 @@ public class StorePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
 	public void OnEnterPopup(object param)
 	{
+		SetItemPrice();
 		CheckVideoAd();
 		ReArrangeItem();
 		UpdateNewIcon();

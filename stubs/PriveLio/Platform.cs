@@ -1,9 +1,10 @@
 // Stand-in for the company framework (PriveLio): a plain stand-in for the platform and native
 // calls: Platform (a Google-store Android phone), PlatformContext, BMPlatform's recover point
 // (set before the game hands over to an outside activity, cleared when it returns: here, at the
-// next frame), and NativeInterface (quit ends the player; permissions are granted; mail and
-// share are logged).
+// next frame), and NativeInterface (quit ends the player; a permission must be asked for once
+// and is then granted for the rest of the run; mail and share are logged).
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -54,8 +55,16 @@ namespace PriveLio
 
 	public static class NativeInterface
 	{
+		const int PermissionToAsk = 1;
 		const int PermissionGranted = 2;
 		const int ShareDone = 1;
+
+		static readonly List<string> granted = new List<string>();
+
+		static NativeInterface()
+		{
+			Engine.Resetting += () => granted.Clear();
+		}
 
 		public static void ApplicationQuit()
 		{
@@ -71,14 +80,19 @@ namespace PriveLio
 			return version == null ? "0.0.0" : version.ToString(3);
 		}
 
-		/// <summary>2 = granted (1 would mean the game must ask first); every permission is granted here.</summary>
+		/// <summary>2 = granted; 1 = the game must ask first (GrantPermission), until it has asked in this run.</summary>
 		public static int HasPermission(string permission)
 		{
-			return PermissionGranted;
+			return granted.Contains(permission) ? PermissionGranted : PermissionToAsk;
 		}
 
+		/// <summary>The player allows it: granted from now on.</summary>
 		public static void GrantPermission(string permission, Action<int> callback)
 		{
+			if (!granted.Contains(permission))
+			{
+				granted.Add(permission);
+			}
 			Debug.Log("NativeInterface: permission " + permission + " granted");
 			if (callback != null)
 			{

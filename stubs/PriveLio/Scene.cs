@@ -159,6 +159,7 @@ public static class Scene
 		if (e == null) return;
 		e.root.transform.position = new Vector3(0, 0, -100);
 		overlays.Add(e);
+		Debug.Log("Scene: overlay " + name);
 		Enter(e, "OnEnterUIOveray");
 	}
 
@@ -170,12 +171,17 @@ public static class Scene
 		Leave(e, "OnLeaveUIOveray");
 	}
 
-	/// <summary>The handler's own method of that name, on the live scene, popup or overlay of type T.</summary>
+	/// <summary>
+	/// The handler's own method of that name, on the live scene, popup or overlay of type T; with
+	/// no such handler open the message goes nowhere (a warning), a handler without it is an error.
+	/// </summary>
 	public static void SendMessage<T>(string method, object arg = null) where T : MonoBehaviour
 	{
 		var target = new[] { scene }.Concat(popups).Concat(overlays).Where(e => e != null && e.root != null)
 			.Select(e => e.root.GetComponent<T>()).FirstOrDefault(h => h != null);
-		if (target == null || !Engine.CallMessage(target, method, arg))
+		if (target == null)
+			Debug.LogWarning(string.Format("SendMessage {0}: no {1} is open", method, typeof(T).Name));
+		else if (!Engine.CallMessage(target, method, arg))
 			Debug.LogError(string.Format("SendMessage {0} has no receiver! ({1})", method, typeof(T).Name));
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for 2D Toolkit (tk2d) UI: buttons (tk2dUIItem), the paged scroller (tk2dUIScrollPage)
-// and the scrollable area. They get the engine stand-in's mouse messages through their colliders.
+// and the scrollable area. Buttons raycast presses themselves; the scroller gets the engine
+// stand-in's mouse messages through its collider.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -10,6 +11,9 @@ using UnityEngine;
 /// A button: a press on its collider raises OnDownUIItem, the release OnUpUIItem; a release over it
 /// is a click, which sends SendMessageOnClickMethodName (with the item as argument) to
 /// sendMessageTarget, or, with no target, to the first object up from this one that has that method.
+/// Like the toolkit's UI manager, presses are found by a raycast of their own in the frame's update,
+/// after the scripts' mouse messages (so a piece that turns its collider off on its press lets the
+/// press reach the button below it).
 /// </summary>
 public class tk2dUIItem : MonoBehaviour
 {
@@ -19,36 +23,62 @@ public class tk2dUIItem : MonoBehaviour
 	public event Action<tk2dUIItem> OnDownUIItem;
 	public event Action<tk2dUIItem> OnUpUIItem;
 
-	bool pressed;
+	static GameObject manager;
+	static tk2dUIItem pressed;
 
-	void OnMouseDown()
+	static tk2dUIItem()
 	{
-		pressed = true;
-		if (OnDownUIItem != null)
+		Engine.Resetting += () => { manager = null; pressed = null; };
+	}
+
+	void OnEnable()
+	{
+		if (manager == null)
 		{
-			OnDownUIItem(this);
+			manager = new GameObject("tk2dUIManager");
+			DontDestroyOnLoad(manager);
+			manager.AddComponent<Manager>();
 		}
 	}
 
-	void OnMouseUp()
+	class Manager : MonoBehaviour
 	{
-		bool click = pressed && ReleasedOverMe();
-		pressed = false;
-		if (OnUpUIItem != null)
+		void Update()
 		{
-			OnUpUIItem(this);
-		}
-		if (click)
-		{
-			Click();
+			if (Input.GetMouseButtonDown(0))
+			{
+				pressed = UnderMouse();
+				if (pressed != null && pressed.OnDownUIItem != null)
+				{
+					pressed.OnDownUIItem(pressed);
+				}
+			}
+			else if (Input.GetMouseButtonUp(0) && pressed != null)
+			{
+				var item = pressed;
+				pressed = null;
+				if (item.OnUpUIItem != null)
+				{
+					item.OnUpUIItem(item);
+				}
+				if (UnderMouse() == item)
+				{
+					item.Click();
+				}
+			}
 		}
 	}
 
-	bool ReleasedOverMe()
+	/// <summary>The live button whose collider is the nearest one under the mouse, if any.</summary>
+	static tk2dUIItem UnderMouse()
 	{
 		RaycastHit hit;
 		var cam = Camera.main;
-		return cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit) && hit.collider.gameObject == gameObject;
+		if (cam == null || !Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit))
+		{
+			return null;
+		}
+		return hit.collider.gameObject.components.OfType<tk2dUIItem>().FirstOrDefault(i => i.isActiveAndEnabled);
 	}
 
 	void Click()

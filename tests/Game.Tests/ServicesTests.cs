@@ -1,0 +1,420 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PriveLio;
+using PriveLio.Context;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The coins and the outside services as the player meets them: the store, the daily reward, the
+/// gift box, achievements, the continue video, rating, messages and the daily alarm.
+/// </summary>
+public class ServicesTests
+{
+	static readonly string[] FullBoard = { "#444#", "4444#", "444.4", "4444#", "#444#" };
+
+	static string Label(string screen, string name) { return NormalGameTests.Label(screen, name); }
+
+	static int Coins { get { return Wallet.GetItemCount("coin"); } }
+
+	static Data.Record Record { get { return DataContainer<Data.Root>.Data.gameData.record; } }
+
+	/// <summary>A player past the tutorial who has had today's daily reward: the launch opens the main menu.</summary>
+	static TestGame Returning(Action before = null)
+	{
+		var g = new TestGame();
+		PlayerPrefs.SetInt("IsFirstTutorial", 1);
+		PlayerPrefs.SetString("REWARD_START", DateTime.Now.ToString());
+		PlayerPrefs.SetString("REWARD_TIME", DateTime.Now.ToString());
+		if (before != null)
+		{
+			before();
+		}
+		PlayerPrefs.Save();
+		return g.Launch();
+	}
+
+	/// <summary>A saved normal game on a board with one free tile; the candidate 1 fills it and ends the game.</summary>
+	static TestGame GameOver(Action afterPlay = null)
+	{
+		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, FullBoard, new[] { 1, 0 }, 100).Launch();
+		g.Run("send OnClickPlay");
+		if (afterPlay != null)
+		{
+			afterPlay();
+		}
+		g.Run(NormalGameTests.DragTo(3, 2));
+		return g;
+	}
+
+	/// <summary>The log lines (standard error) written while it is open.</summary>
+	sealed class LogCapture : IDisposable
+	{
+		readonly TextWriter old = Console.Error;
+		readonly StringWriter log = new StringWriter();
+
+		public LogCapture() { Console.SetError(log); }
+
+		public string Text { get { return log.ToString(); } }
+
+		public void Dispose() { Console.SetError(old); }
+	}
+
+	// ---- store ----
+
+	[Fact]
+	public void StoreListsTheCatalogPricesAndAnUnpaidPurchaseGrantsNothing()
+	{
+		var g = Returning();
+		string screen = g.Run("send OnClickStore", "send OnClickBuyItem coin1000", "show");
+
+		Assert.Contains("popups: StorePopup", screen);
+		Assert.Equal("$2.99", Label(screen, "adfree/Price"));
+		Assert.Equal("$0.99", Label(screen, "coin1000/Price"));
+		Assert.Equal("$19.99", Label(screen, "coin30000/Price"));
+		Assert.Equal(0, Coins);
+		Assert.False(Scene.IsLocked);
+		Assert.True(AdManager.Running);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData("coin3000", "coin", 3000)]
+	[InlineData("adfree", "adfree", 1)]
+	[InlineData("coin2x", "coin2x", 1)]
+	public void APaidPurchaseGrantsItsRewardsAndOwnedRowsLeaveTheStore(string id, string item, int count)
+	{
+		var g = Returning();
+		g.Run("send OnClickPlay", "send OnClickStore");
+		StoreService.TestHook_ApproveNextPurchase();
+		string screen = g.Run("send OnClickBuyItem " + id, "send OnClickRestore", "show");
+
+		Assert.Equal(count, Wallet.GetItemCount(item));
+		Assert.Equal(Coins.ToString(), Label(screen, "currentCoinLabel"));
+		// Bought once, an ad removal or coin doubler row is gone, and a restore does not grant it twice.
+		Assert.Equal(item == "coin", Label(screen, id + "/Price") != null);
+		Assert.Equal(item == "adfree", PriveLio.Store.UncleBill.IsRich);
+		if (item == "adfree")
+		{
+			Assert.False(AdManager.Running);
+			Assert.False(BannerAnchor.BannerActive);
+		}
+		g.Run("send OnClickClose");
+		Assert.False(Scene.IsLocked);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void FreeCoinsByVideoWaitFourHoursAndTheLikeRewardComesOnce()
+	{
+		var g = Returning();
+		AdManager.TestHook_SetVideoAvailable(true);
+		string screen = g.Run("send OnClickStore", "show");
+		Assert.Equal("Free 50 coins", Label(screen, "freecoins"));
+
+		screen = g.Run("send OnClickFreeCoins freecoins", "send OnClickFacebookLike like", "send OnClickClose", "send OnClickStore", "show");
+		Assert.Equal(350, Coins);
+		Assert.Equal("350", Label(screen, "coinText"));
+		Assert.Null(Label(screen, "freecoins"));
+		Assert.Null(Label(screen, "like"));
+
+		screen = g.Relaunch().Run("send OnClickStore", "show");
+		Assert.True(Record.facebookLiked);
+		Assert.Null(Label(screen, "like"));
+		Assert.Equal("$0.99", Label(screen, "coin1000/Price"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---- daily reward ----
+
+	[Fact]
+	public void TheFirstLaunchGivesTheFirstDaysFiftyCoins()
+	{
+		var g = new TestGame().Launch();
+		string screen = g.Run("escape", "wait 6", "show");
+
+		Assert.Contains("popups: DailyRewardPopup", screen);
+		Assert.Equal("Day 1", Label(screen, "daily0/Text"));
+		Assert.Equal("50", Label(screen, "daily0/Coin/Count/Text"));
+		Assert.Null(Label(screen, "daily1/Coin/Count/Text"));
+
+		screen = g.Run("send OnClosePopup", "show");
+		Assert.Equal("50", Label(screen, "currentCoinLabel"));
+		Assert.Equal(50, Coins);
+		Assert.Equal("DailyRewardAlarm", Alarm.Registered.Single().id);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(0, 0)]
+	[InlineData(1, 100)]
+	[InlineData(3, 200)]
+	[InlineData(6, 350)]
+	[InlineData(7, 0)]
+	public void ALaterDayGivesItsCoinsAndMarksTheMissedDays(int daysAgo, int coins)
+	{
+		string start = DateTime.Now.AddDays(-daysAgo).ToString();
+		var g = Returning(() =>
+		{
+			PlayerPrefs.SetString("REWARD_START", start);
+			PlayerPrefs.SetString("REWARD_TIME", start);
+			PlayerPrefs.SetString("REWARD_0", "REWARD");
+		});
+		string screen = g.Run("wait 6", "show");
+
+		Assert.Equal(coins, Coins);
+		Assert.Equal(coins > 0, screen.Contains("popups: DailyRewardPopup"));
+		if (coins > 0)
+		{
+			Assert.Equal(coins.ToString(), Label(screen, "daily" + daysAgo + "/Coin/Count/Text"));
+			Assert.Equal("50", Label(screen, "daily0/Coin/Count/Text"));
+			Assert.Equal("REWARD", PlayerPrefs.GetString("REWARD_" + daysAgo));
+			Assert.All(Enumerable.Range(1, daysAgo - 1), i => Assert.Equal("FAIL", PlayerPrefs.GetString("REWARD_" + i)));
+		}
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---- gift box ----
+
+	static PlaySceneHandler Play { get { return UnityEngine.Object.FindObjectsOfType<PlaySceneHandler>().Single(); } }
+
+	[Fact]
+	public void AGiftBoxAppearsInPlayAndItsVideoPaysTheShownCoins()
+	{
+		var g = Returning();
+		g.Run("send OnClickPlay");
+		AdManager.TestHook_SetVideoAvailable(true);
+		g.Run("wait 151");
+		Assert.True(Play.randomBox.activeSelf);
+
+		string screen = g.Run("send OnClickRandomBox", "send OnClickSelectBox 2", "wait 2", "show");
+		Assert.Contains("popups: RandomBoxPopup", screen);
+		Assert.Equal("Watch", Label(screen, "okButtonText"));
+		int reward = int.Parse(Label(screen, "boxes2/Coin/Text"));
+		Assert.Contains(reward, new[] { 50, 100, 200 });
+
+		screen = g.Run("send OnClickOK", "show");
+		Assert.Equal(reward + " coins received!", Label(screen, "popupDescription"));
+		Assert.Equal("4 more ads 'til the bonus!", Label(screen, "progressDescription"));
+		Assert.Equal(reward, Coins);
+
+		screen = g.Run("send OnClickOK", "show");
+		Assert.Contains("popups: \n", screen);
+		Assert.Equal(reward.ToString(), Label(screen, "currentCoinLabel"));
+		Assert.Equal(1, PlayerPrefs.GetInt("RANDOM_BOXES_OPENED"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(false, 0, false)]
+	[InlineData(true, 15, false)]
+	[InlineData(true, 14, true)]
+	public void AGiftBoxNeedsAVideoAndAtMostFifteenADay(bool video, int seen, bool appears)
+	{
+		var g = Returning(() => PlayerPrefs.SetInt("RANDOM_BOXES_SEEN", seen));
+		g.Run("send OnClickPlay");
+		AdManager.TestHook_SetVideoAvailable(video);
+		g.Run("wait 151");
+
+		Assert.Equal(appears, Play.randomBox.activeSelf);
+		Assert.Equal(appears ? seen + 1 : seen, PlayerPrefs.GetInt("RANDOM_BOXES_SEEN"));
+	}
+
+	[Fact]
+	public void TheFifthGiftBoxClaimAddsFiveHundredAndStartsAgain()
+	{
+		var g = Returning(() => PlayerPrefs.SetInt("RANDOM_BOXES_OPENED", 4));
+		g.Run("send OnClickPlay");
+		AdManager.TestHook_SetVideoAvailable(true);
+		string screen = g.Run("send OnClickRandomBox", "send OnClickSelectBox 0", "wait 2", "show");
+		int reward = int.Parse(Label(screen, "boxes0/Coin/Text"));
+		g.Run("send OnClickOK", "send OnClickClose");
+
+		Assert.Contains(reward, new[] { 550, 600, 700 });
+		Assert.Equal(reward, Coins);
+		Assert.Equal(0, PlayerPrefs.GetInt("RANDOM_BOXES_OPENED"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---- achievements and leaderboards ----
+
+	[Fact]
+	public void AnAchievementIsReportedOnceAndItsOverlayShowsAndCloses()
+	{
+		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, new[] { "#...#", "....#", ".11..", "....#", "#...#" }, new[] { 1, 0 }, 998).Launch();
+		var overlays = new List<string>();
+		OverlayQue.onOverlayAction += (open, name) => overlays.Add(name);
+		using (var log = new LogCapture())
+		{
+			g.Run("send OnClickPlay");
+			g.Run(NormalGameTests.DragTo(3, 2));
+			Assert.Contains("SocialInfoReporter: achievement achievement.33 100%", log.Text);
+		}
+
+		Assert.Equal(new[] { "AchieveOverlay" }, overlays);
+		Assert.False(OverlayQue.isOpenedOverlay);
+		Assert.True(PlayerPrefs.HasKey("completed_achievement.33"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheGameOverReportsTheBestScoreToItsLeaderboard()
+	{
+		using (var log = new LogCapture())
+		{
+			GameOver();
+			Assert.Contains("SocialInfoReporter: score 100 on leaderboard.normal", log.Text);
+		}
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheGameServicePopupTriesToSignInAndStaysSignedOut()
+	{
+		var g = Returning();
+		using (var log = new LogCapture())
+		{
+			string screen = g.Run("send OnClickGameService", "send OnClickAchievement", "send OnClickLeaderboard", "pause", "resume", "show");
+			Assert.Contains("popups: GooglePlayGamePopup", screen);
+			Assert.Contains("(0.00, -1.50)", screen.Split('\n').Single(l => l.Contains("\"Achievements\"")));
+			Assert.Equal(3, log.Text.Split('\n').Count(l => l.Contains("SocialPlatformBase: sign-in not available")));
+			Assert.DoesNotContain("achievements screen", log.Text);
+		}
+		Assert.False(Scene.IsLocked);
+		Assert.Contains("popups: \n", g.Run("send OnClickClose", "show"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---- continue by video ----
+
+	[Theory]
+	[InlineData("send OnClickOK", "")]
+	[InlineData("send OnClickClose", "ClearPopup")]
+	public void AVideoAfterTheLastMoveClearsTheBoardToPlayOn(string command, string popups)
+	{
+		var g = GameOver(() => AdManager.TestHook_SetVideoAvailable(true));
+		Assert.Equal(new[] { "ResumePopup" }, Scene.PopupNames);
+
+		string screen = g.Run(command, "show");
+		Assert.Contains("popups: " + popups + "\n", screen);
+		Assert.Equal(popups == "", NormalGameTests.Game.board.Tiles.Count(t => t.Type == global::Tile.TYPE.EMPTY) > 1);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---- rate and feedback ----
+
+	[Fact]
+	public void RatingFromTheMenuOpensTheStorePageAndShowsMoreGamesFromThen()
+	{
+		var g = Returning();
+		using (var log = new LogCapture())
+		{
+			string screen = g.Run("send OnClickRate", "show");
+			Assert.Equal("More games", Label(screen, "moreGames"));
+			Assert.Null(Label(screen, "rate"));
+			g.Run("send OnClickMoregames", "send OnClickSendFeedback");
+			Assert.Contains("UncleBill: open store page", log.Text);
+			Assert.Contains("SocialInfoReporter: achievement achievement.01 100%", log.Text);
+			Assert.Contains("open URL https://play.example/", log.Text);
+			Assert.Contains("NativeInterface: feedback mail to support@example.com", log.Text);
+		}
+
+		Assert.True(Record.rated);
+		Assert.Equal("More games", Label(g.Relaunch().Run("show"), "moreGames"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData("send OnClickRate", true, "UncleBill: open store page (review)")]
+	[InlineData("send OnClickClose", false, "NativeInterface: feedback mail to contact@studio.example")]
+	public void TheThirdGameOfASessionAsksForARatingElseForFeedback(string command, bool rated, string logged)
+	{
+		var g = GameOver(() => Director.playCountByOneSession = 3);
+		using (var log = new LogCapture())
+		{
+			string screen = g.Run("send OnClickHome", "show");
+			Assert.Contains("popups: RatePopup", screen);
+			screen = g.Run(command, "show");
+			Assert.Equal(rated ? "" : "SendFeedbackPopup", string.Join(",", Scene.PopupNames));
+			screen = g.Run(rated ? "show" : "send OnClickOk", "show");
+			Assert.Contains(logged, log.Text);
+			Assert.Contains("scene: MainScene", screen);
+		}
+		Assert.Equal(rated, Record.rated);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---- messages ----
+
+	[Fact]
+	public void APushMessageShowsOnceWithItsCoins()
+	{
+		var g = Returning(() => File.WriteAllText(Path.Combine(Application.persistentDataPath, "ControlCenter.json"),
+			"[ { \"id\": \"welcome\", \"desc\": \"Thanks%20for%20playing%21\", \"amount\": 100 } ]"));
+		string screen = g.Run("show");
+
+		Assert.Contains("popups: PushNotiPopup", screen);
+		Assert.Equal("Thanks for playing!", Label(screen, "desc"));
+		Assert.Equal("100 Coins!", Label(screen, "amount"));
+		Assert.Equal(100, Coins);
+		Assert.Contains("popups: \n", g.Run("send OnClickOK", "show"));
+		Assert.Contains("popups: \n", g.Relaunch().Run("show"));
+		Assert.Equal(100, Coins);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheUpdatePopupShowsOnceForAPlayerOfAnOlderVersion()
+	{
+		var g = Returning(() => PlayerPrefs.SetString("lastPlayed", "2016/01/01"));
+		string screen = g.Run("show");
+
+		Assert.Contains("popups: UpdatePopup", screen);
+		Assert.StartsWith("v.", Label(screen, "versionText"));
+		Assert.Contains("popups: \n", g.Run("send OnClickOk", "show"));
+		Assert.Contains("popups: \n", g.Relaunch().Run("show"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void SharingAsksForStorageWithTheSharedNoticeFirst()
+	{
+		var g = GameOver();
+		using (var log = new LogCapture())
+		{
+			g.Run("send OnClickShare");
+			Assert.Equal(new[] { "ClearPopup", "SharedNoticePopup" }, Scene.PopupNames);
+			Assert.DoesNotContain("NativeInterface: share", log.Text);
+
+			g.Run("send OnClickOK", "send OnClickShare");
+			Assert.Equal(new[] { "ClearPopup" }, Scene.PopupNames);
+			Assert.Equal(2, log.Text.Split('\n').Count(l => l.Contains("NativeInterface: share")));
+		}
+		Assert.False(Scene.IsLocked);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---- daily alarm ----
+
+	[Theory]
+	[InlineData(8, "pause")]
+	[InlineData(8, "quit")]
+	[InlineData(3, "pause")]
+	public void TheDailyAlarmIsSetOnPauseAndQuitOnceTheRewardWeekIsOver(int daysAgo, string command)
+	{
+		string start = DateTime.Now.AddDays(-daysAgo).ToString();
+		var g = Returning(() =>
+		{
+			PlayerPrefs.SetString("REWARD_START", start);
+			PlayerPrefs.SetString("REWARD_TIME", start);
+		});
+		g.Run(command);
+
+		// Five alarms at 18:00, set only before 18:00.
+		int expected = daysAgo >= 7 && DateTime.Now.Hour < 18 ? 5 : 0;
+		Assert.Equal(expected, Alarm.Registered.Count(a => a.id.StartsWith("DailyAlarm")));
+		Assert.Empty(Engine.Errors);
+	}
+}
