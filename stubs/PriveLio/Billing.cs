@@ -60,38 +60,20 @@ namespace PriveLio
 
 		static List<ShopItem> Read(string file)
 		{
-			var list = new List<ShopItem>();
-			if (!File.Exists(file))
+			using (var doc = JsonDocument.Parse(File.ReadAllText(file)))
 			{
-				Debug.LogError("UncleBill: shop catalog " + file + " is missing");
-				return list;
-			}
-			try
-			{
-				using (var doc = JsonDocument.Parse(File.ReadAllText(file)))
+				return doc.RootElement.GetProperty("items").EnumerateArray().Select(e => new ShopItem
 				{
-					foreach (var e in doc.RootElement.GetProperty("items").EnumerateArray())
-					{
-						var item = new ShopItem
-						{
-							id = e.GetProperty("id").GetString(),
-							priceId = e.GetProperty("priceId").GetString(),
-							name = e.GetProperty("name").GetString(),
-							price = e.GetProperty("price").GetString(),
-							consumable = e.GetProperty("consumable").GetBoolean(),
-							rewards = e.GetProperty("rewards").EnumerateArray()
-								.Select(r => new ShopItem.Package { itemId = r.GetProperty("itemId").GetString(), count = r.GetProperty("count").GetInt32() })
-								.ToArray(),
-						};
-						list.Add(item);
-					}
-				}
+					id = e.GetProperty("id").GetString(),
+					priceId = e.GetProperty("priceId").GetString(),
+					name = e.GetProperty("name").GetString(),
+					price = e.GetProperty("price").GetString(),
+					consumable = e.GetProperty("consumable").GetBoolean(),
+					rewards = e.GetProperty("rewards").EnumerateArray()
+						.Select(r => new ShopItem.Package { itemId = r.GetProperty("itemId").GetString(), count = r.GetProperty("count").GetInt32() })
+						.ToArray(),
+				}).ToList();
 			}
-			catch (Exception ex)
-			{
-				Debug.LogError("UncleBill: cannot read shop catalog " + file + ": " + ex.Message);
-			}
-			return list;
 		}
 	}
 }

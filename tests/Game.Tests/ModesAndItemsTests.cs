@@ -132,6 +132,20 @@ public class ModesAndItemsTests
 	}
 
 	[Fact]
+	public void CandidatesThatNoLongerFitEndTheGameWithOutOfMovesThenTheClearPopup()
+	{
+		string[] rows = { "#6666##", "#66666#", "666666#", ".66.666", "666666#", "#66666#", "#6666##" };
+		var g = SavedGame(GAME_MODE.BLOCK3, rows, new[] { 1, 0, 2, 3, 4, 5 }, 200);
+		Assert.Contains("popups: OutOfMovesPopup", g.Run(DragTo(0, 3, 3), "show"));
+
+		string screen = g.Run("wait 4", "show");
+		Assert.Contains("popups: ClearPopup", screen);
+		Assert.Equal("200", Label(screen, "currentScoreText"));
+		Assert.Equal(200, GameData.Block3Mode.bestScore);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void BombModeUnlocksShowsItsTutorialOnceAndATapRotatesACandidate()
 	{
 		var g = FirstLaunch().Relaunch();
