@@ -18,22 +18,11 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		};
 	}
 
-	Color spriteColor = Color.white;
-	Vector3 spriteScale = Vector3.one;
 	int currentId = -1;
 	string currentName;
 
-	public Color color
-	{
-		get { return spriteColor; }
-		set { spriteColor = value; }
-	}
-
-	public Vector3 scale
-	{
-		get { return spriteScale; }
-		set { spriteScale = value; }
-	}
+	public Color color { get; set; } = Color.white;
+	public Vector3 scale { get; set; } = Vector3.one;
 
 	/// <summary>The name of the sprite shown (for the player's screen); null until one is set. A view file may set it.</summary>
 	public string spriteName
@@ -92,27 +81,9 @@ public class tk2dSlicedSprite : tk2dBaseSprite
 
 public class tk2dTextMesh : MonoBehaviour
 {
-	string shownText = "";
-	Color textColor = Color.white;
-	Vector3 textScale = Vector3.one;
-
-	public string text
-	{
-		get { return shownText; }
-		set { shownText = value; }
-	}
-
-	public Color color
-	{
-		get { return textColor; }
-		set { textColor = value; }
-	}
-
-	public Vector3 scale
-	{
-		get { return textScale; }
-		set { textScale = value; }
-	}
+	public string text { get; set; } = "";
+	public Color color { get; set; } = Color.white;
+	public Vector3 scale { get; set; } = Vector3.one;
 
 	/// <summary>Builds the mesh from the text; here the text is already what is shown.</summary>
 	public void Commit()
