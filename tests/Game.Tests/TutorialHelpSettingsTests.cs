@@ -164,7 +164,7 @@ public class TutorialHelpSettingsTests
 	{
 		var g = Returning();
 		string screen = g.Run("send OnClickSetting", "send OnClickHelp", "show");
-		Assert.Contains("ContentPages0/Title \"Make 7\" (0.00, 2.50)", screen);
+		Assert.Contains("ContentPages0/Title \"Seven\" (0.00, 2.50)", screen);
 
 		screen = g.Run("drag 3 -3 -3 -3", "show");
 		Assert.Contains("ContentPages1/Title \"Hammer\" (0.00, 2.50)", screen);
