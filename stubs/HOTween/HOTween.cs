@@ -134,7 +134,7 @@ namespace Holoville.HOTween
 		{
 			foreach (var t in tweens)
 			{
-				if (!t.destroyed && t.playing && t.parent == null && t.loops >= 0)
+				if (!t.destroyed && t.playing && t.parent == null && t.settings.loops >= 0)
 				{
 					return true;
 				}
@@ -144,12 +144,12 @@ namespace Holoville.HOTween
 
 		public static int Kill(int intId)
 		{
-			return Each(t => t.intId == intId, t => t.Kill());
+			return Each(t => t.settings.intId == intId, t => t.Kill());
 		}
 
 		public static int Kill(string id)
 		{
-			return Each(t => id != null && t.id == id, t => t.Kill());
+			return Each(t => id != null && t.settings.id == id, t => t.Kill());
 		}
 
 		public static int Kill(Tweener tweener)
@@ -170,12 +170,12 @@ namespace Holoville.HOTween
 
 		public static int Complete(int intId)
 		{
-			return Each(t => t.intId == intId, t => t.Complete());
+			return Each(t => t.settings.intId == intId, t => t.Complete());
 		}
 
 		public static int Complete(string id)
 		{
-			return Each(t => id != null && t.id == id, t => t.Complete());
+			return Each(t => id != null && t.settings.id == id, t => t.Complete());
 		}
 
 		static int Each(Predicate<ABSTweenComponent> match, Action<ABSTweenComponent> action)

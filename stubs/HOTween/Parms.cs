@@ -4,12 +4,8 @@ using Holoville.HOTween.Core;
 
 namespace Holoville.HOTween
 {
-	/// <summary>
-	/// What tweens and sequences share. The OnComplete that takes extra objects lives here, in the
-	/// base class, so that `OnComplete(delegate { ... })` picks the derived no-argument overload
-	/// instead of being ambiguous between the two.
-	/// </summary>
-	public abstract class ABSTweenComponentParms<T> where T : ABSTweenComponentParms<T>
+	/// <summary>The id, loops and OnComplete that a tween or sequence is made with.</summary>
+	internal class ComponentSettings
 	{
 		internal string id;
 		internal int intId = -1;
@@ -19,43 +15,53 @@ namespace Holoville.HOTween
 		internal TweenDelegate.TweenCallbackWParms onCompleteWParms;
 		internal object[] onCompleteParms;
 
+		internal ComponentSettings Copy()
+		{
+			return (ComponentSettings)MemberwiseClone();
+		}
+	}
+
+	/// <summary>
+	/// What tweens and sequences share. The OnComplete that takes extra objects lives here, in the
+	/// base class, so that `OnComplete(delegate { ... })` picks the derived no-argument overload
+	/// instead of being ambiguous between the two.
+	/// </summary>
+	public abstract class ABSTweenComponentParms<T> where T : ABSTweenComponentParms<T>
+	{
+		internal readonly ComponentSettings settings = new ComponentSettings();
+
 		public T Id(string p_id)
 		{
-			id = p_id;
+			settings.id = p_id;
 			return (T)this;
 		}
 
 		public T IntId(int p_intId)
 		{
-			intId = p_intId;
+			settings.intId = p_intId;
 			return (T)this;
 		}
 
 		/// <summary>How many times it plays; -1 plays for ever.</summary>
 		public T Loops(int p_loops, LoopType p_loopType = LoopType.Restart)
 		{
-			loops = p_loops;
-			loopType = p_loopType;
+			settings.loops = p_loops;
+			settings.loopType = p_loopType;
 			return (T)this;
 		}
 
 		/// <summary>The callback gets the extra objects as TweenEvent.parms.</summary>
 		public T OnComplete(TweenDelegate.TweenCallbackWParms p_function, params object[] p_funcParms)
 		{
-			onCompleteWParms = p_function;
-			onCompleteParms = p_funcParms;
+			settings.onCompleteWParms = p_function;
+			settings.onCompleteParms = p_funcParms;
 			return (T)this;
 		}
 
+		/// <summary>A tween or sequence takes its own copy, so the parms can be changed and used again.</summary>
 		internal void CopyTo(ABSTweenComponent c)
 		{
-			c.id = id;
-			c.intId = intId;
-			c.loops = loops;
-			c.loopType = loopType;
-			c.onComplete = onComplete;
-			c.onCompleteWParms = onCompleteWParms;
-			c.onCompleteParms = onCompleteParms;
+			c.settings = settings.Copy();
 		}
 	}
 
@@ -86,7 +92,7 @@ namespace Holoville.HOTween
 
 		public TweenParms OnComplete(TweenDelegate.TweenCallback p_function)
 		{
-			onComplete = p_function;
+			settings.onComplete = p_function;
 			return this;
 		}
 	}
@@ -95,7 +101,7 @@ namespace Holoville.HOTween
 	{
 		public SequenceParms OnComplete(TweenDelegate.TweenCallback p_function)
 		{
-			onComplete = p_function;
+			settings.onComplete = p_function;
 			return this;
 		}
 	}

@@ -220,7 +220,7 @@ namespace Holoville.HOTween
 		/// <summary>Plays the current loop up to that time: odd loops of a yoyo sequence run backward.</summary>
 		void Drive(float time)
 		{
-			bool forward = loopType != LoopType.Yoyo || pass % 2 == 0;
+			bool forward = settings.loopType != LoopType.Yoyo || pass % 2 == 0;
 			Drive(forward ? time : Duration - time, forward);
 		}
 

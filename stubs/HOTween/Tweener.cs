@@ -11,13 +11,7 @@ namespace Holoville.HOTween
 {
 	public abstract class ABSTweenComponent
 	{
-		internal string id;
-		internal int intId = -1;
-		internal int loops = 1;
-		internal LoopType loopType = LoopType.Restart;
-		internal TweenDelegate.TweenCallback onComplete;
-		internal TweenDelegate.TweenCallbackWParms onCompleteWParms;
-		internal object[] onCompleteParms;
+		internal ComponentSettings settings = new ComponentSettings();
 		internal bool playing;
 		/// <summary>The sequence that drives this tween, if it was placed in one.</summary>
 		internal Sequence parent;
@@ -71,7 +65,7 @@ namespace Holoville.HOTween
 
 		internal int LoopCount
 		{
-			get { return loops < 0 ? -1 : Math.Max(loops, 1); }
+			get { return settings.loops < 0 ? -1 : Math.Max(settings.loops, 1); }
 		}
 
 		internal abstract void Advance(float dt);
@@ -80,11 +74,11 @@ namespace Holoville.HOTween
 
 		internal void FireComplete()
 		{
-			HOTween.Fire(onComplete);
-			if (onCompleteWParms != null)
+			HOTween.Fire(settings.onComplete);
+			if (settings.onCompleteWParms != null)
 			{
-				var callback = onCompleteWParms;
-				var data = new TweenEvent(onCompleteParms);
+				var callback = settings.onCompleteWParms;
+				var data = new TweenEvent(settings.onCompleteParms);
 				Engine.Safe(() => callback(data));
 			}
 		}
@@ -304,7 +298,7 @@ namespace Holoville.HOTween
 				captured = true;
 			}
 			double t = duration <= 0 ? 1 : Math.Min(1, Math.Max(0, timeInLoop / duration));
-			if (loopType == LoopType.Yoyo && loop % 2 == 1)
+			if (settings.loopType == LoopType.Yoyo && loop % 2 == 1)
 			{
 				t = 1 - t;
 			}
