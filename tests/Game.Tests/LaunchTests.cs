@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class LaunchTests
 {
@@ -12,8 +13,8 @@ public class LaunchTests
 
 		Assert.Contains("scene: PlayScene", screen);
 		Assert.Contains("popups: TutorialPopup", screen);
-		Assert.Equal("0", NormalGameTests.Label(screen, "currentScoreLabel"));
-		Assert.Equal(19, NormalGameTests.Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
+		Assert.Equal("0", Label(screen, "currentScoreLabel"));
+		Assert.Equal(19, Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
 		Assert.Contains("PlayScene/board/rotateArea/blockManager/Block/BlockTile/numberText", screen);
 		Assert.True(DataContainer<Data.Root>.Data.gameData.record.isDataMigration);
 		Assert.Empty(Engine.Errors);
@@ -33,9 +34,9 @@ public class LaunchTests
 		string screen = g.Relaunch().Run("show");
 		Assert.Contains("scene: MainScene", screen);
 		Assert.Contains("popups: DailyRewardPopup", screen);
-		Assert.Equal("100", NormalGameTests.Label(screen, "classicBestScoreText"));
-		Assert.Equal("101", NormalGameTests.Label(screen, "block3BestScoreText"));
-		Assert.Equal("102", NormalGameTests.Label(screen, "bombRotationScoreText"));
+		Assert.Equal("100", Label(screen, "classicBestScoreText"));
+		Assert.Equal("101", Label(screen, "block3BestScoreText"));
+		Assert.Equal("102", Label(screen, "bombRotationScoreText"));
 
 		Assert.Contains("popups: EscapeAlertPopup", g.Run("send OnClosePopup", "escape", "show"));
 		Assert.Contains("popups: \n", g.Run("send OnClickStay", "show"));

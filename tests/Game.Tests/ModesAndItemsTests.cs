@@ -1,7 +1,7 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The three-block and bomb-rotation modes, unlocked with coins from the main menu, and the items
@@ -12,27 +12,12 @@ public class ModesAndItemsTests
 	/// <summary>The 4-size board of both modes, rows from the bottom: '#' hidden, '.' empty.</summary>
 	static readonly string[] Empty4 = { "#....##", "#.....#", "......#", ".......", "......#", "#.....#", "#....##" };
 
-	static Make7 Game { get { return UnityEngine.Object.FindObjectsOfType<Make7>().Single(m => m.GetType() == typeof(Make7)); } }
-
-	static BoardTile Tile(int x, int y) { return Game.board.GetTile(x, y); }
-
 	static Block Slot(int id) { return Game.blockManager.GetBlocks.Single(b => b.GetId == id); }
-
-	static string At(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
-
-	static string Label(string screen, string name)
-	{
-		return screen.Split('\n').Where(l => l.Contains("/" + name + " \"")).Select(l => l.Split('"')[1]).FirstOrDefault();
-	}
-
-	static int Coins { get { return PriveLio.Wallet.GetItemCount("coin"); } }
 
 	/// <summary>The drag that lands the first tile of the candidate in that slot on board tile (x, y): the piece is held one tile above the finger.</summary>
 	static string DragTo(int slot, int x, int y)
 	{
-		Block b = Slot(slot);
-		Vector3 end = Tile(x, y).transform.position - (b.Tiles[0].transform.position - b.transform.position) - new Vector3(0, Game.board.boardRatio, 0);
-		return "drag " + At(b.transform.position) + " " + At(end);
+		return TestGame.DragTo(Game, Slot(slot), At(x, y));
 	}
 
 	/// <summary>The drag that lands the candidate in that slot on the first empty tiles it fits (for dealt, random candidates).</summary>
@@ -47,10 +32,8 @@ public class ModesAndItemsTests
 		return DragTo(slot, first.PT.x, first.PT.y);
 	}
 
-	static string TapOn(Component c) { return "tap " + At(c.transform.position); }
-
 	/// <summary>A drag of the candidate in that slot onto the wastebasket of the shown layout.</summary>
-	static string DragToWastebasket(int slot) { return "drag " + At(Slot(slot).transform.position) + " " + At(Game.wastebasket.transform.position); }
+	static string DragToWastebasket(int slot) { return "drag " + Xy(Slot(slot).transform.position) + " " + Xy(Game.wastebasket.transform.position); }
 
 	/// <summary>First launch as a new player has it: tutorial closed, the first daily reward taken (50 coins).</summary>
 	static TestGame FirstLaunch()
@@ -283,8 +266,8 @@ public class ModesAndItemsTests
 
 		// The second tile sits down-right of the first now: on the 4-size board, (x, y - 1) from an odd row.
 		g.Run(DragTo(0, 3, 3));
-		Assert.Equal(global::Tile.TYPE.NO1, Tile(3, 3).Type);
-		Assert.Equal(global::Tile.TYPE.NO2, Tile(3, 2).Type);
+		Assert.Equal(global::Tile.TYPE.NO1, At(3, 3).Type);
+		Assert.Equal(global::Tile.TYPE.NO2, At(3, 2).Type);
 		Assert.Equal(2, Game.blockManager.GetBlocks.Count);
 
 		// Six taps make a full turn.
@@ -311,7 +294,7 @@ public class ModesAndItemsTests
 		Assert.Contains("popups: \n", screen);
 
 		screen = g.Run(DragTo(1, 4, 6), "show");
-		Assert.Equal(0, Tile(1, 3).BombCountDown);
+		Assert.Equal(0, At(1, 3).BombCountDown);
 		Assert.Single(Game.board.Tiles, t => t.IsHaveBomb && t.BombCountDown == 7);
 		Assert.Contains("popups: ClearPopup", screen);
 		Assert.Equal(120, GameData.BlockBombMode.bestScore);
@@ -332,8 +315,8 @@ public class ModesAndItemsTests
 
 		string screen = g.Run(DragTo(0, 2, 3), "show");
 
-		Assert.Equal(global::Tile.TYPE.NO2, Tile(2, 3).Type);
-		Assert.Equal(global::Tile.TYPE.EMPTY, Tile(0, 3).Type);
+		Assert.Equal(global::Tile.TYPE.NO2, At(2, 3).Type);
+		Assert.Equal(global::Tile.TYPE.EMPTY, At(0, 3).Type);
 		Assert.DoesNotContain(Game.board.Tiles, t => t.IsHaveBomb);
 		Assert.Equal("9", Label(screen, "currentScoreLabel"));
 		Assert.Equal(1, GameData.BlockBombMode.totalRemoveBombCount);

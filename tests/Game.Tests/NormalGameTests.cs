@@ -1,7 +1,7 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The normal game as the player plays it: a saved game is continued from the main menu and the
@@ -9,26 +9,10 @@ using Xunit;
 /// </summary>
 public class NormalGameTests
 {
-	static readonly string[] Empty = { "#...#", "....#", ".....", "....#", "#...#" };
-
-	internal static Make7 Game { get { return UnityEngine.Object.FindObjectsOfType<Make7>().Single(m => m.GetType() == typeof(Make7)); } }
-
-	internal static BoardTile At(int x, int y) { return Game.board.GetTile(x, y); }
-
-	internal static string Label(string screen, string name)
-	{
-		return screen.Split('\n').Where(l => l.Contains("/" + name + " \"")).Select(l => l.Split('"')[1]).FirstOrDefault();
-	}
-
-	static string Xy(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
-
-	/// <summary>The drag that lands the candidate's first tile on board tile (x, y): the piece is held one tile above the finger.</summary>
+	/// <summary>The drag that lands the candidate's first tile on board tile (x, y).</summary>
 	internal static string DragTo(int x, int y)
 	{
-		Block b = Game.blockManager.CurrentBlock;
-		Vector3 from = b.transform.position;
-		Vector3 end = At(x, y).transform.position - (b.Tiles[0].transform.position - from) - new Vector3(0, Game.board.boardRatio, 0);
-		return "drag " + Xy(from) + " " + Xy(end);
+		return TestGame.DragTo(Game, Game.blockManager.CurrentBlock, At(x, y));
 	}
 
 	static TestGame Play(string[] rows, int[] block, int score = 0)

@@ -6,6 +6,7 @@ using PriveLio;
 using PriveLio.Context;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The coins and the outside services as the player meets them: the store, the daily reward, the
@@ -14,12 +15,6 @@ using Xunit;
 public class ServicesTests
 {
 	static readonly string[] FullBoard = { "#444#", "4444#", "444.4", "4444#", "#444#" };
-
-	static string Label(string screen, string name) { return NormalGameTests.Label(screen, name); }
-
-	static int Coins { get { return Wallet.GetItemCount("coin"); } }
-
-	static Data.Record Record { get { return DataContainer<Data.Root>.Data.gameData.record; } }
 
 	/// <summary>A player past the tutorial who has had today's daily reward: the launch opens the main menu.</summary>
 	static TestGame Returning(Action before = null)
@@ -121,7 +116,7 @@ public class ServicesTests
 		Assert.Null(Label(screen, "like"));
 
 		screen = g.Relaunch().Run("send OnClickStore", "show");
-		Assert.True(Record.facebookLiked);
+		Assert.True(SavedRecord.facebookLiked);
 		Assert.Null(Label(screen, "like"));
 		Assert.Equal("$0.99", Label(screen, "coin1000/Price"));
 		Assert.Empty(Engine.Errors);
@@ -299,7 +294,7 @@ public class ServicesTests
 
 		string screen = g.Run(command, "show");
 		Assert.Contains("popups: " + popups + "\n", screen);
-		Assert.Equal(popups == "", NormalGameTests.Game.board.Tiles.Count(t => t.Type == global::Tile.TYPE.EMPTY) > 1);
+		Assert.Equal(popups == "", Game.board.Tiles.Count(t => t.Type == global::Tile.TYPE.EMPTY) > 1);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -321,7 +316,7 @@ public class ServicesTests
 			Assert.Contains("NativeInterface: feedback mail to support@example.com", log.Text);
 		}
 
-		Assert.True(Record.rated);
+		Assert.True(SavedRecord.rated);
 		Assert.Equal("More games", Label(g.Relaunch().Run("show"), "moreGames"));
 		Assert.Empty(Engine.Errors);
 	}
@@ -342,7 +337,7 @@ public class ServicesTests
 			Assert.Contains(logged, log.Text);
 			Assert.Contains("scene: MainScene", screen);
 		}
-		Assert.Equal(rated, Record.rated);
+		Assert.Equal(rated, SavedRecord.rated);
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -41,6 +42,34 @@ public class TestGame
 	public string Run(params string[] commands)
 	{
 		return string.Concat(commands.Select(c => Session.Execute(c)));
+	}
+
+	/// <summary>The scene's game, not a tutorial's.</summary>
+	public static Make7 Game { get { return UnityEngine.Object.FindObjectsOfType<Make7>().Single(m => m.GetType() == typeof(Make7)); } }
+
+	/// <summary>The scene's board tile at column x, row y.</summary>
+	public static BoardTile At(int x, int y) { return Game.board.GetTile(x, y); }
+
+	public static int Coins { get { return PriveLio.Wallet.GetItemCount("coin"); } }
+
+	public static Data.Record SavedRecord { get { return DataContainer<Data.Root>.Data.gameData.record; } }
+
+	/// <summary>The text shown by the first text object of that name on a `show` screen, or null.</summary>
+	public static string Label(string screen, string name)
+	{
+		return screen.Split('\n').Where(l => l.Contains("/" + name + " \"")).Select(l => l.Split('"')[1]).FirstOrDefault();
+	}
+
+	/// <summary>A world point as the player's commands take it.</summary>
+	public static string Xy(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
+
+	public static string TapOn(Component c) { return "tap " + Xy(c.transform.position); }
+
+	/// <summary>The drag that lands the first tile of block b on board tile target of game m: the piece is held one tile above the finger.</summary>
+	public static string DragTo(Make7 m, Block b, BoardTile target)
+	{
+		Vector3 end = target.transform.position - (b.Tiles[0].transform.position - b.transform.position) - new Vector3(0, m.board.boardRatio, 0);
+		return "drag " + Xy(b.transform.position) + " " + Xy(end);
 	}
 
 	/// <summary>

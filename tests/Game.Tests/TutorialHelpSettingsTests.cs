@@ -1,9 +1,9 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using PriveLio;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The tutorials, the help pages and hints, the settings, the pause menu, the back key, the board
@@ -13,21 +13,12 @@ public class TutorialHelpSettingsTests
 {
 	static readonly string[] Empty3 = { "#...#", "....#", ".....", "....#", "#...#" };
 
-	static Data.Record Record { get { return DataContainer<Data.Root>.Data.gameData.record; } }
-
-	static int Coins { get { return Wallet.GetItemCount("coin"); } }
-
 	static T Open<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().Single(); }
-
-	static string Xy(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
-
-	static string TapOn(Component c) { return "tap " + Xy(c.transform.position); }
 
 	/// <summary>The drag that lands the first tile of a tutorial's block on its board tile of that index, held one tile above the finger.</summary>
 	static string DragOnto(BaseTutorialManager m, Block b, int tile)
 	{
-		Vector3 end = m.board.Tiles[tile].transform.position - (b.Tiles[0].transform.position - b.transform.position) - new Vector3(0, m.board.boardRatio, 0);
-		return "drag " + Xy(b.transform.position) + " " + Xy(end);
+		return DragTo(m, b, m.board.Tiles[tile]);
 	}
 
 	/// <summary>The first game's tutorial played through: the single piece, a turn, the pair.</summary>
@@ -42,7 +33,7 @@ public class TutorialHelpSettingsTests
 	static TestGame Returning(bool bombUnlocked = false)
 	{
 		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, Empty3, new[] { 1, 0 });
-		Record.isUnLockBomb = bombUnlocked;
+		SavedRecord.isUnLockBomb = bombUnlocked;
 		DataContainer<Data.Root>.Data.gameData.SaveContext();
 		return g.Launch();
 	}
@@ -68,13 +59,13 @@ public class TutorialHelpSettingsTests
 		Assert.Contains("popups: TutorialPopup, TutorialClearPopup", screen);
 		Assert.Contains("TutorialClearPopup/reward \"+300\"", screen);
 		Assert.Equal(300, Coins);
-		Assert.Equal("300", NormalGameTests.Label(screen, "currentCoinLabel"));
+		Assert.Equal("300", Label(screen, "currentCoinLabel"));
 		Assert.Equal(1, GameData.BlockNormalMode.tutorialCount);
 
 		screen = g.Run("send OnClickPlayGame", "show");
 		Assert.Contains("popups: DailyRewardPopup", screen);
 		Assert.Equal("PlayScene", Scene.CurrentSceneName());
-		Assert.Equal(19, NormalGameTests.Game.board.Tiles.Count(x => x.Type == Tile.TYPE.EMPTY));
+		Assert.Equal(19, Game.board.Tiles.Count(x => x.Type == Tile.TYPE.EMPTY));
 		g.Relaunch();
 		Assert.Equal(1, GameData.BlockNormalMode.tutorialCount);
 		Assert.Empty(Engine.Errors);
@@ -206,7 +197,7 @@ public class TutorialHelpSettingsTests
 
 		screen = g.Relaunch().Run("send OnClickPlay", "show");
 		Assert.DoesNotContain(icon, screen);
-		Assert.True(button == "OnClickUndo" ? Record.isSawUndoHelpPopup : button == "OnClickHammer" ? Record.isSawHammerHelpPopup : Record.isSawWastebasketHelpPopup);
+		Assert.True(button == "OnClickUndo" ? SavedRecord.isSawUndoHelpPopup : button == "OnClickHammer" ? SavedRecord.isSawHammerHelpPopup : SavedRecord.isSawWastebasketHelpPopup);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -216,22 +207,22 @@ public class TutorialHelpSettingsTests
 		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, new[] { "#...#", "....#", ".66..", "....#", "#...#" }, new[] { 6, 0 }).Launch();
 		g.Run("send OnClickPlay");
 		string screen = g.Run(NormalGameTests.DragTo(3, 2), "show");
-		BoardTile seven = NormalGameTests.At(3, 2);
+		BoardTile seven = At(3, 2);
 		Assert.Equal(Tile.TYPE.S, seven.Type);
 		Assert.Contains("BoardTile/sevenHelpInfo \"?\"", screen);
-		Assert.True(Record.isFirstSeven);
+		Assert.True(SavedRecord.isFirstSeven);
 
 		screen = g.Run(TapOn(seven), "show");
 		Assert.Contains("popups: SevenHelpPopup", screen);
 		Assert.DoesNotContain("sevenHelpInfo", screen);
 		Assert.Contains("SevenHelpPopup/boardTiles4/numberText \"6\"", screen);
 		Assert.DoesNotContain("SevenHelpPopup/boardTiles4", g.Run("wait 1", "show"));
-		Assert.True(Record.isSawSevenHelpPopup);
+		Assert.True(SavedRecord.isSawSevenHelpPopup);
 
 		// The seven comes back with the saved game, without its hint.
 		g.Run("send OnClickClose");
 		screen = g.Relaunch().Run("send OnClickPlay", "show");
-		Assert.Equal(Tile.TYPE.S, NormalGameTests.At(3, 2).Type);
+		Assert.Equal(Tile.TYPE.S, At(3, 2).Type);
 		Assert.DoesNotContain("sevenHelpInfo", screen);
 		Assert.Empty(Engine.Errors);
 	}
@@ -245,20 +236,20 @@ public class TutorialHelpSettingsTests
 		GameData.saveData.currentBlockBomb = new int[7 * 7];
 		GameData.saveData.currentBlockBomb[3 * 7 + 3] = 5;
 		GameData.SaveBlock();
-		Record.isUnLockBomb = true;
+		SavedRecord.isUnLockBomb = true;
 		DataContainer<Data.Root>.Data.gameData.SaveContext();
 		PlayerPrefs.SetInt("first_bombrotation", 1);
 		PlayerPrefs.Save();
 
 		string screen = g.Launch().Run("send OnClickBombRotationPlay", "show");
-		BoardTile bomb = NormalGameTests.Game.board.GetTile(3, 3);
+		BoardTile bomb = Game.board.GetTile(3, 3);
 		Assert.True(bomb.IsHaveBomb);
 		Assert.Contains("BoardTile/bombHelpInfo \"?\"", screen);
 
 		screen = g.Run(TapOn(bomb.bombObj.transform), "show");
 		Assert.Contains("popups: BombHelpPopup", screen);
 		Assert.DoesNotContain("bombHelpInfo", screen);
-		Assert.True(Record.isSawBombHelpPopup);
+		Assert.True(SavedRecord.isSawBombHelpPopup);
 		Assert.Contains("BombHelpPopup/bombPage/boardTiles3/numberText \"3\"", g.Run("wait 1", "show"));
 		Assert.Contains("popups: \n", g.Run("send OnClickOK", "show"));
 		Assert.Empty(Engine.Errors);
@@ -269,12 +260,12 @@ public class TutorialHelpSettingsTests
 	{
 		var g = Returning();
 		string screen = g.Run("send OnClickSetting", "show");
-		Assert.Equal("v.1.0.0", NormalGameTests.Label(screen, "versionText"));
+		Assert.Equal("v.1.0.0", Label(screen, "versionText"));
 		Assert.True(BMSoundHelper.IsPlaying("bgm"));
 
 		g.Run("send OnClickBGM", "send OnClickSFX", "send OnClickNotification");
 		Assert.False(BMSoundHelper.IsPlaying("bgm"));
-		Assert.False(Record.isReceiveNotification);
+		Assert.False(SavedRecord.isReceiveNotification);
 		Assert.False(PriveLio.Context.RemoteNotification.Enabled);
 		Assert.Empty(Alarm.Registered);
 
@@ -288,7 +279,7 @@ public class TutorialHelpSettingsTests
 		g.Run("send OnClickBGM", "send OnClickSFX", "send OnClickNotification");
 		Assert.True(BMSoundHelper.IsPlaying("bgm"));
 		Assert.True(BMSoundHelper.EnableSFX);
-		Assert.True(Record.isReceiveNotification);
+		Assert.True(SavedRecord.isReceiveNotification);
 		Assert.True(PriveLio.Context.RemoteNotification.Enabled);
 		Assert.Contains(Alarm.Registered, a => a.id == "DailyRewardAlarm");
 		Assert.Empty(Engine.Errors);
@@ -308,15 +299,15 @@ public class TutorialHelpSettingsTests
 
 		Assert.Contains("popups: SettingPopup", g.Run("send OnClickPause", "send OnClickSettings", "show"));
 		g.Run("send OnClickClose", NormalGameTests.DragTo(2, 2));
-		Assert.Equal(Tile.TYPE.NO1, NormalGameTests.At(2, 2).Type);
+		Assert.Equal(Tile.TYPE.NO1, At(2, 2).Type);
 		g.Run("send OnClickPause", "send OnClickReset");
-		Assert.Equal(19, NormalGameTests.Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
+		Assert.Equal(19, Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
 
 		g.Run(NormalGameTests.DragTo(2, 2));
 		screen = g.Run("send OnClickPause", "send OnClickHome", "show");
 		Assert.Contains("scene: MainScene", screen);
 		g.Relaunch().Run("send OnClickPlay");
-		Assert.NotEqual(Tile.TYPE.EMPTY, NormalGameTests.At(2, 2).Type);
+		Assert.NotEqual(Tile.TYPE.EMPTY, At(2, 2).Type);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -363,12 +354,12 @@ public class TutorialHelpSettingsTests
 
 		screen = g.Run("tap 0 0", "show");
 		Assert.Contains("popups: \n", screen);
-		Assert.Equal(new Point(4, 4), NormalGameTests.Game.board.BoardSize);
-		Assert.Equal(37, NormalGameTests.Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
-		Assert.Equal("0", NormalGameTests.Label(screen, "currentScoreLabel"));
+		Assert.Equal(new Point(4, 4), Game.board.BoardSize);
+		Assert.Equal(37, Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
+		Assert.Equal("0", Label(screen, "currentScoreLabel"));
 
 		g.Run("send OnClickSize", "send OnClickSize Size5");
-		Assert.Equal(61, NormalGameTests.Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
+		Assert.Equal(61, Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -381,13 +372,13 @@ public class TutorialHelpSettingsTests
 		GameData.saveData.higherScoreCount = 2;
 		GameData.SaveBlock();
 		string screen = g.Run("send OnClickPlay", "tap -3 7.2", "tap 0 6.2", "show");
-		Assert.Equal("0", NormalGameTests.Label(screen, "currentScoreLabel"));
-		Assert.Equal("0", NormalGameTests.Label(screen, "currentCoinLabel"));
+		Assert.Equal("0", Label(screen, "currentScoreLabel"));
+		Assert.Equal("0", Label(screen, "currentCoinLabel"));
 
 		screen = g.Run("send OnClickPause", "send OnClickHome", "show");
-		Assert.Equal("Set", NormalGameTests.Label(screen, "setText"));
+		Assert.Equal("Set", Label(screen, "setText"));
 		screen = g.Run("send OnClickSetLabel", "show");
-		Assert.Null(NormalGameTests.Label(screen, "setText"));
+		Assert.Null(Label(screen, "setText"));
 		Assert.Equal(0, GameData.BlockNormalMode.lowerScoreCount + GameData.BlockNormalMode.higherScoreCount);
 		Assert.Equal("", Director.dataPostfix);
 		Assert.True(PlayerPrefs.HasKey("ABTestForPostfix"));
