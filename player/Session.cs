@@ -35,13 +35,12 @@ public class Session
 		switch (a[0])
 		{
 			case "tap":
-				Press(World(a, 1));
+				Hold(World(a, 1));
 				Release();
 				break;
 			case "drag":
 				Vector3 from = World(a, 1), to = World(a, 3);
-				Press(from);
-				for (int i = 1; i <= 10; i++) Move(Vector3.Lerp(from, to, i / 10f));
+				for (int i = 0; i <= 10; i++) Hold(Vector3.Lerp(from, to, i / 10f));
 				Release();
 				break;
 			case "send":
@@ -82,13 +81,8 @@ public class Session
 		return new Vector3(float.Parse(a[i], CultureInfo.InvariantCulture), float.Parse(a[i + 1], CultureInfo.InvariantCulture), 0);
 	}
 
-	static void Press(Vector3 world)
-	{
-		Input.SetMouse(Camera.main.WorldToScreenPoint(world), true);
-		Engine.Step();
-	}
-
-	static void Move(Vector3 world)
+	/// <summary>A frame with the button held at that world point: the press, then each step of a drag.</summary>
+	static void Hold(Vector3 world)
 	{
 		Input.SetMouse(Camera.main.WorldToScreenPoint(world), true);
 		Engine.Step();
@@ -148,18 +142,19 @@ public class Session
 		for (int r = 0; r < Rows; r++) for (int c = 0; c < Columns; c++) grid[r, c] = ' ';
 		var texts = new List<KeyValuePair<Component, string>>();
 		var parts = UnityEngine.Object.FindObjectsOfType<Component>()
-			.Where(c => c.gameObject.activeInHierarchy && (c is tk2dBaseSprite || TextOf(c) != null))
-			.OrderByDescending(c => c.transform.position.z).ThenBy(c => TextOf(c) == null ? 0 : 1);
-		foreach (var c in parts)
+			.Select(c => new KeyValuePair<Component, string>(c, TextOf(c)))
+			.Where(p => p.Key is tk2dBaseSprite || p.Value != null)
+			.OrderByDescending(p => p.Key.transform.position.z).ThenBy(p => p.Value == null ? 0 : 1);
+		foreach (var part in parts)
 		{
-			Vector3 s = Camera.main.WorldToScreenPoint(c.transform.position);
+			Vector3 s = Camera.main.WorldToScreenPoint(part.Key.transform.position);
 			int col = (int)Math.Floor(s.x / Screen.width * Columns), row = Rows - 1 - (int)Math.Floor(s.y / Screen.height * Rows);
-			string text = TextOf(c);
+			string text = part.Value;
 			if (text == null) { Put(grid, row, col, "."); continue; }
 			Put(grid, row, col - (text.Length - 1) / 2, text);
-			texts.Add(new KeyValuePair<Component, string>(c, text));
+			texts.Add(part);
 		}
-		// Rulers: world y of each row on the left, world x every fourth column below.
+		// Rulers: world y of each row on the left, every second world x below.
 		sb.AppendLine("      +" + new string('-', Columns) + "+");
 		for (int r = 0; r < Rows; r++)
 		{
@@ -178,8 +173,7 @@ public class Session
 			int col = 7 + (int)((x - leftX) / (rightX - leftX) * Columns) - (label.Length - 1) / 2;
 			ruler.Remove(col, label.Length).Insert(col, label);
 		}
-		var rulerText = ruler;
-		sb.AppendLine(rulerText.ToString().TrimEnd());
+		sb.AppendLine(ruler.ToString().TrimEnd());
 		foreach (var t in texts)
 		{
 			Vector3 p = t.Key.transform.position;
