@@ -384,15 +384,9 @@ namespace UnityEngine
 					if (arrays.TryGetValue(path, out arr)) return arr;
 					return field.GetValue(script);
 				}
+				// Every object the loader makes is a placeholder, so Find makes the child if it is not there yet.
 				var t = owner is GameObject ? ((GameObject)owner).transform : ((Component)owner).transform;
-				var child = t.Find(last);
-				if (child == null)
-				{
-					child = new GameObject(last) { placeholder = true }.transform;
-					child.SetParentInternal(t);
-				}
-				made[path] = child.gameObject;
-				return child.gameObject;
+				return made[path] = t.Find(last).gameObject;
 			}
 
 			Object Resolve(string path) { return Value(path) as Object; }
