@@ -245,14 +245,9 @@ namespace PriveLio
 			return list;
 		}
 
-		/// <summary>Its own sprite or text, else the first in its children.</summary>
+		/// <summary>Its own sprite or text, else the first in its children (its own come first in that list).</summary>
 		static Component FirstColored(GameObject go)
 		{
-			var own = Colored(go, false);
-			if (own.Count > 0)
-			{
-				return own[0];
-			}
 			var all = Colored(go, true);
 			return all.Count > 0 ? all[0] : null;
 		}
