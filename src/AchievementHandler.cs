@@ -147,7 +147,7 @@ public static class AchievementHandler
             startID = 57;
         
         List<int> ids = new List<int>();
-        // Seven thresholds per mode, so CLASSIC uses 33-39, BLOCK3 uses 48-54 and BOMB uses 57-63.
+        // Seven thresholds per mode, so NORMAL uses 33-39, BLOCK3 uses 48-54 and BOMB uses 57-63.
         List<int> needScore = new List<int> { 1000, 3000, 10000, 50000, 100000, 500000, 1000000 };
         
         for ( int i = 0 ; i < needScore.Count ; ++i )

@@ -950,27 +950,26 @@ public class Board : MonoBehaviour
 	{
 		if (gameMode == GAME_MODE.NORMAL)
 		{
-			// Array sizes are fixed per mode: 5*5 cells and 1 block for NORMAL, 7*7 cells and 3
-			// blocks for the others. The board Size must fit in them or the index loop overflows.
-			GameData.saveData.savedBoard = new int[5 * 5];//배열에 값 저장
+			// The board is saved in Size.x * Size.y cells; NORMAL keeps 1 block, the others 3.
+			GameData.saveData.savedBoard = new int[Size.x * Size.y];//배열에 값 저장
 			GameData.saveData.currentBlock = new int[2 * 1];
 			GameData.saveData.currentBlockRot = new int[1 * 1];
 			GameData.saveData.currentBlockId = new int[1 * 1];
 		}
 		else if (gameMode == GAME_MODE.BLOCK3)
 		{
-			GameData.saveData.savedBoard = new int[7 * 7];//배열에 값 저장
+			GameData.saveData.savedBoard = new int[Size.x * Size.y];//배열에 값 저장
 			GameData.saveData.currentBlock = new int[2 * 3];
 			GameData.saveData.currentBlockRot = new int[1 * 3];
 			GameData.saveData.currentBlockId = new int[1 * 3];
 		}
 		else if (gameMode == GAME_MODE.BOMB)
 		{
-			GameData.saveData.savedBoard = new int[7 * 7];//배열에 값 저장
+			GameData.saveData.savedBoard = new int[Size.x * Size.y];//배열에 값 저장
 			GameData.saveData.currentBlock = new int[2 * 3];
 			GameData.saveData.currentBlockRot = new int[1 * 3];
 			GameData.saveData.currentBlockId = new int[1 * 3];
-			GameData.saveData.currentBlockBomb = new int[7 * 7];
+			GameData.saveData.currentBlockBomb = new int[Size.x * Size.y];
 		}
 		
 		//보드 저장

@@ -69,6 +69,8 @@ public class Director : MonoBehaviour
             DataMigration();
         }
         GameData.LoadAllBlockMode();
+        dataPostfix = PlayerPrefs.GetString("ABTestForPostfix", "A");
+        DWATTHelper.Prefix = "." + dataPostfix;
 
         PriveLio.Platform.Init();
         Input.multiTouchEnabled = false;

@@ -1208,7 +1208,7 @@ public class Make7 : MonoBehaviour
 		{
 			this.blockManager.AddCanUseType(targetType);
 			_pivot.SetTile(targetType, false);
-			// The make counters are indexed from TWO, so a result of TWO lands in slot 0.
+			// The make counters are indexed from NO2, so a result of NO2 lands in slot 0.
 			int index = (int)(targetType - Tile.TYPE.NO2);
 			int makeCount = 0;
 			if (this.gameMode == GAME_MODE.NORMAL)
@@ -2319,6 +2319,7 @@ public class Make7 : MonoBehaviour
 
 	private void OnClickScoreCheat()
 	{
+		UpdateScore(1000);
 	}
 
 	public void RefreshBoardPosition()

@@ -409,6 +409,8 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	
 	private void OnClickCoinCheat()
 	{
+		Wallet.Gain("coin", 1000, "cheat");
+		OnUpdateCoin(true);
 	}
 	
 	private void OnClickUndo()
