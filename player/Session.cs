@@ -121,14 +121,14 @@ public class Session
 		return null;
 	}
 
-	/// <summary>Lets time run until nothing is locked or tweening, at least a second and at most a few.</summary>
+	/// <summary>Lets time run until nothing is locked or tweening (an overlay, such as a banner, plays on), at least a second and at most a few.</summary>
 	void Settle()
 	{
 		float start = Engine.Time;
 		while (!Ended && Engine.Time - start < SettleMax)
 		{
 			Engine.Step();
-			if (Engine.Time - start >= SettleMin && !Scene.IsLocked && !Holoville.HOTween.HOTween.IsTweening()) break;
+			if (Engine.Time - start >= SettleMin && !Scene.IsLocked && !Holoville.HOTween.HOTween.IsTweening(Scene.InOverlay)) break;
 		}
 	}
 

@@ -2,6 +2,7 @@
 // the callback delegates and their event data. Tweens advance on the engine stand-in's frame loop.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Holoville.HOTween.Core;
 using UnityEngine;
 
@@ -128,13 +129,14 @@ namespace Holoville.HOTween
 
 		/// <summary>
 		/// True while a tween or sequence that will end is playing (one that loops for ever, a
-		/// decoration, does not count): the player waits for this before it takes the next command.
+		/// decoration, does not count, nor one that moves only objects set aside): the player waits
+		/// for this before it takes the next command.
 		/// </summary>
-		public static bool IsTweening()
+		public static bool IsTweening(Func<object, bool> aside = null)
 		{
 			foreach (var t in tweens)
 			{
-				if (!t.destroyed && t.playing && t.parent == null && t.settings.loops >= 0)
+				if (!t.destroyed && t.playing && t.parent == null && t.settings.loops >= 0 && (aside == null || !t.Targets.Any() || !t.Targets.All(aside)))
 				{
 					return true;
 				}

@@ -28,6 +28,7 @@ namespace Holoville.HOTween
 		}
 
 		readonly List<Item> items = new List<Item>();
+		internal override IEnumerable<object> Targets { get { return items.Where(i => i.tween != null).SelectMany(i => i.tween.Targets); } }
 		// The length kept by intervals and by tweens that were taken out again.
 		float minDuration;
 		int nextOrder;

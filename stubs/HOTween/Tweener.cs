@@ -15,6 +15,8 @@ namespace Holoville.HOTween
 		internal bool playing;
 		/// <summary>The sequence that drives this tween, if it was placed in one.</summary>
 		internal Sequence parent;
+		/// <summary>The objects it moves (a sequence: its tweens' objects).</summary>
+		internal abstract IEnumerable<object> Targets { get; }
 
 		/// <summary>True once it was killed or has completed.</summary>
 		public bool destroyed { get; internal set; }
@@ -87,6 +89,7 @@ namespace Holoville.HOTween
 	public class Tweener : ABSTweenComponent
 	{
 		internal readonly object target;
+		internal override IEnumerable<object> Targets { get { yield return target; } }
 		readonly float duration;
 		readonly EaseType easeType;
 		readonly TweenDelegate.TweenCallback onStart;

@@ -1,5 +1,6 @@
 // Stand-in for the company framework (PriveLio): a plain stand-in for the platform and native
-// calls: Platform (a Google-store Android phone), PlatformContext, BMPlatform's recover point
+// calls: Platform (a Google-store Android phone; at start it tells the game when its version
+// differs from the last launch's), PlatformContext, BMPlatform's recover point
 // (set before the game hands over to an outside activity, cleared when it returns: here, at the
 // next frame), and NativeInterface (quit ends the player; a permission must be asked for once
 // and is then granted for the rest of the run; mail and share are logged).
@@ -32,10 +33,26 @@ namespace PriveLio
 			get { return info; }
 		}
 
+		/// <summary>Sends the game OnAppVersionChanged (with the version saved at the last launch, or null) when its version differs.</summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Init()
 		{
 			Debug.Log("Platform: init (Android, " + info.storeType + ")");
+			string last = PlayerPrefs.GetString(LastVersionKey, null);
+			string version = NativeInterface.BundleVersion(Assembly.GetCallingAssembly());
+			if (last != version)
+			{
+				Debug.Log("Platform: app version changed from " + (last ?? "none") + " to " + version);
+				PlayerPrefs.SetString(LastVersionKey, version);
+				PlayerPrefs.Save();
+				foreach (var script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+				{
+					Engine.CallMessage(script, "OnAppVersionChanged", last);
+				}
+			}
 		}
+
+		const string LastVersionKey = "PriveLio.AppVersion";
 
 		/// <summary>Runs the callback; an exception in it is logged, not thrown to the caller.</summary>
 		public static void SafeCallback(Action callback)
@@ -76,7 +93,12 @@ namespace PriveLio
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetBundleVersion()
 		{
-			Version version = Assembly.GetCallingAssembly().GetName().Version;
+			return BundleVersion(Assembly.GetCallingAssembly());
+		}
+
+		internal static string BundleVersion(Assembly game)
+		{
+			Version version = game.GetName().Version;
 			return version == null ? "0.0.0" : version.ToString(3);
 		}
 

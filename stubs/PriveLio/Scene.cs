@@ -1,6 +1,7 @@
 // Stand-in for the company framework (PriveLio): Scene, the manager of scenes, popups and
 // overlays. Each is a prefab loaded by name whose handler gets OnEnterScene/OnEnterPopup/
-// OnEnterUIOveray(param) and the matching OnLeave call; a popup's result goes to its opener's callback.
+// OnEnterUIOveray(param) and the matching OnLeave call; a popup's result goes to its opener's callback;
+// a popup's curtain stops the presses to what lies under it, an overlay lets them through.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -134,6 +135,11 @@ public static class Scene
 	{
 		if (Load(e) == null) return;
 		e.root.transform.position = new Vector3(0, 0, -10 * (popups.Count + 1));
+		// As the popup's curtain would, a screen-size box behind its content takes the presses outside its buttons.
+		var curtain = new GameObject("curtain");
+		curtain.transform.SetParent(e.root.transform, false);
+		curtain.transform.localPosition = new Vector3(0, 0, 0.5f);
+		curtain.AddComponent<BoxCollider>().size = new Vector3(9, 16, 1);
 		popups.Add(e);
 		Enter(e, "OnEnterPopup");
 	}
@@ -183,6 +189,13 @@ public static class Scene
 			Debug.LogWarning(string.Format("SendMessage {0}: no {1} is open", method, typeof(T).Name));
 		else if (!Engine.CallMessage(target, method, arg))
 			Debug.LogError(string.Format("SendMessage {0} has no receiver! ({1})", method, typeof(T).Name));
+	}
+
+	/// <summary>Whether the object (a game object or a component) belongs to an open overlay.</summary>
+	public static bool InOverlay(object o)
+	{
+		var go = o is Component ? ((Component)o).gameObject : o as GameObject;
+		return go != null && overlays.Any(e => e.root != null && e.root.transform == go.transform.root);
 	}
 
 	/// <summary>The back key: to the open popup, else to the scene when it is not locked.</summary>

@@ -1,7 +1,7 @@
 // Stand-in for the company framework (PriveLio): plain stand-ins for the outside services the
 // game reports to: the analytics service (DWATTLight, DWATTHelper: log lines), the ad service
-// (AdManager, AdManagerV3, BannerAnchor: no video unless a test says so through
-// AdManager.TestHook_SetVideoAvailable), the notification services (RemoteNotification, Alarm:
+// (AdManager, AdManagerV3, BannerAnchor: a rewarded video is always ready and reported watched,
+// unless a test says none is through AdManager.TestHook_SetVideoAvailable), the notification services (RemoteNotification, Alarm:
 // recorded and logged) and the sign-in and game services (SocialPlatformBase: never signed in;
 // SocialInfoReporter: reports logged).
 using System;
@@ -47,7 +47,7 @@ namespace PriveLio.Context
 	public static class AdManager
 	{
 		static bool running;
-		static bool videoAvailable;
+		static bool videoAvailable = true;
 		static float interstitialsSkippedUntil;
 
 		static AdManager()
@@ -55,12 +55,12 @@ namespace PriveLio.Context
 			Engine.Resetting += () =>
 			{
 				running = false;
-				videoAvailable = false;
+				videoAvailable = true;
 				interstitialsSkippedUntil = 0;
 			};
 		}
 
-		/// <summary>Test hook: whether a rewarded video is available (none unless a test says so).</summary>
+		/// <summary>Test hook: whether a rewarded video is available (one is, unless a test says not).</summary>
 		public static void TestHook_SetVideoAvailable(bool available)
 		{
 			videoAvailable = available;

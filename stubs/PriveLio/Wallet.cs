@@ -1,8 +1,10 @@
 // Stand-in for the company framework (PriveLio): the Wallet, the player's items (coin, coin2x,
 // adfree, ...) kept as counts in Wallet.json in the data folder, and InventoryItem, one held item.
+// The items only a store purchase grants (coin2x, adfree) are not read back from the file.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using UnityEngine;
 
@@ -36,7 +38,7 @@ namespace PriveLio
 			get { return Path.Combine(Application.persistentDataPath, "Wallet.json"); }
 		}
 
-		/// <summary>Read from the file on first use (and again after Engine.Reset).</summary>
+		/// <summary>Read from the file on first use (and again after Engine.Reset), but for the store-only items.</summary>
 		static Dictionary<string, InventoryItem> Items
 		{
 			get
@@ -51,7 +53,8 @@ namespace PriveLio
 							var counts = JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath));
 							if (counts != null)
 							{
-								foreach (var pair in counts)
+								// What only a store purchase grants (a non-consumable) holds for the run that paid for it.
+								foreach (var pair in counts.Where(p => !ShopCatalog.Items.Any(s => !s.consumable && s.rewards.Any(r => r.itemId == p.Key))))
 								{
 									items[pair.Key] = new InventoryItem { id = pair.Key, count = pair.Value };
 								}
