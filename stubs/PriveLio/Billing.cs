@@ -168,12 +168,7 @@ public static class StoreService
 	{
 		bool paid = approveNext;
 		approveNext = false;
-		if (item == null)
-		{
-			Debug.LogError("StoreService: no shop item to buy");
-			paid = false;
-		}
-		else if (!paid)
+		if (!paid)
 		{
 			Debug.Log("StoreService: purchase of " + item.id + " not paid (billing stand-in)");
 		}

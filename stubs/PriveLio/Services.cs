@@ -1,9 +1,9 @@
 // Stand-in for the company framework (PriveLio): plain stand-ins for the outside services the
 // game reports to: the analytics service (DWATTLight, DWATTHelper: log lines), the ad service
 // (AdManager, AdManagerV3, BannerAnchor: no video unless a test says so through
-// AdManager.TestHook_SetVideoAvailable), the notification services (RemoteNotification, Alarm:
-// recorded and logged) and the sign-in and game services (SocialPlatformBase: never signed in;
-// SocialInfoReporter: reports logged).
+// AdManager.TestHook_SetVideoAvailable), the notification services (RemoteNotification: logged;
+// Alarm: recorded and logged) and the sign-in and game services (SocialPlatformBase: never
+// signed in; SocialInfoReporter: reports logged).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +48,6 @@ namespace PriveLio.Context
 	{
 		static bool running;
 		static bool videoAvailable;
-		static float interstitialsSkippedUntil;
 
 		static AdManager()
 		{
@@ -56,7 +55,6 @@ namespace PriveLio.Context
 			{
 				running = false;
 				videoAvailable = false;
-				interstitialsSkippedUntil = 0;
 			};
 		}
 
@@ -105,7 +103,7 @@ namespace PriveLio.Context
 		/// <summary>No interstitial is ever shown here; the request is logged and the callback runs.</summary>
 		public static void ShowInterstitial(string placement, bool checkInterval, Action onClosed)
 		{
-			string why = !running ? "ads stopped" : Time.time < interstitialsSkippedUntil ? "skipped for now" : "none to show";
+			string why = !running ? "ads stopped" : "none to show";
 			Debug.Log("AdManager: interstitial " + placement + " not shown (" + why + ")");
 			if (onClosed != null)
 			{
@@ -115,7 +113,6 @@ namespace PriveLio.Context
 
 		public static void SkipInterstitial(int seconds)
 		{
-			interstitialsSkippedUntil = Time.time + seconds;
 			Debug.Log("AdManager: interstitials skipped for " + seconds + "s");
 		}
 	}
@@ -160,17 +157,8 @@ namespace PriveLio.Context
 {
 	public static class RemoteNotification
 	{
-		static RemoteNotification()
-		{
-			Engine.Resetting += () => Enabled = false;
-		}
-
-		/// <summary>The last SetRemote value.</summary>
-		public static bool Enabled { get; private set; }
-
 		public static void SetRemote(bool enable)
 		{
-			Enabled = enable;
 			Debug.Log("RemoteNotification: push " + (enable ? "on" : "off"));
 		}
 	}
@@ -184,10 +172,6 @@ namespace PriveLio
 		public class Entry
 		{
 			public string id;
-			public string title;
-			public string message;
-			public DateTime when;
-			public bool repeat;
 		}
 
 		static readonly List<Entry> registered = new List<Entry>();
@@ -206,7 +190,7 @@ namespace PriveLio
 		public static void Register(string id, string title, string message, DateTime when, bool repeat)
 		{
 			registered.RemoveAll(e => e.id == id);
-			registered.Add(new Entry { id = id, title = title, message = message, when = when, repeat = repeat });
+			registered.Add(new Entry { id = id });
 			Debug.Log(string.Format("Alarm: {0} at {1:yyyy-MM-dd HH:mm}: {2}", id, when, message));
 		}
 

@@ -1,7 +1,6 @@
 // Stand-in for the company framework (PriveLio): a plain stand-in for the sound service,
-// BMSoundHelper. No audio: it remembers what plays (music per channel, looped effects, and a
-// one-shot effect during the frame it starts in) and logs a line per sound. The music and
-// effects switches are kept in PlayerPrefs, so they last across launches.
+// BMSoundHelper. No audio: it remembers the music playing on each channel and logs a line per
+// sound. The music and effects switches are kept in PlayerPrefs, so they last across launches.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,16 +10,12 @@ public static class BMSoundHelper
 	const string SfxKey = "BMSoundHelper.EnableSFX";
 
 	static readonly Dictionary<int, string> music = new Dictionary<int, string>();
-	static readonly HashSet<string> loops = new HashSet<string>();
-	static readonly Dictionary<string, int> oneShots = new Dictionary<string, int>();
 
 	static BMSoundHelper()
 	{
 		Engine.Resetting += () =>
 		{
 			music.Clear();
-			loops.Clear();
-			oneShots.Clear();
 		};
 	}
 
@@ -40,7 +35,7 @@ public static class BMSoundHelper
 		}
 	}
 
-	/// <summary>Sound effects on or off (on until the player turns them off); off stops looped effects.</summary>
+	/// <summary>Sound effects on or off (on until the player turns them off).</summary>
 	public static bool EnableSFX
 	{
 		get { return PlayerPrefs.GetInt(SfxKey, 1) != 0; }
@@ -49,19 +44,13 @@ public static class BMSoundHelper
 			PlayerPrefs.SetInt(SfxKey, value ? 1 : 0);
 			PlayerPrefs.Save();
 			Debug.Log("BMSoundHelper: effects " + (value ? "on" : "off"));
-			if (!value)
-			{
-				loops.Clear();
-				oneShots.Clear();
-			}
 		}
 	}
 
-	/// <summary>Music on a channel, a looped effect, or a one-shot effect started this frame.</summary>
+	/// <summary>Whether that music plays on a channel.</summary>
 	public static bool IsPlaying(string name)
 	{
-		int frame;
-		return music.ContainsValue(name) || loops.Contains(name) || oneShots.TryGetValue(name, out frame) && frame == Engine.Frame;
+		return music.ContainsValue(name);
 	}
 
 	/// <summary>A sound effect; silent while effects are off.</summary>
@@ -70,14 +59,6 @@ public static class BMSoundHelper
 		if (!EnableSFX)
 		{
 			return;
-		}
-		if (loop)
-		{
-			loops.Add(name);
-		}
-		else
-		{
-			oneShots[name] = Engine.Frame;
 		}
 		Debug.Log("BMSoundHelper: play " + name + (loop ? " (loop)" : ""));
 	}

@@ -229,7 +229,7 @@ namespace PriveLio
 
 		static bool IsColored(Component c)
 		{
-			return c is tk2dBaseSprite || c is tk2dTextMesh || c is TextMesh;
+			return c is tk2dBaseSprite || c is tk2dTextMesh;
 		}
 
 		static List<Component> Colored(GameObject go, bool children)

@@ -90,25 +90,15 @@ namespace PriveLio
 			return item == null ? 0 : item.count;
 		}
 
-		/// <summary>Adds delta (negative to spend); a spend beyond what is held is refused.</summary>
+		/// <summary>Adds delta (negative to spend).</summary>
 		public static void Gain(string itemId, int delta, string reason)
 		{
-			if (string.IsNullOrEmpty(itemId))
-			{
-				Debug.LogError("Wallet.Gain: no item id (" + reason + ")");
-				return;
-			}
 			if (delta == 0)
 			{
 				return;
 			}
 			InventoryItem item = Get(itemId);
 			int before = item == null ? 0 : item.count;
-			if (before + delta < 0)
-			{
-				Debug.LogWarning(string.Format("Wallet: {0} {1} ({2}) refused, only {3} held", itemId, delta, reason, before));
-				return;
-			}
 			if (item == null)
 			{
 				item = new InventoryItem { id = itemId };

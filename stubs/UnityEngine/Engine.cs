@@ -403,7 +403,6 @@ namespace UnityEngine
 							go.transform.SetParentInternal(to is GameObject ? ((GameObject)to).transform : ((Component)to).transform);
 							break;
 						case "position": go.transform.localPosition = Vec(p.Value); break;
-						case "scale": go.transform.localScale = Vec(p.Value); break;
 						case "active": go.SetActive(p.Value.GetBoolean()); break;
 						case "box": ((BoxCollider)go.GetComponent(typeof(BoxCollider), true)).size = Vec(p.Value); break;
 						case "sphere": ((SphereCollider)go.GetComponent(typeof(SphereCollider), true)).radius = (float)p.Value.GetDouble(); break;

@@ -32,10 +32,9 @@ namespace UnityEngine
 		public static float time { get { return Engine.Time; } }
 		/// <summary>Simulated too: the player does not sleep.</summary>
 		public static float realtimeSinceStartup { get { return Engine.Time; } }
-		public static int frameCount { get { return Engine.Frame; } }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	/// <summary>Mouse and keys as the player (or a test) sets them before a frame.</summary>
 	public static class Input
@@ -231,7 +230,6 @@ namespace UnityEngine
 			this.width = width; this.height = height;
 			pixels = new Color[Math.Max(0, width * height)];
 		}
-		Texture2D() : this(1, 1) { }
 		public Color GetPixel(int x, int y) { return x < 0 || y < 0 || x >= width || y >= height ? Color.clear : pixels[y * width + x]; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
 		public Color[] GetPixels(int x, int y, int w, int h)
@@ -246,9 +244,8 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		public Texture mainTexture { get; set; } = new Texture2D(1, 1);
-		public void SetColor(string property, Color color) { colors[property] = color; }
+		public void SetColor(string property, Color color) { }
 	}
 
 	public class Renderer : Component
@@ -269,7 +266,6 @@ namespace UnityEngine
 	public class TextMesh : Component
 	{
 		public string text { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class ParticleSystem : Component { }
@@ -310,7 +306,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { Engine.RequestLevel(name); return new AsyncOperation(); }
 		public static void OpenURL(string url) { Debug.Log("open URL " + url); }
 

@@ -44,7 +44,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return id; }
 		public override string ToString() { return name; }
@@ -70,7 +69,6 @@ namespace UnityEngine
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		public void SetActive(bool value)
 		{
@@ -132,8 +130,6 @@ namespace UnityEngine
 			foreach (var child in t.children.ToArray()) Collect(child, list, includeInactive);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
 		/// <summary>Calls the method of that name, public or private, on every script of this object.</summary>
 		public void SendMessage(string methodName, object value)
 		{
@@ -144,11 +140,6 @@ namespace UnityEngine
 				if (mb != null && mb.isActiveAndEnabled && Engine.CallMessage(mb, methodName, value)) received = true;
 			}
 			if (!received) Debug.LogError(string.Format("SendMessage {0} has no receiver! ({1})", methodName, name));
-		}
-
-		public static GameObject Find(string name)
-		{
-			return Engine.objects.FirstOrDefault(o => !o.destroyed && o.name == name && o.activeInHierarchy);
 		}
 
 		internal void DestroyNow()
@@ -178,9 +169,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return gameObject.GetComponent<Renderer>(); } }
 		public Camera camera { get { return gameObject.GetComponent<Camera>(); } }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
 		internal virtual void Added() { }
 	}
 

@@ -51,7 +51,7 @@ public class tk2dSpriteAnimationClip
 	}
 }
 
-/// <summary>Reads and writes a clip in the short form of the view files.</summary>
+/// <summary>Reads a clip in the short form of the view files.</summary>
 internal class tk2dSpriteAnimationClipConverter : JsonConverter<tk2dSpriteAnimationClip>
 {
 	public override tk2dSpriteAnimationClip Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
@@ -81,20 +81,7 @@ internal class tk2dSpriteAnimationClipConverter : JsonConverter<tk2dSpriteAnimat
 
 	public override void Write(Utf8JsonWriter writer, tk2dSpriteAnimationClip value, JsonSerializerOptions options)
 	{
-		writer.WriteStartObject();
-		writer.WriteString("name", value.name);
-		writer.WriteNumber("frames", value.frames.Length);
-		writer.WriteNumber("fps", value.fps);
-		writer.WriteStartArray("events");
-		for (int i = 0; i < value.frames.Length; i++)
-		{
-			if (value.frames[i].hasEvent)
-			{
-				writer.WriteNumberValue(i);
-			}
-		}
-		writer.WriteEndArray();
-		writer.WriteEndObject();
+		throw new NotSupportedException();
 	}
 }
 

@@ -1,45 +1,25 @@
 // Stand-in for 2D Toolkit (tk2d): sprites, sliced sprites, text meshes and the camera. Nothing is
-// drawn; they keep the state the game reads and writes (colour, scale, sprite name, text).
+// drawn; they keep the state the game reads and writes (colour, scale, sprite id, text).
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>A sprite of the shared sprite collection, by name; ids are given to names as they are first asked for.</summary>
 public abstract class tk2dBaseSprite : MonoBehaviour
 {
-	static readonly List<string> spriteNames = new List<string>();
 	static readonly Dictionary<string, int> spriteIds = new Dictionary<string, int>();
 
 	static tk2dBaseSprite()
 	{
 		Engine.Resetting += () =>
 		{
-			spriteNames.Clear();
 			spriteIds.Clear();
 		};
 	}
 
-	int currentId = -1;
-	string currentName;
-
 	public Color color { get; set; } = Color.white;
 	public Vector3 scale { get; set; } = Vector3.one;
 
-	/// <summary>The name of the sprite shown (for the player's screen); null until one is set. A view file may set it.</summary>
-	public string spriteName
-	{
-		get { return currentName; }
-		internal set { SetSprite(value); }
-	}
-
-	public int spriteId
-	{
-		get { return currentId; }
-		set
-		{
-			currentId = value;
-			currentName = value >= 0 && value < spriteNames.Count ? spriteNames[value] : null;
-		}
-	}
+	public int spriteId { get; set; } = -1;
 
 	public int GetSpriteIdByName(string name)
 	{
@@ -50,8 +30,7 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		}
 		if (!spriteIds.TryGetValue(name, out id))
 		{
-			id = spriteNames.Count;
-			spriteNames.Add(name);
+			id = spriteIds.Count;
 			spriteIds[name] = id;
 		}
 		return id;

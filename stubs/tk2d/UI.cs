@@ -9,15 +9,14 @@ using UnityEngine;
 
 /// <summary>
 /// A button: a press on its collider raises OnDownUIItem, the release OnUpUIItem; a release over it
-/// is a click, which sends SendMessageOnClickMethodName (with the item as argument) to
-/// sendMessageTarget, or, with no target, to the first object up from this one that has that method.
+/// is a click, which sends SendMessageOnClickMethodName (with the item as argument) to the first
+/// object up from this one that has that method.
 /// Like the toolkit's UI manager, presses are found by a raycast of their own in the frame's update,
 /// after the scripts' mouse messages (so a piece that turns its collider off on its press lets the
 /// press reach the button below it).
 /// </summary>
 public class tk2dUIItem : MonoBehaviour
 {
-	public GameObject sendMessageTarget;
 	public string SendMessageOnClickMethodName = "";
 
 	public event Action<tk2dUIItem> OnDownUIItem;
@@ -88,15 +87,12 @@ public class tk2dUIItem : MonoBehaviour
 		{
 			return;
 		}
-		var target = sendMessageTarget;
-		if (target == null)
+		GameObject target = null;
+		for (var t = transform; t != null && target == null; t = t.parent)
 		{
-			for (var t = transform; t != null && target == null; t = t.parent)
+			if (t.gameObject.components.Any(c => c is MonoBehaviour && HasMethod(c.GetType(), method)))
 			{
-				if (t.gameObject.components.Any(c => c is MonoBehaviour && HasMethod(c.GetType(), method)))
-				{
-					target = t.gameObject;
-				}
+				target = t.gameObject;
 			}
 		}
 		if (target != null)
