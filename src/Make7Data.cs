@@ -1,5 +1,5 @@
 /// <summary>
-/// Imported by AchievementHandler and Block; nothing in it is used yet.
+/// Imported by AchievementHandler and Block; nothing in it is used.
 /// </summary>
 namespace Make7Data
 {

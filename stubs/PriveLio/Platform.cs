@@ -1,8 +1,8 @@
 // Stand-in for the company framework (PriveLio): a plain stand-in for the platform and native
 // calls: Platform (a Google-store Android phone), PlatformContext, BMPlatform's recover point
 // (set before the game hands over to an outside activity, cleared when it returns: here, at the
-// next frame), and NativeInterface (quit ends the player; a permission must be asked for once
-// and is then granted for the rest of the run; mail and share are logged).
+// next frame), and NativeInterface (quit ends the player; a permission is granted on its first
+// ask, for the rest of the run; mail and share are logged, and a share always reports done).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
