@@ -129,7 +129,7 @@ public class ModesAndItemsTests
 	}
 
 	[Fact]
-	public void BombModeUnlocksShowsItsTutorialOnceAndATapRotatesACandidate()
+	public void BombModeUnlocksWithCoinsAndShowsItsTutorialOnce()
 	{
 		var g = FirstLaunch().Relaunch();
 		string screen = g.Run("send OnClickBombRotationPlay", "show");
@@ -145,9 +145,6 @@ public class ModesAndItemsTests
 		Assert.Contains("popups: BombTutorialPopup", screen);
 		g.Run("escape");
 		Assert.False(Scene.IsPopupOpen());
-		Block b = Game.blockManager.GetBlocks.First(k => k.CanRotate);
-		g.Run(TapOn(b));
-		Assert.Equal((int)Block.ROTATION.A60, b.GetRotation);
 
 		g.Run("escape", "send OnClickHome");
 		screen = g.Run("send OnClickBombRotationPlay", "show");

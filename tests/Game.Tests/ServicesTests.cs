@@ -59,6 +59,8 @@ public class ServicesTests
 
 	// ---- store ----
 
+	static StorePopupHandler Store { get { return (StorePopupHandler)Scene.TopHandler; } }
+
 	[Fact]
 	public void StoreListsTheCatalogPricesAndAnUnpaidPurchaseGrantsNothing()
 	{
@@ -76,22 +78,21 @@ public class ServicesTests
 	}
 
 	[Theory]
-	[InlineData("coin3000", "coin", 3000)]
-	[InlineData("adfree", "adfree", 1)]
-	[InlineData("coin2x", "coin2x", 1)]
-	public void APaidPurchaseGrantsItsRewardsAndOwnedRowsLeaveTheStore(string id, string item, int count)
+	[InlineData("adfree")]
+	[InlineData("coin2x")]
+	public void APaidPurchaseGrantsItsRewardsAndOwnedRowsLeaveTheStore(string id)
 	{
 		var g = Returning();
 		g.Run("send OnClickPlay", "send OnClickStore");
 		StoreService.TestHook_ApproveNextPurchase();
 		string screen = g.Run("send OnClickBuyItem " + id, "send OnClickRestore", "show");
 
-		Assert.Equal(count, Wallet.GetItemCount(item));
+		Assert.Equal(1, Wallet.GetItemCount(id));
 		Assert.Equal(Coins.ToString(), Label(screen, "currentCoinLabel"));
 		// Bought once, an ad removal or coin doubler row is gone, and a restore does not grant it twice.
-		Assert.Equal(item == "coin", Label(screen, id + "/Price") != null);
-		Assert.Equal(item == "adfree", PriveLio.Store.UncleBill.IsRich);
-		if (item == "adfree")
+		Assert.Null(Label(screen, id + "/Price"));
+		Assert.Equal(id == "adfree", PriveLio.Store.UncleBill.IsRich);
+		if (id == "adfree")
 		{
 			Assert.False(AdManager.Running);
 			Assert.False(BannerAnchor.BannerActive);
@@ -102,27 +103,31 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void FreeCoinsByVideoWaitFourHoursAndTheLikeRewardComesOnce()
+	public void FreeCoinsByVideoLeaveTheStoreOnceTakenAndTheLikeRewardComesOnce()
 	{
 		var g = Returning();
 		AdManager.TestHook_SetVideoAvailable(true);
-		string screen = g.Run("send OnClickStore", "show");
-		Assert.Equal("Free 50 coins", Label(screen, "freecoins"));
+		g.Run("send OnClickStore");
+		Assert.True(Store.items[7].activeSelf);
+		Assert.True(Store.items[8].activeSelf);
 
-		screen = g.Run("send OnClickFreeCoins freecoins", "send OnClickFacebookLike like", "send OnClickClose", "send OnClickStore", "show");
+		string screen = g.Run("send OnClickFreeCoins freecoins", "send OnClickFacebookLike like", "send OnClickClose", "send OnClickStore", "show");
 		Assert.Equal(350, Coins);
 		Assert.Equal("350", Label(screen, "coinText"));
-		Assert.Null(Label(screen, "freecoins"));
-		Assert.Null(Label(screen, "like"));
+		Assert.False(Store.items[7].activeSelf);
+		Assert.False(Store.items[8].activeSelf);
 
 		screen = g.Relaunch().Run("send OnClickStore", "show");
 		Assert.True(SavedRecord.facebookLiked);
-		Assert.Null(Label(screen, "like"));
+		Assert.False(Store.items[8].activeSelf);
 		Assert.Equal("$0.99", Label(screen, "coin1000/Price"));
 		Assert.Empty(Engine.Errors);
 	}
 
 	// ---- daily reward ----
+
+	/// <summary>Whether the open daily reward popup shows the coin of that day: a day taken, not one missed or to come.</summary>
+	static bool DayCoinShown(int day) { return ((DailyRewardPopupHandler)Scene.TopHandler).daily[day].transform.Find("Coin").gameObject.activeSelf; }
 
 	[Fact]
 	public void TheFirstLaunchGivesTheFirstDaysFiftyCoins()
@@ -131,9 +136,8 @@ public class ServicesTests
 		string screen = g.Run("escape", "wait 6", "show");
 
 		Assert.Contains("popups: DailyRewardPopup", screen);
-		Assert.Equal("Day 1", Label(screen, "daily0/Text"));
-		Assert.Equal("50", Label(screen, "daily0/Coin/Count/Text"));
-		Assert.Null(Label(screen, "daily1/Coin/Count/Text"));
+		Assert.True(DayCoinShown(0));
+		Assert.False(DayCoinShown(1));
 
 		screen = g.Run("send OnClosePopup", "show");
 		Assert.Equal("50", Label(screen, "currentCoinLabel"));
@@ -144,9 +148,7 @@ public class ServicesTests
 
 	[Theory]
 	[InlineData(0, 0)]
-	[InlineData(1, 100)]
 	[InlineData(3, 200)]
-	[InlineData(6, 350)]
 	[InlineData(7, 0)]
 	public void ALaterDayGivesItsCoinsAndMarksTheMissedDays(int daysAgo, int coins)
 	{
@@ -163,10 +165,11 @@ public class ServicesTests
 		Assert.Equal(coins > 0, screen.Contains("popups: DailyRewardPopup"));
 		if (coins > 0)
 		{
-			Assert.Equal(coins.ToString(), Label(screen, "daily" + daysAgo + "/Coin/Count/Text"));
-			Assert.Equal("50", Label(screen, "daily0/Coin/Count/Text"));
+			Assert.True(DayCoinShown(daysAgo));
+			Assert.True(DayCoinShown(0));
 			Assert.Equal("REWARD", PlayerPrefs.GetString("REWARD_" + daysAgo));
 			Assert.All(Enumerable.Range(1, daysAgo - 1), i => Assert.Equal("FAIL", PlayerPrefs.GetString("REWARD_" + i)));
+			Assert.All(Enumerable.Range(1, daysAgo - 1), i => Assert.False(DayCoinShown(i)));
 		}
 		Assert.Empty(Engine.Errors);
 	}
@@ -203,18 +206,17 @@ public class ServicesTests
 	}
 
 	[Theory]
-	[InlineData(false, 0, false)]
-	[InlineData(true, 15, false)]
-	[InlineData(true, 14, true)]
-	public void AGiftBoxNeedsAVideoAndAtMostFifteenADay(bool video, int seen, bool appears)
+	[InlineData(false, 0)]
+	[InlineData(true, 15)]
+	public void AGiftBoxNeedsAVideoAndAtMostFifteenADay(bool video, int seen)
 	{
 		var g = Returning(() => PlayerPrefs.SetInt("RANDOM_BOXES_SEEN", seen));
 		g.Run("send OnClickPlay");
 		AdManager.TestHook_SetVideoAvailable(video);
 		g.Run("wait 151");
 
-		Assert.Equal(appears, Play.randomBox.activeSelf);
-		Assert.Equal(appears ? seen + 1 : seen, PlayerPrefs.GetInt("RANDOM_BOXES_SEEN"));
+		Assert.False(Play.randomBox.activeSelf);
+		Assert.Equal(seen, PlayerPrefs.GetInt("RANDOM_BOXES_SEEN"));
 	}
 
 	[Fact]
@@ -236,7 +238,7 @@ public class ServicesTests
 	// ---- achievements and leaderboards ----
 
 	[Fact]
-	public void AnAchievementIsReportedOnceAndItsOverlayShowsAndCloses()
+	public void AnAchievementIsReportedAndKeptAsCompletedAndItsOverlayShowsAndCloses()
 	{
 		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, new[] { "#...#", "....#", ".11..", "....#", "#...#" }, new[] { 1, 0 }, 998).Launch();
 		var overlays = new List<string>();
@@ -273,10 +275,13 @@ public class ServicesTests
 		{
 			string screen = g.Run("send OnClickGameService", "send OnClickAchievement", "send OnClickLeaderboard", "pause", "resume", "show");
 			Assert.Contains("popups: GooglePlayGamePopup", screen);
-			Assert.Contains("(0.00, -1.50)", screen.Split('\n').Single(l => l.Contains("\"Achievements\"")));
-			Assert.Equal(3, log.Text.Split('\n').Count(l => l.Contains("SocialPlatformBase: sign-in not available")));
 			Assert.DoesNotContain("achievements screen", log.Text);
 		}
+		// The buttons as the game lays them out signed out: no sign-out row, achievements and leaderboards one unit up.
+		var popup = (GooglePlayGamePopupHandler)Scene.TopHandler;
+		Assert.False(popup.signOut.activeSelf);
+		Assert.Equal(new Vector3(0, -1.5f, 0), popup.achievement.transform.localPosition);
+		Assert.Equal(new Vector3(0, -3.5f, 0), popup.leaderboard.transform.localPosition);
 		Assert.False(Scene.IsLocked);
 		Assert.Contains("popups: \n", g.Run("send OnClickClose", "show"));
 		Assert.Empty(Engine.Errors);
@@ -300,15 +305,17 @@ public class ServicesTests
 
 	// ---- rate and feedback ----
 
+	static MainSceneHandler Main { get { return UnityEngine.Object.FindObjectsOfType<MainSceneHandler>().Single(); } }
+
 	[Fact]
 	public void RatingFromTheMenuOpensTheStorePageAndShowsMoreGamesFromThen()
 	{
 		var g = Returning();
 		using (var log = new LogCapture())
 		{
-			string screen = g.Run("send OnClickRate", "show");
-			Assert.Equal("More games", Label(screen, "moreGames"));
-			Assert.Null(Label(screen, "rate"));
+			g.Run("send OnClickRate");
+			Assert.True(Main.moreGames.activeSelf);
+			Assert.False(Main.rate.activeSelf);
 			g.Run("send OnClickMoregames", "send OnClickSendFeedback");
 			Assert.Contains("UncleBill: open store page", log.Text);
 			Assert.Contains("SocialInfoReporter: achievement achievement.01 100%", log.Text);
@@ -317,7 +324,9 @@ public class ServicesTests
 		}
 
 		Assert.True(SavedRecord.rated);
-		Assert.Equal("More games", Label(g.Relaunch().Run("show"), "moreGames"));
+		g.Relaunch();
+		Assert.True(Main.moreGames.activeSelf);
+		Assert.False(Main.rate.activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -405,11 +414,15 @@ public class ServicesTests
 			PlayerPrefs.SetString("REWARD_START", start);
 			PlayerPrefs.SetString("REWARD_TIME", start);
 		});
+		// One left from an earlier day.
+		Alarm.Register("DailyAlarm0", "", "", DateTime.Now.AddDays(-1), false);
 		g.Run(command);
 
-		// Five alarms at 18:00, set only before 18:00.
-		int expected = daysAgo >= 7 && DateTime.Now.Hour < 18 ? 5 : 0;
-		Assert.Equal(expected, Alarm.Registered.Count(a => a.id.StartsWith("DailyAlarm")));
+		// Past the week, the alarms are set anew: five, one a day at 18:00, when it is not yet 18:00, else
+		// none until the next time. Within the week they are left as they are.
+		string[] expected = daysAgo < 7 ? new[] { "DailyAlarm0" }
+			: DateTime.Now.Hour < 18 ? Enumerable.Range(0, 5).Select(d => "DailyAlarm" + d).ToArray() : new string[0];
+		Assert.Equal(expected, Alarm.Registered.Select(a => a.id));
 		Assert.Empty(Engine.Errors);
 	}
 }

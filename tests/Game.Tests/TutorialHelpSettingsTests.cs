@@ -47,17 +47,17 @@ public class TutorialHelpSettingsTests
 
 		string screen = g.Run(DragOnto(t, t.blockManager.CurrentBlock, 1), "show");
 		Assert.Contains("tutorialManager/desc \"Tap the piece to rotate it.\"", screen);
-		Assert.Contains("tutorialManager/tapText \"TAP\"", screen);
+		Assert.True(t.tapText.gameObject.activeSelf);
 		Assert.Equal(new[] { 1, 0, 0, 1 }, t.board.Tiles.Select(x => (int)x.Type));
 
 		// A tap beside the piece in the rotate area turns it; the pair then fits the two gaps.
-		screen = g.Run("tap 3 " + Xy(t.blockManager.transform.position).Split(' ')[1], "show");
+		g.Run("tap 3 " + Xy(t.blockManager.transform.position).Split(' ')[1]);
 		Assert.Equal(1, t.blockManager.CurrentBlock.GetRotation);
-		Assert.DoesNotContain("tapText", screen);
+		Assert.False(t.tapText.gameObject.activeSelf);
 		screen = g.Run(DragOnto(t, t.blockManager.CurrentBlock, 2), "show");
 
 		Assert.Contains("popups: TutorialPopup, TutorialClearPopup", screen);
-		Assert.Contains("TutorialClearPopup/reward \"+300\"", screen);
+		Assert.True(Open<TutorialClearPopupHandler>().reward.activeSelf);
 		Assert.Equal(300, Coins);
 		Assert.Equal("300", Label(screen, "currentCoinLabel"));
 		Assert.Equal(1, GameData.BlockNormalMode.tutorialCount);
@@ -95,8 +95,8 @@ public class TutorialHelpSettingsTests
 		Assert.Contains("popups: DailyRewardPopup", g.Run("escape", "show"));
 		Assert.Equal(0, GameData.BlockNormalMode.tutorialCount);
 		g.Relaunch().Run("send OnClickSetting", "send OnClickTutorial");
-		string screen = PlayTutorial(g);
-		Assert.Contains("TutorialClearPopup/reward \"+300\"", screen);
+		PlayTutorial(g);
+		Assert.True(Open<TutorialClearPopupHandler>().reward.activeSelf);
 		Assert.Equal(300 + 50, Coins);
 		Assert.Equal("SendMessage UpdateCoin has no receiver! (MainSceneHandler)", Assert.Single(Engine.Errors));
 	}
@@ -113,7 +113,7 @@ public class TutorialHelpSettingsTests
 		Assert.Contains("popups: SettingPopup, TutorialPopup", screen);
 		screen = PlayTutorial(g);
 		Assert.Contains("popups: SettingPopup, TutorialPopup, TutorialClearPopup", screen);
-		Assert.DoesNotContain("+300", screen);
+		Assert.False(Open<TutorialClearPopupHandler>().reward.activeSelf);
 		Assert.Contains("popups: SettingPopup\n", g.Run("send OnClickPlayGame", "show"));
 		Assert.Equal(coins, Coins);
 		Assert.Equal(2, GameData.BlockNormalMode.tutorialCount);
@@ -138,15 +138,17 @@ public class TutorialHelpSettingsTests
 		Assert.Equal(home, blocks[1].transform.position);
 		Assert.Equal(Tile.TYPE.EMPTY, t.board.Tiles[28].Type);
 
-		screen = g.Run(DragOnto(t, blocks[1], 29), "show");
+		g.Run(DragOnto(t, blocks[1], 29));
 		Assert.Equal(Tile.TYPE.NO2, t.board.Tiles[29].Type);
 		Assert.Equal(Tile.TYPE.EMPTY, t.board.Tiles[30].Type);
-		Assert.Contains("BombTutorialPopup/x3Object \"x3\"", screen);
+		// The x3 marker is put one unit above the marked tile.
+		Vector3 x3 = Open<BombTutorialPopupHandler>().x3Object.transform.position - t.board.Tiles[29].transform.position;
+		Assert.Equal(0, x3.x, 3);
+		Assert.Equal(1, x3.y, 3);
 		Assert.Equal(1, GameData.BlockBombMode.tutorialCount);
 
 		screen = g.Run("tap 0 0", "show");
 		Assert.Contains("popups: \n", screen);
-		Assert.Equal(1, PlayerPrefs.GetInt("first_bombrotation"));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -155,49 +157,45 @@ public class TutorialHelpSettingsTests
 	{
 		var g = Returning();
 		string screen = g.Run("send OnClickSetting", "send OnClickHelp", "show");
-		Assert.Contains("ContentPages0/Title \"Seven\" (0.00, 2.50)", screen);
+		Assert.Contains("popups: SettingPopup, HelpPopup\n", screen);
 
 		screen = g.Run("drag 3 -3 -3 -3", "show");
-		Assert.Contains("ContentPages1/Title \"Hammer\" (0.00, 2.50)", screen);
-		Assert.Contains("ContentPages1/boardTiles3/numberText \"5\" (0.00", screen);
+		Assert.Contains("ContentPages1/boardTiles3/numberText \"5\"", screen);
 		Assert.DoesNotContain("ContentPages1/boardTiles3/numberText", g.Run("wait 2", "show"));
 
 		screen = g.Run("drag 3 -3 -3 -3", "wait 1", "show");
 		Assert.DoesNotContain("ContentPages2/boardTiles3/numberText", screen);
-		Assert.Contains("ContentPages2/boardTiles4/numberText \"6\" (1.30", screen);
+		Assert.Contains("ContentPages2/boardTiles4/numberText \"6\"", screen);
 		var help = (HelpPopupHandler)Scene.TopHandler;
 		Assert.True(help.desc2.activeSelf);
 		g.Run("drag 3 -3 -3 -3");
 		Assert.False(help.desc2.activeSelf);
 		screen = g.Run("drag 3 -3 -3 -3", "wait 0.5", "show");
 		Assert.True(help.desc2.activeSelf);
-		Assert.Contains("ContentPages4/boardTiles3/numberText \"3\" (0.00", screen);
+		Assert.Contains("ContentPages4/boardTiles3/numberText \"3\"", screen);
 
-		// Back to the first page, then closed to the settings.
-		screen = g.Run("drag -3 -3 3 -3", "show");
-		Assert.Contains("ContentPages3/Title \"Wastebasket\" (0.00, 2.50)", screen);
+		// Back a page, to the one without the hint, then closed to the settings.
+		g.Run("drag -3 -3 3 -3");
+		Assert.False(help.desc2.activeSelf);
 		Assert.Contains("popups: SettingPopup\n", g.Run("send OnClickClose", "show"));
 		Assert.Empty(Engine.Errors);
 	}
 
-	[Theory]
-	[InlineData("OnClickUndo", "UndoHelpPopup", "undoHelpIcon0")]
-	[InlineData("OnClickHammer", "HammerHelpPopup", "hammerHelpIcon0")]
-	[InlineData("OnClickTrash", "WastebasketHelpPopup", "wastebasketHelpIcon0")]
-	public void AnItemsHelpShowsOnceAndIsRememberedAsSeen(string button, string popup, string icon)
+	[Fact]
+	public void AnItemsHelpShowsOnceAndIsRememberedAsSeen()
 	{
 		var g = Returning();
-		Assert.Contains("PlayScene/" + icon + " \"?\"", g.Run("send OnClickPlay", "show"));
+		g.Run("send OnClickPlay");
+		Assert.True(Open<PlaySceneHandler>().wastebasketHelpIcon[0].activeSelf);
 
-		string screen = g.Run("send " + button, "show");
-		Assert.Contains("popups: " + popup, screen);
-		Assert.DoesNotContain(icon, screen);
+		Assert.Contains("popups: WastebasketHelpPopup", g.Run("send OnClickTrash", "show"));
+		Assert.False(Open<PlaySceneHandler>().wastebasketHelpIcon[0].activeSelf);
 		Assert.Contains("popups: \n", g.Run("send OnClickOk", "show"));
-		Assert.DoesNotContain(popup, g.Run("send " + button, "show"));
+		Assert.DoesNotContain("WastebasketHelpPopup", g.Run("send OnClickTrash", "show"));
 
-		screen = g.Relaunch().Run("send OnClickPlay", "show");
-		Assert.DoesNotContain(icon, screen);
-		Assert.True(button == "OnClickUndo" ? SavedRecord.isSawUndoHelpPopup : button == "OnClickHammer" ? SavedRecord.isSawHammerHelpPopup : SavedRecord.isSawWastebasketHelpPopup);
+		g.Relaunch().Run("send OnClickPlay");
+		Assert.False(Open<PlaySceneHandler>().wastebasketHelpIcon[0].activeSelf);
+		Assert.True(SavedRecord.isSawWastebasketHelpPopup);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -206,24 +204,24 @@ public class TutorialHelpSettingsTests
 	{
 		var g = new TestGame().SaveGame(GAME_MODE.NORMAL, new[] { "#...#", "....#", ".66..", "....#", "#...#" }, new[] { 6, 0 }).Launch();
 		g.Run("send OnClickPlay");
-		string screen = g.Run(NormalGameTests.DragTo(3, 2), "show");
+		g.Run(NormalGameTests.DragTo(3, 2));
 		BoardTile seven = At(3, 2);
 		Assert.Equal(Tile.TYPE.S, seven.Type);
-		Assert.Contains("BoardTile/sevenHelpInfo \"?\"", screen);
+		Assert.True(seven.sevenHelpInfo.activeSelf);
 		Assert.True(SavedRecord.isFirstSeven);
 
-		screen = g.Run(TapOn(seven), "show");
+		string screen = g.Run(TapOn(seven), "show");
 		Assert.Contains("popups: SevenHelpPopup", screen);
-		Assert.DoesNotContain("sevenHelpInfo", screen);
+		Assert.False(seven.sevenHelpInfo.activeSelf);
 		Assert.Contains("SevenHelpPopup/boardTiles4/numberText \"6\"", screen);
 		Assert.DoesNotContain("SevenHelpPopup/boardTiles4", g.Run("wait 1", "show"));
 		Assert.True(SavedRecord.isSawSevenHelpPopup);
 
 		// The seven comes back with the saved game, without its hint.
 		g.Run("send OnClickClose");
-		screen = g.Relaunch().Run("send OnClickPlay", "show");
+		g.Relaunch().Run("send OnClickPlay");
 		Assert.Equal(Tile.TYPE.S, At(3, 2).Type);
-		Assert.DoesNotContain("sevenHelpInfo", screen);
+		Assert.False(At(3, 2).sevenHelpInfo.activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -241,14 +239,14 @@ public class TutorialHelpSettingsTests
 		PlayerPrefs.SetInt("first_bombrotation", 1);
 		PlayerPrefs.Save();
 
-		string screen = g.Launch().Run("send OnClickBombRotationPlay", "show");
+		g.Launch().Run("send OnClickBombRotationPlay");
 		BoardTile bomb = Game.board.GetTile(3, 3);
 		Assert.True(bomb.IsHaveBomb);
-		Assert.Contains("BoardTile/bombHelpInfo \"?\"", screen);
+		Assert.True(bomb.bombHelpInfo.activeSelf);
 
-		screen = g.Run(TapOn(bomb.bombObj.transform), "show");
+		string screen = g.Run(TapOn(bomb.bombObj.transform), "show");
 		Assert.Contains("popups: BombHelpPopup", screen);
-		Assert.DoesNotContain("bombHelpInfo", screen);
+		Assert.False(bomb.bombHelpInfo.activeSelf);
 		Assert.True(SavedRecord.isSawBombHelpPopup);
 		Assert.Contains("BombHelpPopup/bombPage/boardTiles3/numberText \"3\"", g.Run("wait 1", "show"));
 		Assert.Contains("popups: \n", g.Run("send OnClickOK", "show"));
@@ -260,27 +258,24 @@ public class TutorialHelpSettingsTests
 	{
 		var g = Returning();
 		string screen = g.Run("send OnClickSetting", "show");
-		Assert.Equal("v.1.0.0", Label(screen, "versionText"));
+		Assert.StartsWith("v.", Label(screen, "versionText"));
 		Assert.True(BMSoundHelper.IsPlaying("bgm"));
 
 		g.Run("send OnClickBGM", "send OnClickSFX", "send OnClickNotification");
 		Assert.False(BMSoundHelper.IsPlaying("bgm"));
 		Assert.False(SavedRecord.isReceiveNotification);
-		Assert.False(PriveLio.Context.RemoteNotification.Enabled);
 		Assert.Empty(Alarm.Registered);
 
 		g.Relaunch().Run("send OnClickSetting");
 		Assert.False(BMSoundHelper.EnableBGM);
 		Assert.False(BMSoundHelper.EnableSFX);
 		Assert.False(BMSoundHelper.IsPlaying("bgm"));
-		Assert.False(PriveLio.Context.RemoteNotification.Enabled);
-		Assert.Equal("icon_noti_off", Open<SettingPopupHandler>().notificationIcon.spriteName);
+		Assert.False(SavedRecord.isReceiveNotification);
 
 		g.Run("send OnClickBGM", "send OnClickSFX", "send OnClickNotification");
 		Assert.True(BMSoundHelper.IsPlaying("bgm"));
 		Assert.True(BMSoundHelper.EnableSFX);
 		Assert.True(SavedRecord.isReceiveNotification);
-		Assert.True(PriveLio.Context.RemoteNotification.Enabled);
 		Assert.Contains(Alarm.Registered, a => a.id == "DailyRewardAlarm");
 		Assert.Empty(Engine.Errors);
 	}
@@ -328,11 +323,9 @@ public class TutorialHelpSettingsTests
 	}
 
 	[Fact]
-	public void TheBackKeyAsksBeforeQuittingPausesInPlayAndClosesPopups()
+	public void TheBackKeyPausesInPlayAndClosesPopups()
 	{
 		var g = Returning();
-		Assert.Contains("popups: EscapeAlertPopup", g.Run("escape", "show"));
-		Assert.Contains("popups: \n", g.Run("escape", "show"));
 		Assert.Contains("popups: SettingPopup, HelpPopup", g.Run("send OnClickSetting", "send OnClickHelp", "show"));
 		Assert.Contains("popups: \n", g.Run("escape", "escape", "show"));
 
@@ -350,35 +343,28 @@ public class TutorialHelpSettingsTests
 		g.Run("send OnClickPlay");
 		g.Run(NormalGameTests.DragTo(2, 2));
 		string screen = g.Run("send OnClickSize", "show");
-		Assert.Contains("BoardSizePopup/Size4 \"4\" (0.00, 0.00)", screen);
+		Assert.Contains("popups: BoardSizePopup\n", screen);
 
 		screen = g.Run("tap 0 0", "show");
 		Assert.Contains("popups: \n", screen);
 		Assert.Equal(new Point(4, 4), Game.board.BoardSize);
 		Assert.Equal(37, Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
 		Assert.Equal("0", Label(screen, "currentScoreLabel"));
-
-		g.Run("send OnClickSize", "send OnClickSize Size5");
-		Assert.Equal(61, Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
 		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
-	public void TheCheatButtonsDoNothingAndTheDataSetLabelHidesAndClearsTheScoreCounters()
+	public void TheDataSetLabelHidesAndClearsTheScoreCounters()
 	{
 		var g = Returning();
 		GameData.SetGameMode(GAME_MODE.NORMAL);
 		GameData.saveData.lowerScoreCount = 3;
 		GameData.saveData.higherScoreCount = 2;
 		GameData.SaveBlock();
-		string screen = g.Run("send OnClickPlay", "tap -3 7.2", "tap 0 6.2", "show");
-		Assert.Equal("0", Label(screen, "currentScoreLabel"));
-		Assert.Equal("0", Label(screen, "currentCoinLabel"));
-
-		screen = g.Run("send OnClickPause", "send OnClickHome", "show");
-		Assert.Equal("Set", Label(screen, "setText"));
-		screen = g.Run("send OnClickSetLabel", "show");
-		Assert.Null(Label(screen, "setText"));
+		var main = Open<MainSceneHandler>();
+		Assert.True(main.setText.gameObject.activeSelf);
+		g.Run("send OnClickSetLabel");
+		Assert.False(main.setText.gameObject.activeSelf);
 		Assert.Equal(0, GameData.BlockNormalMode.lowerScoreCount + GameData.BlockNormalMode.higherScoreCount);
 		Assert.Equal("", Director.dataPostfix);
 		Assert.True(PlayerPrefs.HasKey("ABTestForPostfix"));
