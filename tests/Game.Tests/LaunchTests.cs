@@ -47,6 +47,22 @@ public class LaunchTests
 	}
 
 	[Fact]
+	public void AnOldWalletBalanceBecomesCoinsOnTheFirstLaunchOfAVersionOnly()
+	{
+		var g = new TestGame();
+		PlayerPrefs.SetInt("wallet_balance", 300);
+		PlayerPrefs.Save();
+		g.Launch();
+		Assert.Equal(300, PriveLio.Wallet.GetItemCount("coin"));
+		Assert.False(PlayerPrefs.HasKey("wallet_balance"));
+
+		PlayerPrefs.SetInt("wallet_balance", 300);
+		PlayerPrefs.Save();
+		g.Relaunch();
+		Assert.True(PlayerPrefs.HasKey("wallet_balance"));
+	}
+
+	[Fact]
 	public void TheOldSaveMovesIntoTheNormalModeOnlyOnce()
 	{
 		var g = new TestGame();

@@ -93,7 +93,7 @@ public class NormalGameTests
 	public void AFullBoardEndsTheGameWithItsRewardAndRetryStartsAnew()
 	{
 		var g = Play(new[] { "#444#", "4444#", "444.4", "4444#", "#444#" }, new[] { 1, 0 }, 100);
-		string screen = g.Run(DragTo(3, 2), "show");
+		string screen = g.Run(DragTo(3, 2), "send OnClickClose", "show");
 
 		Assert.Contains("popups: ClearPopup", screen);
 		Assert.Equal("100", Label(screen, "currentScoreText"));
@@ -109,6 +109,20 @@ public class NormalGameTests
 
 		screen = g.Relaunch().Run("show");
 		Assert.Equal("100", Label(screen, "classicBestScoreText"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheCheatButtonsOnTheCoinAndScoreLabelsAddAThousandThatTheGameKeeps()
+	{
+		var g = Play(new[] { "#444#", "4444#", "444.4", "4444#", "#444#" }, new[] { 1, 0 }, 100);
+		string screen = g.Run("tap -3 7.2", "tap 0 6.2", "show");
+		Assert.Equal("1000", Label(screen, "currentCoinLabel"));
+		Assert.Equal("1100", Label(screen, "currentScoreLabel"));
+
+		g.Run(DragTo(3, 2), "send OnClickClose");
+		Assert.Equal(1100, GameData.BlockNormalMode.bestScore);
+		Assert.True(PlayerPrefs.HasKey("completed_achievement.33"));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -135,7 +149,7 @@ public class NormalGameTests
 		GameData.saveData.lowerScoreCount = 1;
 		GameData.SaveBlock();
 		g.Launch().Run("send OnClickPlay");
-		g.Run(DragTo(3, 2), "send OnClickRetry");
+		g.Run(DragTo(3, 2), "send OnClickClose", "send OnClickRetry");
 
 		Assert.Same(Game.blockManager.tileTypeProbabilityForEasy, Game.blockManager.tileTypeProbability);
 		Assert.Equal(0, GameData.BlockNormalMode.lowerScoreCount);

@@ -62,16 +62,18 @@ public class ServicesTests
 	static StorePopupHandler Store { get { return (StorePopupHandler)Scene.TopHandler; } }
 
 	[Fact]
-	public void StoreListsTheCatalogPricesAndAnUnpaidPurchaseGrantsNothing()
+	public void StoreListsTheCatalogPricesAndNeitherAnUnpaidPurchaseNorTheWalletFileGrantsAStoreItem()
 	{
-		var g = Returning();
+		var g = Returning(() => File.WriteAllText(Path.Combine(Application.persistentDataPath, "Wallet.json"), "{ \"coin\": 40, \"adfree\": 1, \"coin2x\": 1 }"));
 		string screen = g.Run("send OnClickStore", "send OnClickBuyItem coin1000", "show");
 
 		Assert.Contains("popups: StorePopup", screen);
 		Assert.Equal("$2.99", Label(screen, "adfree/Price"));
 		Assert.Equal("$0.99", Label(screen, "coin1000/Price"));
 		Assert.Equal("$19.99", Label(screen, "coin30000/Price"));
-		Assert.Equal(0, Coins);
+		Assert.Equal("$3.99", Label(screen, "coin2x/Price"));
+		Assert.Equal(40, Coins);
+		Assert.False(PriveLio.Store.UncleBill.IsRich);
 		Assert.False(Scene.IsLocked);
 		Assert.True(AdManager.Running);
 		Assert.Empty(Engine.Errors);
@@ -106,7 +108,6 @@ public class ServicesTests
 	public void FreeCoinsByVideoLeaveTheStoreOnceTakenAndTheLikeRewardComesOnce()
 	{
 		var g = Returning();
-		AdManager.TestHook_SetVideoAvailable(true);
 		g.Run("send OnClickStore");
 		Assert.True(Store.items[7].activeSelf);
 		Assert.True(Store.items[8].activeSelf);
@@ -183,7 +184,6 @@ public class ServicesTests
 	{
 		var g = Returning();
 		g.Run("send OnClickPlay");
-		AdManager.TestHook_SetVideoAvailable(true);
 		g.Run("wait 151");
 		Assert.True(Play.randomBox.activeSelf);
 
@@ -224,7 +224,6 @@ public class ServicesTests
 	{
 		var g = Returning(() => PlayerPrefs.SetInt("RANDOM_BOXES_OPENED", 4));
 		g.Run("send OnClickPlay");
-		AdManager.TestHook_SetVideoAvailable(true);
 		string screen = g.Run("send OnClickRandomBox", "send OnClickSelectBox 0", "wait 2", "show");
 		int reward = int.Parse(Label(screen, "boxes0/Coin/Text"));
 		g.Run("send OnClickOK", "send OnClickClose");
@@ -249,6 +248,7 @@ public class ServicesTests
 			g.Run(NormalGameTests.DragTo(3, 2));
 			Assert.Contains("SocialInfoReporter: achievement achievement.33 100%", log.Text);
 		}
+		g.Run("wait 4");
 
 		Assert.Equal(new[] { "AchieveOverlay" }, overlays);
 		Assert.False(OverlayQue.isOpenedOverlay);
@@ -261,7 +261,7 @@ public class ServicesTests
 	{
 		using (var log = new LogCapture())
 		{
-			GameOver();
+			GameOver().Run("send OnClickClose");
 			Assert.Contains("SocialInfoReporter: score 100 on leaderboard.normal", log.Text);
 		}
 		Assert.Empty(Engine.Errors);
@@ -294,12 +294,20 @@ public class ServicesTests
 	[InlineData("send OnClickClose", "ClearPopup")]
 	public void AVideoAfterTheLastMoveClearsTheBoardToPlayOn(string command, string popups)
 	{
-		var g = GameOver(() => AdManager.TestHook_SetVideoAvailable(true));
+		var g = GameOver();
 		Assert.Equal(new[] { "ResumePopup" }, Scene.PopupNames);
 
 		string screen = g.Run(command, "show");
 		Assert.Contains("popups: " + popups + "\n", screen);
 		Assert.Equal(popups == "", Game.board.Tiles.Count(t => t.Type == global::Tile.TYPE.EMPTY) > 1);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheDoubleCoinsVideoPaysTheGamesRewardASecondTime()
+	{
+		GameOver().Run("send OnClickClose", "send OnClickCoin2x");
+		Assert.Equal(66, Coins);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -338,7 +346,7 @@ public class ServicesTests
 		var g = GameOver(() => Director.playCountByOneSession = 3);
 		using (var log = new LogCapture())
 		{
-			string screen = g.Run("send OnClickHome", "show");
+			string screen = g.Run("send OnClickClose", "send OnClickHome", "show");
 			Assert.Contains("popups: RatePopup", screen);
 			screen = g.Run(command, "show");
 			Assert.Equal(rated ? "" : "SendFeedbackPopup", string.Join(",", Scene.PopupNames));
@@ -388,7 +396,7 @@ public class ServicesTests
 		var g = GameOver();
 		using (var log = new LogCapture())
 		{
-			g.Run("send OnClickShare");
+			g.Run("send OnClickClose", "send OnClickShare");
 			Assert.Equal(new[] { "ClearPopup", "SharedNoticePopup" }, Scene.PopupNames);
 			Assert.DoesNotContain("NativeInterface: share", log.Text);
 

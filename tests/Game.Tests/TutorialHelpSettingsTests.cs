@@ -50,8 +50,8 @@ public class TutorialHelpSettingsTests
 		Assert.True(t.tapText.gameObject.activeSelf);
 		Assert.Equal(new[] { 1, 0, 0, 1 }, t.board.Tiles.Select(x => (int)x.Type));
 
-		// A tap beside the piece in the rotate area turns it; the pair then fits the two gaps.
-		g.Run("tap 3 " + Xy(t.blockManager.transform.position).Split(' ')[1]);
+		// A tap on the piece turns it; the pair then fits the two gaps.
+		g.Run(TapOn(t.blockManager.CurrentBlock.Tiles[0]));
 		Assert.Equal(1, t.blockManager.CurrentBlock.GetRotation);
 		Assert.False(t.tapText.gameObject.activeSelf);
 		screen = g.Run(DragOnto(t, t.blockManager.CurrentBlock, 2), "show");
@@ -350,11 +350,16 @@ public class TutorialHelpSettingsTests
 		Assert.Equal(new Point(4, 4), Game.board.BoardSize);
 		Assert.Equal(37, Game.board.Tiles.Count(t => t.Type == Tile.TYPE.EMPTY));
 		Assert.Equal("0", Label(screen, "currentScoreLabel"));
+
+		g.Run(NormalGameTests.DragTo(3, 3));
+		Assert.False(Scene.IsLocked);
+		Assert.Equal(Game.board.Tiles.Select(t => (int)t.Type), GameData.BlockNormalMode.savedBoard);
+		Assert.Equal(35, GameData.BlockNormalMode.savedBoard.Count(v => v == (int)Tile.TYPE.EMPTY));
 		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
-	public void TheDataSetLabelHidesAndClearsTheScoreCounters()
+	public void TheDataSetLabelHidesClearsTheScoreCountersAndStepsToTheNextSetKeptForTheNextLaunch()
 	{
 		var g = Returning();
 		GameData.SetGameMode(GAME_MODE.NORMAL);
@@ -366,8 +371,9 @@ public class TutorialHelpSettingsTests
 		g.Run("send OnClickSetLabel");
 		Assert.False(main.setText.gameObject.activeSelf);
 		Assert.Equal(0, GameData.BlockNormalMode.lowerScoreCount + GameData.BlockNormalMode.higherScoreCount);
-		Assert.Equal("", Director.dataPostfix);
-		Assert.True(PlayerPrefs.HasKey("ABTestForPostfix"));
+		Assert.Equal("B", Director.dataPostfix);
+		g.Relaunch();
+		Assert.Equal("B", Director.dataPostfix);
 		Assert.Empty(Engine.Errors);
 	}
 }
