@@ -147,10 +147,12 @@ public static class AchievementHandler
             startID = 57;
         
         List<int> ids = new List<int>();
-        // Seven thresholds per mode, so NORMAL uses 33-39, BLOCK3 uses 48-54 and BOMB uses 57-63.
+        // Seven thresholds for NORMAL (33-39) and BLOCK3 (48-54); BOMB has the first six (57-62),
+        // since 63 is the played-bomb-mode-seven-times achievement.
         List<int> needScore = new List<int> { 1000, 3000, 10000, 50000, 100000, 500000, 1000000 };
+        int thresholdCount = GameData.GameMode == GAME_MODE.BOMB ? 6 : needScore.Count;
         
-        for ( int i = 0 ; i < needScore.Count ; ++i )
+        for ( int i = 0 ; i < thresholdCount ; ++i )
         {
             if ( score >= needScore[ i ] )
                 ids.Add( startID + i );

@@ -80,7 +80,7 @@ public class BaseTutorialManager : Make7
 		selectedBlock.ActiveTilesDropShadow( false );
 		board.HideAllShadows();
 
-        HOTween.Kill( finger.transform.GetInstanceID() );
+        HOTween.Kill( finger.transform );
 
         finger.transform.position = fingerStartPos;
         finger.gameObject.SetActive( false );

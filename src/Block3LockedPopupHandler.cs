@@ -85,7 +85,7 @@ public class Block3LockedPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
             txtCoin.scale = Vector3.one * (0.6f-(count-5)*0.01f);
 		}
 
-        // "#,###" adds thousands separators, e.g. 12345 shows as "12,345".
-        txtCoin.text = string.Format("{0:#,###}", Wallet.GetItemCount("coin"));
+        // "#,##0" adds thousands separators, e.g. 12345 shows as "12,345", and 0 shows as "0".
+        txtCoin.text = string.Format("{0:#,##0}", Wallet.GetItemCount("coin"));
 	}
 }

@@ -290,7 +290,7 @@ public class BlockManager : MonoBehaviour
     }
 
 	/// <summary>
-	/// Three blocks with the same planned tiles, types 1 to 8 usable, and currentBlock left on the
+	/// Three blocks with the same planned tiles, types 1 to 7 usable, and currentBlock left on the
 	/// last one.
 	/// </summary>
 	public void TurnOnForTest(int[] _plan)
@@ -308,7 +308,7 @@ public class BlockManager : MonoBehaviour
 		}
 		
 		canUseTypes.Clear();
-		for ( int i = 1 ; i <= 8 ; i++ )
+		for ( int i = 1 ; i <= 7 ; i++ )
 		{
 			canUseTypes.Add((Tile.TYPE)i);
 		}

@@ -926,19 +926,22 @@ public class Board : MonoBehaviour
 				// The container is shifted left by half its scaled width so the board is centred
 				// horizontally.
 				container.localPosition = new Vector3( -(Size.x -1) * 0.866f / 2 * boardRatio, -(Size.x - (rotateAnchorHeight * 1.2f)) * 1f/2 * boardRatio, 0 );
-				rotateArea.localPosition = new Vector3( 0, -5.2f, 0 );
+				if (rotateArea != null)
+					rotateArea.localPosition = new Vector3( 0, -5.2f, 0 );
 			}
 			else
 			{
 				// When UncleBill.IsRich is true, the board is moved down by the banner height.
 				container.localPosition = new Vector3( -(Size.x -1) * 0.866f / 2 * boardRatio, -(Size.x - (rotateAnchorHeight * 1.2f)) * 1f/2 * boardRatio - bannerHeight, 0 );
-				rotateArea.localPosition = new Vector3( 0, -5.2f, 0 );
+				if (rotateArea != null)
+					rotateArea.localPosition = new Vector3( 0, -5.2f, 0 );
 			}
 		}
 		else
 		{
 			container.localPosition = new Vector3( -(Size.x -1) * 0.866f / 2 * boardRatio, -(Size.x - rotateAnchorHeight) * 1f/2 * boardRatio, 0 );
-			rotateArea.localPosition = new Vector3( 0, -(Size.x - rotateOffsetY) * 1f/2 * boardRatio, 0 );
+			if (rotateArea != null)
+				rotateArea.localPosition = new Vector3( 0, -(Size.x - rotateOffsetY) * 1f/2 * boardRatio, 0 );
 
 			// onChangeBoard is only raised for non-tutorial layouts.
 			if(onChangeBoard != null)

@@ -235,7 +235,7 @@ public class BoardTile : Tile
 		
 		TweenParms parms = new TweenParms()
 			.Prop("localPosition", EndEffect7Position)
-				.Ease(EaseType.EaseInExpo)
+				.Ease(EaseType.EaseInExpo).IntId(aniGUID)
 					.OnStart(() =>
 					{
 						animationImg.gameObject.SetActive(true);
@@ -307,7 +307,7 @@ public class BoardTile : Tile
 		
 		TweenParms parms = new TweenParms()
 			.Prop("localPosition", EffectPosition)
-				.Ease(EaseType.EaseInExpo);
+				.Ease(EaseType.EaseInExpo).IntId(aniGUID);
 		
 		
 		return HOTween.To(tileImg.transform, 0.15f, parms);
@@ -324,7 +324,7 @@ public class BoardTile : Tile
 
 		TweenParms parms = new TweenParms()
 			.Prop("localPosition", NumEffectPosition)
-				.Ease(EaseType.EaseInExpo);
+				.Ease(EaseType.EaseInExpo).IntId(aniGUID);
 		
 		return HOTween.To(numberText.transform, 0.15f, parms);
 	}
@@ -346,7 +346,7 @@ public class BoardTile : Tile
 		
 		TweenParms parms = new TweenParms()
 			.Prop("localPosition", new Vector3(Effect7Position.x, Effect7Position.y, EndEffect7Position.z))
-				.Ease(EaseType.EaseInExpo)
+				.Ease(EaseType.EaseInExpo).IntId(aniGUID)
 					.OnStart(() =>
 					{
 						animationImg.gameObject.SetActive(true);
@@ -647,6 +647,10 @@ public class BoardTile : Tile
 				sevenHelpInfo.SetActive(true);
 			}
 		}				
+		else
+		{
+			sevenHelpInfo.SetActive(false);
+		}
 	}
 
 	public void SetBombHelpInfo()
@@ -739,10 +743,12 @@ public class BoardTile : Tile
 	public void InitBomb()
 	{
 		bombObj.SetActive(false);
+		bombHelpInfo.SetActive(false);
 		
 		for(int i=0; i<warnings.Length; i++)
 		{
 			warnings[i].gameObject.transform.localScale = Vector3.one;
+			warnings[i].gameObject.SetActive(true);
 		}
 		
 		bombCountDown = -1;
@@ -1063,7 +1069,7 @@ public class BoardTile : Tile
 			                          warnings[i].gameObject.transform.localScale.z);
 
 			// Each warning mark grows 30 times over 0.7 s and is then hidden; InitBomb puts the
-			// scale back to one.
+			// scale back to one and shows it again.
 			Vector3 end = warnings[i].gameObject.transform.localScale * 30.0f;
 
 			TweenParms parms = new TweenParms()

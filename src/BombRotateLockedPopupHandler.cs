@@ -84,6 +84,6 @@ public class BombRotateLockedPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
             txtCoin.scale = Vector3.one * (0.6f-(count-5)*0.01f);
 		}
 
-        txtCoin.text = string.Format("{0:#,###}", Wallet.GetItemCount("coin"));
+        txtCoin.text = string.Format("{0:#,##0}", Wallet.GetItemCount("coin"));
 	}
 }

@@ -332,10 +332,12 @@ public class ClearPopupHandler : BaseClearPopup, IHandlerBase, IPopupWnd
 		shareBoardImage.renderer.material.mainTexture = (Texture2D) obj;
 		renderTextureCamera.gameObject.SetActive(true);
 		Texture2D texture = renderTextureCamera.BuildTexture2D();
-		// On this early exit the render camera stays active and the scene stays locked.
+		// On this early exit the render camera is turned off and the scene unlocked, as below.
 		if (null == texture)
 		{
 			Debug.Log("Fail to Build Texture2D");
+			renderTextureCamera.gameObject.SetActive(false);
+			Scene.Unlock();
 			yield break;
 		}
 		renderTextureCamera.gameObject.SetActive(false);

@@ -13,9 +13,9 @@ public static class CommonFunc
             Debug.Log("camera not found. use mainCamera");
             cam = Camera.main;
             Debugger.Assert(cam != null, "mainCamera is null");
-            // Falling back to Camera.main only triggers the assert; the banner height still comes
-            // back as 0.
-            return 0.0f;
+            // The banner height comes back as 0 only when there is no main camera either.
+            if (cam == null)
+                return 0.0f;
         }
         float addLength = BMTool.ConvertMillimeterToWorldLength(cam, _offsetMilli);
 

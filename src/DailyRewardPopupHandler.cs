@@ -59,9 +59,8 @@ public class DailyRewardPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
             // Days elapsed since the start. For example, a start three days and a few hours ago
             // gives sp.Days = 3, so slots 0 to 3 are walked.
             TimeSpan sp = DateTime.Now - DateTime.Parse(time1);
-            // The loop runs past the end of daily when sp.Days is 7 or more. Nothing here bounds
-            // it to the seven slots.
-            for (int i = 0; i < sp.Days + 1; ++i)
+            // The loop stops at the last of the seven slots when sp.Days is 7 or more.
+            for (int i = 0; i < sp.Days + 1 && i < daily.Length; ++i)
             {
                 //데이터 없음
                 if (PlayerPrefs.GetString("REWARD_" + i, "NONE").Equals("NONE"))

@@ -342,8 +342,8 @@ public class GameData
         LoadBlock3Mode();
         LoadBlockBombRotation();
 
-        // Re-points saveData because the loads replaced the objects it may have referenced.
-        // gameMode is not changed here.
-        saveData = blockNormalMode;
+        // Re-points saveData at the current mode's record because the loads replaced the objects
+        // it may have referenced. gameMode is not changed here.
+        SetGameMode(gameMode);
     }
 }

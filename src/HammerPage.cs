@@ -24,9 +24,9 @@ public class HammerPage : HelpPage
             finger1.gameObject.SetActive(true);
             finger1.transform.localScale = Vector3.one * 1.2f;
             Vector3 fingerTargetScale = Vector3.one * 0.8f;
-            // Adds the press tween while the sequence is playing, at the same time as this
-            // callback.
-            seq.Insert(0.3f, HOTween.To(finger1.transform, 0.5f, new TweenParms().Prop("localScale", fingerTargetScale).Ease(EaseType.EaseInQuad)));
+            // Starts the press tween at the same time as this callback, outside the looping
+            // sequence, so each pass does not add to it.
+            HOTween.To(finger1.transform, 0.5f, new TweenParms().Prop("localScale", fingerTargetScale).Ease(EaseType.EaseInQuad));
         });
 
         seq.InsertCallback(0.8f, delegate
@@ -39,7 +39,7 @@ public class HammerPage : HelpPage
             boardTiles[3].BlinkBlock(true);
             boardTiles[4].BlinkBlock(true);
             boardTiles[6].BlinkBlock(true);
-            seq.Insert(0.8f, HOTween.To(finger1.transform, 0.5f, new TweenParms().Prop("localScale", Vector3.one * 1.2f).Ease(EaseType.EaseOutQuad)));
+            HOTween.To(finger1.transform, 0.5f, new TweenParms().Prop("localScale", Vector3.one * 1.2f).Ease(EaseType.EaseOutQuad));
         });
         // Each interval lengthens the loop by 1.5 s, so the later callbacks at 1.8 and 2.8 s fall
         // inside it.
@@ -52,7 +52,7 @@ public class HammerPage : HelpPage
             HOTween.Kill(finger2.transform);
             finger2.transform.localScale = Vector3.one * 1.2f;
             Vector3 fingerTargetScale = Vector3.one * 0.8f;
-            seq.Insert(1.8f, HOTween.To(finger2.transform, 0.5f, new TweenParms().Prop("localScale", fingerTargetScale).Ease(EaseType.EaseInQuad)));
+            HOTween.To(finger2.transform, 0.5f, new TweenParms().Prop("localScale", fingerTargetScale).Ease(EaseType.EaseInQuad));
         });
 
         seq.AppendInterval(1.5f);

@@ -187,11 +187,11 @@ public class Make7 : MonoBehaviour
 	{
 		int tileIndex = 0;
 		// This loop picks a random visible tile for the resume explosion. Random.Range with an int
-		// upper bound excludes it, so the last tile is never chosen. The loop does not end if
-		// every tile is hidden.
+		// upper bound excludes it, so any tile up to the last can be chosen. The loop does not end
+		// if every tile is hidden.
 		while (this.board.Tiles[tileIndex].IsHiddenTile)
 		{
-			tileIndex = UnityEngine.Random.Range(0, this.board.Tiles.Count - 1);
+			tileIndex = UnityEngine.Random.Range(0, this.board.Tiles.Count);
 			UnityEngine.Debug.Log(tileIndex);
 		}
 		base.StartCoroutine(this.coExplodeMAXType(this.board.Tiles[tileIndex], true));
@@ -857,11 +857,11 @@ public class Make7 : MonoBehaviour
 			// Combo is zero-based: the first merge of a placement is combo 0 and shows no combo
 			// popup, while the second merge is combo 1.
 			int combo = mergedInfos.Count - 1;
-			explosionBombCount += this.IsHaveBombTileCount(mao);
-			// The running total is added each time, not only this group's bombs. With two
-			// bomb-bearing groups of 1 and 2 bombs, the saved total grows by 1 and then by 3, not
-			// by 1 and then by 2.
-			GameData.saveData.totalRemoveBombCount += explosionBombCount;
+			int groupBombCount = this.IsHaveBombTileCount(mao);
+			explosionBombCount += groupBombCount;
+			// Only this group's bombs are added: with two bomb-bearing groups of 1 and 2 bombs,
+			// the saved total grows by 1 and then by 2.
+			GameData.saveData.totalRemoveBombCount += groupBombCount;
 			GameData.SaveBlock();
 			AchievementHandler.ReportRemoved7BombinOndeRoundinBombMode();
 			// Merges run one after another. A later group is found only after the earlier merge
@@ -946,7 +946,7 @@ public class Make7 : MonoBehaviour
 			}
 			else if (this.gameMode == GAME_MODE.BOMB)
 			{
-				if (!this.board.CanPlaceableBlockTileForBombRotationMode(this.blockManager.GetBlocks))
+				if (!this.board.CanPlaceableBlockTileForBombRotationMode(this.blockManager.GetBlocks) && !this.board.IsExplosionBomb())
 				{
 					BMSoundHelper.StopBGM(0, true, 1.5f);
 					Scene.QueuePopup("OutOfMovesPopup", null, delegate(object parms)
@@ -962,8 +962,8 @@ public class Make7 : MonoBehaviour
 						bombTile.AnimateExplosionBomb();
 					}
 					yield return new WaitForSeconds(0.5f);
-					// The game ends after the detonation animation. The out-of-moves popup may
-					// also have been queued just before, so both paths can reach ProcessEndGame.
+					// The game ends after the detonation animation. The out-of-moves popup is
+					// not queued then, so ProcessEndGame runs once.
 					yield return base.StartCoroutine(this.coAnimateDetonate());
 					this.ProcessEndGame();
 				}

@@ -769,6 +769,8 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		if(null == texture)
 		{
 			Debug.Log("Fail to Build Texture2D");
+			renderTextureCamera.gameObject.SetActive(false);
+			Scene.Unlock();
 			yield break;
 		}
 		
@@ -815,8 +817,8 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		}
 		int padding = 10;
 		
-		int width = x2-x1;
-		int height = y2-y1;
+		int width = x2-x1+1;
+		int height = y2-y1+1;
 		
 		Color[] pix = texture.GetPixels(x1, y1, width, height);
 		

@@ -49,13 +49,19 @@ public class RandomBoxManager : MonoBehaviour {
 
     public static void ShowRandomBox()
     {
-        // No box is shown, or counted, unless a video ad can play.
+        // No box is shown, or counted, unless a video ad can play; else the 150s wait starts again.
         if (PriveLio.Context.AdManager.IsPossibleToShowVideo() == false)
+        {
+            ResetTime();
             return;
+        }
 
         // At most 15 boxes per day; ResetRandomBoxRestrictions resets the count.
         if (PlayerPrefs.GetInt("RANDOM_BOXES_SEEN") >= 15)
+        {
+            ResetTime();
             return;
+        }
 
         PlayerPrefs.SetInt("RANDOM_BOXES_SEEN", PlayerPrefs.GetInt("RANDOM_BOXES_SEEN") + 1);
         Debug.Log(PlayerPrefs.GetInt("RANDOM_BOXES_SEEN"));
@@ -118,7 +124,7 @@ public class RandomBoxManager : MonoBehaviour {
 
     /// <summary>
     /// The count resets only after at least a full 24 hours since the stored time, and the time is
-    /// rewritten on every start.
+    /// rewritten only then, or on the first start.
     /// </summary>
     private static void ResetRandomBoxRestrictions()
     {
@@ -131,6 +137,7 @@ public class RandomBoxManager : MonoBehaviour {
         if (elapsedTime.Days > 0)
             PlayerPrefs.SetInt("RANDOM_BOXES_SEEN", 0);
 
-        PlayerPrefs.SetString("RANDOM_BOX_FINAL_DATE", System.DateTime.Now.ToString());
+        if (elapsedTime.Days > 0 || !PlayerPrefs.HasKey("RANDOM_BOX_FINAL_DATE"))
+            PlayerPrefs.SetString("RANDOM_BOX_FINAL_DATE", System.DateTime.Now.ToString());
     }
 }

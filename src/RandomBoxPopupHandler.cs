@@ -215,7 +215,7 @@ public class RandomBoxPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 				// progressBoxes is indexed by claim minus one, so it needs at least five entries.
 				if (progressBoxes[currentRewardsClaimed - 1].transform.GetChild(0).gameObject.activeSelf)
 				{
-					if (progressBar.dimensions.x < (currentRewardsClaimed * 440))
+					if (progressBar.dimensions.x >= (currentRewardsClaimed * 440))
 					{
 						progressBoxes[currentRewardsClaimed - 1].transform.GetChild(0).gameObject.SetActive(false);
 						progressBoxes[currentRewardsClaimed - 1].transform.GetChild(1).gameObject.SetActive(true);

@@ -461,7 +461,7 @@ public class StorePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 			this.coinText.GetComponent<CountAnimation>().Do(coin);
 			BlinkCoin();
 		}
-		this.coinText.text = string.Format("{0:#,###}", coin);
+		this.coinText.text = string.Format("{0:#,##0}", coin);
 
 		// The background width stops growing at nine digits: 21.25 * 9 + 58.75 = 250.
 		if(coinStrLength > 9)

@@ -27,13 +27,13 @@ public class UndoPage : HelpPage
             HOTween.Kill(finger.transform);
             finger.transform.localScale = Vector3.one * 1.2f;
             Vector3 fingerTargetScale = Vector3.one * 0.8f;
-            seq.Insert(0.3f, HOTween.To(finger.transform, 0.5f, new TweenParms().Prop("localScale", fingerTargetScale).Ease(EaseType.EaseInQuad)));
+            HOTween.To(finger.transform, 0.5f, new TweenParms().Prop("localScale", fingerTargetScale).Ease(EaseType.EaseInQuad));
         });
 
         seq.InsertCallback(0.8f, delegate
         {
             undoCurtain.gameObject.SetActive(true);
-            seq.Insert(0.8f, HOTween.To(finger.transform, 0.5f, new TweenParms().Prop("localScale", Vector3.one * 1.2f).Ease(EaseType.EaseOutQuad)));
+            HOTween.To(finger.transform, 0.5f, new TweenParms().Prop("localScale", Vector3.one * 1.2f).Ease(EaseType.EaseOutQuad));
         });
         seq.AppendInterval(1.5f);
 

@@ -97,9 +97,9 @@ public class RenderTextureCamera : MonoBehaviour
 	public int width = 512;
 	public int height = 512;
 
-	/// <summary>A blank texture of that size.</summary>
+	/// <summary>A blank texture of that size; a camera of no size builds none.</summary>
 	public Texture2D BuildTexture2D()
 	{
-		return new Texture2D(width, height, TextureFormat.ARGB32, false);
+		return width > 0 && height > 0 ? new Texture2D(width, height, TextureFormat.ARGB32, false) : null;
 	}
 }

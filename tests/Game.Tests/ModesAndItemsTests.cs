@@ -304,6 +304,19 @@ public class ModesAndItemsTests
 	}
 
 	[Fact]
+	public void ABombGoingOffAsTheMovesRunOutEndsTheGameOnce()
+	{
+		string[] rows = { "#6666##", "#66666#", "666666#", ".66.666", "666666#", "#66666#", "#6666##" };
+		var g = SavedGame(GAME_MODE.BOMB, rows, new[] { 1, 0, 2, 3, 4, 5 }, 200, 0, new[] { 1, 3, 1 });
+		g.Run(DragTo(0, 3, 3), "wait 4");
+
+		Assert.Equal(new[] { "ClearPopup" }, Scene.PopupNames);
+		Assert.Empty(Scene.QueuedPopupNames);
+		Assert.Equal(1, GameData.BlockBombMode.playCount);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void AMergedBombTriplesThePlacementsScore()
 	{
 		var rows = (string[])Empty4.Clone();

@@ -175,6 +175,29 @@ public class ServicesTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	[Fact]
+	public void ARewardPopupHeldBackUntilTheWeekIsOverShowsTheWeekAndGivesNothing()
+	{
+		// The start turns seven days old while the update popup holds the queued reward popup back.
+		string start = DateTime.Now.AddDays(-7).AddSeconds(3).ToString();
+		var g = Returning(() =>
+		{
+			PlayerPrefs.SetString("lastPlayed", "2016/01/01");
+			PlayerPrefs.SetString("REWARD_START", start);
+			PlayerPrefs.SetString("REWARD_TIME", start);
+			PlayerPrefs.SetString("REWARD_0", "REWARD");
+		});
+		Assert.Equal(new[] { "DailyRewardPopup" }, Scene.QueuedPopupNames);
+		System.Threading.Thread.Sleep(DateTime.Parse(start).AddDays(7).AddMilliseconds(100) - DateTime.Now);
+		string screen = g.Run("send OnClickOk", "wait 6", "show");
+
+		Assert.Contains("popups: DailyRewardPopup", screen);
+		Assert.True(DayCoinShown(0));
+		Assert.All(Enumerable.Range(1, 6), i => Assert.Equal("FAIL", PlayerPrefs.GetString("REWARD_" + i)));
+		Assert.Equal(0, Coins);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// ---- gift box ----
 
 	static PlaySceneHandler Play { get { return UnityEngine.Object.FindObjectsOfType<PlaySceneHandler>().Single(); } }
@@ -217,6 +240,32 @@ public class ServicesTests
 
 		Assert.False(Play.randomBox.activeSelf);
 		Assert.Equal(seen, PlayerPrefs.GetInt("RANDOM_BOXES_SEEN"));
+		if (!video)
+		{
+			// Once a video is ready, the box comes after the next wait.
+			AdManager.TestHook_SetVideoAvailable(true);
+			g.Run("wait 151");
+			Assert.True(Play.randomBox.activeSelf);
+		}
+	}
+
+	[Theory]
+	[InlineData(23, 15)]
+	[InlineData(25, 0)]
+	public void TheGiftBoxDayStartsAgainOnlyAFullDayAfterItBeganHoweverOftenThePlayerLaunches(int hoursAgo, int seen)
+	{
+		string dayStart = DateTime.Now.AddHours(-hoursAgo).ToString();
+		var g = Returning(() =>
+		{
+			PlayerPrefs.SetString("RANDOM_BOX_FINAL_DATE", dayStart);
+			PlayerPrefs.SetInt("RANDOM_BOXES_SEEN", 15);
+		});
+		g.Run("send OnClickPlay");
+		g.Relaunch().Run("send OnClickPlay");
+
+		Assert.Equal(seen, PlayerPrefs.GetInt("RANDOM_BOXES_SEEN"));
+		Assert.Equal(seen > 0, PlayerPrefs.GetString("RANDOM_BOX_FINAL_DATE") == dayStart);
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -405,6 +454,26 @@ public class ServicesTests
 			Assert.Equal(2, log.Text.Split('\n').Count(l => l.Contains("NativeInterface: share")));
 		}
 		Assert.False(Scene.IsLocked);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AShareImageThatFailsToRenderLeavesTheGameUnlockedAndItsCameraOff(bool popupCamera)
+	{
+		var g = GameOver();
+		g.Run("send OnClickClose");
+		RenderTextureCamera camera = popupCamera ? ((ClearPopupHandler)Scene.TopHandler).renderTextureCamera : Play.renderTextureCamera;
+		camera.width = 0;
+		using (var log = new LogCapture())
+		{
+			g.Run("send OnClickShare", "send OnClickOK");
+			Assert.Contains("Fail to Build Texture2D", log.Text);
+			Assert.DoesNotContain("NativeInterface: share", log.Text);
+		}
+		Assert.False(Scene.IsLocked);
+		Assert.False(camera.gameObject.activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
 
