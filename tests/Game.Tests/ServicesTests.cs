@@ -179,7 +179,7 @@ public class ServicesTests
 	public void ARewardPopupHeldBackUntilTheWeekIsOverShowsTheWeekAndGivesNothing()
 	{
 		// The start turns seven days old while the update popup holds the queued reward popup back.
-		string start = DateTime.Now.AddDays(-7).AddSeconds(3).ToString();
+		string start = DateTime.Now.AddDays(-7).AddSeconds(6).ToString();
 		var g = Returning(() =>
 		{
 			PlayerPrefs.SetString("lastPlayed", "2016/01/01");
