@@ -121,20 +121,20 @@ public class SevenHelpPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 			boardTiles[2].transform.Find("Fireworks").gameObject.SetActive(true);
 			// The fireworks are offset by 0.3 down and right, with z set to -10 so they draw in
 			// front of the tiles.
-			Vector3 temp = boardTiles [2].animationImg.transform.position;
-			temp.x += 0.3f;
-			temp.y -= 0.3f;
-			temp.z = -10;
-			boardTiles[2].transform.Find("Fireworks").transform.position = temp;
+			Vector3 leftFireworksPos = boardTiles [2].animationImg.transform.position;
+			leftFireworksPos.x += 0.3f;
+			leftFireworksPos.y -= 0.3f;
+			leftFireworksPos.z = -10;
+			boardTiles[2].transform.Find("Fireworks").transform.position = leftFireworksPos;
 
 			boardTiles[4].SetTile(Tile.TYPE.EMPTY);
 			boardTiles [4].animationImg.gameObject.SetActive (true);
 			boardTiles[4].transform.Find("Fireworks").gameObject.SetActive(true);
-			Vector3 temp2 = boardTiles [4].animationImg.transform.position;
-			temp2.x += 0.3f;
-			temp2.y -= 0.3f;
-			temp2.z = -10;
-			boardTiles[4].transform.Find("Fireworks").transform.position = temp2;
+			Vector3 rightFireworksPos = boardTiles [4].animationImg.transform.position;
+			rightFireworksPos.x += 0.3f;
+			rightFireworksPos.y -= 0.3f;
+			rightFireworksPos.z = -10;
+			boardTiles[4].transform.Find("Fireworks").transform.position = rightFireworksPos;
 		});
 		
 		seq.Insert (1.22f, boardTiles [2].AnimateAfterExplode8 (ConstData.DIR.L, true));
