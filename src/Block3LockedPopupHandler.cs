@@ -75,14 +75,14 @@ public class Block3LockedPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	void UpdateCoin()
 	{
 		int have = Wallet.GetItemCount("coin");
-		int count = have.ToString().Length;
-		if(count <= 9)
+		int digitCount = have.ToString().Length;
+		if(digitCount <= 9)
 		{
             txtCoin.scale = Vector3.one * 0.6f;
 		}
 		else
 		{
-            txtCoin.scale = Vector3.one * (0.6f-(count-5)*0.01f);
+            txtCoin.scale = Vector3.one * (0.6f-(digitCount-5)*0.01f);
 		}
 
         // "#,##0" adds thousands separators, e.g. 12345 shows as "12,345", and 0 shows as "0".

@@ -74,14 +74,14 @@ public class BombRotateLockedPopupHandler : MonoBehaviour, IHandlerBase, IPopupW
 	void UpdateCoin()
 	{
 		int have = Wallet.GetItemCount("coin");
-		int count = have.ToString().Length;
-		if(count <= 9)
+		int digitCount = have.ToString().Length;
+		if(digitCount <= 9)
 		{
             txtCoin.scale = Vector3.one * 0.6f;
 		}
 		else
 		{
-            txtCoin.scale = Vector3.one * (0.6f-(count-5)*0.01f);
+            txtCoin.scale = Vector3.one * (0.6f-(digitCount-5)*0.01f);
 		}
 
         txtCoin.text = string.Format("{0:#,##0}", Wallet.GetItemCount("coin"));
