@@ -23,10 +23,10 @@ public class BombPage : HelpPage
         seq = new Sequence(new SequenceParms().Loops(-1));
         seq.InsertCallback(0.0f, delegate { InitAnimateBlock(); });
         seq.AppendInterval(0.5f);
-        float tempZ = BlockAniObj.transform.localPosition.z;
+        float blockZ = BlockAniObj.transform.localPosition.z;
         Vector3 targetPos = boardTiles[3].transform.localPosition;
         // Keeps the block's own depth while it moves to the tile's x and y.
-        targetPos.z = tempZ; 
+        targetPos.z = blockZ; 
         seq.Append(HOTween.To(BlockAniObj.transform, 0.5f, new TweenParms().Prop("localPosition", targetPos).Ease(EaseType.EaseInOutQuad)));
         // Absolute times: the move runs from 0.5 to 1.0 s, so the block hides as it lands and the
         // merge follows 0.3 s later.

@@ -53,10 +53,10 @@ public class WastebasketPage : HelpPage
         seq.AppendInterval(0.2f);
 
         // The same arc reversed, so the new block flies from -2.5 back to 2.5.
-        Vector3[] path2 = (Vector3[])path.Clone();
-        System.Array.Reverse(path2);
+        Vector3[] returnPath = (Vector3[])path.Clone();
+        System.Array.Reverse(returnPath);
 
-        tweenParms = new TweenParms().Prop("localPosition", new PlugVector3Path(path2, PathType.Curved)).Ease(EaseType.EaseInOutQuad);
+        tweenParms = new TweenParms().Prop("localPosition", new PlugVector3Path(returnPath, PathType.Curved)).Ease(EaseType.EaseInOutQuad);
         seq.Append(HOTween.To(outBlockAni.transform, 1f, tweenParms));
 
         tweenParms = new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutQuad);
