@@ -21,7 +21,7 @@ public class TutorialPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		tutorialManager.OnCompleteTutorial += OnCompletedTutorial;
 
 		// Read before InitTutorial, which could change the tutorial count.
-		bool first = GameData.BlockNormalMode.tutorialCount <= 0 ? true : false;
+		bool first = GameData.BlockNormalMode.tutorialCount <= 0;
 		tutorialManager.InitTutorial();
 		// The tutorial board is 3 by 1 and must be set before NewGameForTutorial builds it.
 		tutorialManager.BOARD_SIZE = new Point(3, 1);
