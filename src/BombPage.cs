@@ -19,7 +19,7 @@ public class BombPage : HelpPage
 
         // Read each time the animation starts, so InitAnimateBlock returns the block there on
         // every loop.
-        originalPos = new Vector3(BlockAniObj.transform.localPosition.x, BlockAniObj.transform.localPosition.y, BlockAniObj.transform.localPosition.z);
+        originalPos = BlockAniObj.transform.localPosition;
         seq = new Sequence(new SequenceParms().Loops(-1));
         seq.InsertCallback(0.0f, delegate { InitAnimateBlock(); });
         seq.AppendInterval(0.5f);
