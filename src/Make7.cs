@@ -79,11 +79,11 @@ public class Make7 : MonoBehaviour
 
 	private List<TurnInfo> playHistory = new List<TurnInfo>();
 
-	private int costOfWastebasket = 100;
+	private int costOfWastebasket = COSTWASTEBASKET;
 
-	private int costOfUndo = 100;
+	private int costOfUndo = COSTUNDO;
 
-	private int costOfHammer = 100;
+	private int costOfHammer = COSTHAMMER;
 
 	private int rotationCount;
 
@@ -162,9 +162,9 @@ public class Make7 : MonoBehaviour
 		this.board.GenerateEmptyTiles(this.BOARD_SIZE);
 		this.blockManager.TurnOn();
 		this.currentScore = 0;
-		this.costOfWastebasket = 100;
-		this.costOfUndo = 100;
-		this.costOfHammer = 100;
+		this.costOfWastebasket = COSTWASTEBASKET;
+		this.costOfUndo = COSTUNDO;
+		this.costOfHammer = COSTHAMMER;
 		this.useOfWastebasket = 0;
 		this.useOfUndo = 0;
 		this.useOfHammer = 0;
@@ -245,9 +245,9 @@ public class Make7 : MonoBehaviour
 		}
 		// Costs are rebuilt from the saved use counts rather than saved prices, and only when
 		// there was at least one use.
-		this.costOfWastebasket = 100;
-		this.costOfUndo = 100;
-		this.costOfHammer = 100;
+		this.costOfWastebasket = COSTWASTEBASKET;
+		this.costOfUndo = COSTUNDO;
+		this.costOfHammer = COSTHAMMER;
 		this.UpdateScore(0, 0);
 		if (this.useOfWastebasket > 0)
 		{
@@ -326,9 +326,9 @@ public class Make7 : MonoBehaviour
 		};
 		this.blockManager.TurnOnForTest(nextBlockTypes);
 		this.currentScore = 0;
-		this.costOfWastebasket = 100;
-		this.costOfUndo = 100;
-		this.costOfHammer = 100;
+		this.costOfWastebasket = COSTWASTEBASKET;
+		this.costOfUndo = COSTUNDO;
+		this.costOfHammer = COSTHAMMER;
 		this.useOfWastebasket = 0;
 		this.useOfUndo = 0;
 		this.useOfHammer = 0;
@@ -377,7 +377,7 @@ public class Make7 : MonoBehaviour
 		this.useOfUndo++;
 		this.CalculateCostOfUndo();
 		// Cost events stop after 24 uses, because the price no longer changes past the cap.
-		if (this.useOfUndo <= 24)
+		if (this.useOfUndo <= UNDO_USE_LIMIT)
 		{
 			this.UpdateUndoCost();
 		}
@@ -398,7 +398,7 @@ public class Make7 : MonoBehaviour
 		this.InitUndoData();
 		this.useOfHammer++;
 		this.CalculateCostOfHammer();
-		if (this.useOfHammer <= 24)
+		if (this.useOfHammer <= HAMMER_USE_LIMIT)
 		{
 			this.UpdateHammerCost();
 		}
@@ -480,7 +480,7 @@ public class Make7 : MonoBehaviour
 		this.blockManager.GetBlockInTrash(index);
 		this.useOfWastebasket++;
 		this.CalculateCostOfWastebasket();
-		if (this.useOfWastebasket <= 24)
+		if (this.useOfWastebasket <= WASTEBASKET_USE_LIMIT)
 		{
 			this.UpdateWasteBasketCost();
 		}
@@ -494,7 +494,7 @@ public class Make7 : MonoBehaviour
 	/// </summary>
 	private void CalculateCostOfWastebasket()
 	{
-		if (this.useOfWastebasket >= 24)
+		if (this.useOfWastebasket >= WASTEBASKET_USE_LIMIT)
 		{
 			this.costOfWastebasket = (int)(100f * Mathf.Pow(2f, 23f));
 		}
@@ -506,7 +506,7 @@ public class Make7 : MonoBehaviour
 
 	private void CalculateCostOfUndo()
 	{
-		if (this.useOfUndo >= 24)
+		if (this.useOfUndo >= UNDO_USE_LIMIT)
 		{
 			this.costOfUndo = (int)(100f * Mathf.Pow(2f, 23f));
 		}
@@ -518,7 +518,7 @@ public class Make7 : MonoBehaviour
 
 	private void CalculateCostOfHammer()
 	{
-		if (this.useOfHammer >= 24)
+		if (this.useOfHammer >= HAMMER_USE_LIMIT)
 		{
 			this.costOfHammer = (int)(100f * Mathf.Pow(2f, 23f));
 		}
@@ -757,7 +757,7 @@ public class Make7 : MonoBehaviour
 			float dragDistance = Vector2.Distance(this.touchBeginPos, this.cam.ScreenToWorldPoint(Input.mousePosition));
 			// The drag starts only after 0.3 world units of movement. Shorter moves count as a tap
 			// so rotation still works.
-			if (dragDistance >= 0.3f)
+			if (dragDistance >= BLOCK_MOVE_MIN_DISTANCE)
 			{
 				this.didEscapeFromRotateArea = true;
 				this.blockManager.RotateAreaSetActive(false);
@@ -848,7 +848,7 @@ public class Make7 : MonoBehaviour
 			}
 			// Groups smaller than three do not merge. The scan still advances, so single placed
 			// tiles are only checked once.
-			if (mao.Count < 3)
+			if (mao.Count < CAN_MERGE_MIN_COUNT)
 			{
 				i++;
 				continue;
@@ -892,9 +892,9 @@ public class Make7 : MonoBehaviour
 			this.board.UpdateBomb();
 			// A new bomb with countdown 7 appears on every fourth placement in bomb mode. The
 			// countdown of existing bombs is updated first.
-			if (this.rotationCount % 4 == 0)
+			if (this.rotationCount % CREATE_BOMB_TURN == 0)
 			{
-				this.board.CreateBomb(7);
+				this.board.CreateBomb(BOMB_COUNTDOWN);
 			}
 		}
 		// Zero placeable tiles means the board is full. That branch offers a resume or ends the
@@ -1073,9 +1073,9 @@ public class Make7 : MonoBehaviour
 		float tileMergeResultAniTime = 0f;
 		if (GameData.GameMode == GAME_MODE.NORMAL)
 		{
-			tileMergeAniTime1 = 0.2f;
-			tileMergeAniTime2 = 0.17f;
-			tileMergeResultAniTime = 0.43f;
+			tileMergeAniTime1 = TILE_MERGE_ANI_TIME_1;
+			tileMergeAniTime2 = TILE_MERGE_ANI_TIME_2;
+			tileMergeResultAniTime = TILE_MERGE_RESULT_ANI_TIME;
 		}
 		else if (GameData.GameMode == GAME_MODE.BLOCK3 || GameData.GameMode == GAME_MODE.BOMB)
 		{
@@ -1321,7 +1321,7 @@ public class Make7 : MonoBehaviour
 						// Each cleared neighbour adds its type value to the score directly,
 						// without popup or event. During a resume it adds nothing, so the freebie
 						// explosion gives no points.
-						this.currentScore += (int)btl[i].Type * 1;
+						this.currentScore += (int)btl[i].Type * SCORE_MULTIPLY;
 					}
 					ConstData.DIR dir = this.GetDirectionByPT(this.BOARD_SIZE.x, btl[0].PT, btl[i].PT);
 					seq.Insert(0.6f, btl[i].AnimateAfterExplode6(dir, 0f));
@@ -1457,7 +1457,7 @@ public class Make7 : MonoBehaviour
 				totalScore += chainScore * factorial;
 			}
 		}
-		return totalScore * 1;
+		return totalScore * SCORE_MULTIPLY;
 	}
 
 	public void ProcessEndGame()
@@ -2040,13 +2040,13 @@ public class Make7 : MonoBehaviour
 		// Difficulty counters only change after MEDIUM games. EASY and HARD games never move them.
 		if (this.currentDifficulty == DIFFICULTY.MEDIUM)
 		{
-			if (this.currentScore <= 350)
+			if (this.currentScore <= LOW_SCORE)
 			{
 				int count = blockData.lowerScoreCount + 1;
 				GameData.saveData.lowerScoreCount = count;
 				GameData.SaveBlock();
 			}
-			else if (this.currentScore > 2000)
+			else if (this.currentScore > HIGH_SCORE)
 			{
 				int count = blockData.higherScoreCount + 1;
 				GameData.saveData.higherScoreCount = count;
@@ -2265,7 +2265,7 @@ public class Make7 : MonoBehaviour
 		{
 			return;
 		}
-		if (this.StateElpSec - this.wastebasketAnimationTimeStamp < 6f)
+		if (this.StateElpSec - this.wastebasketAnimationTimeStamp < WASTEBASKET_ANIMATION_TIME)
 		{
 			return;
 		}
