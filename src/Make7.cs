@@ -500,7 +500,7 @@ public class Make7 : MonoBehaviour
 		}
 		else
 		{
-			this.costOfWastebasket = (int)(100f * Mathf.Pow(2f, (float)this.useOfWastebasket));
+			this.costOfWastebasket = (int)(100f * Mathf.Pow(2f, this.useOfWastebasket));
 		}
 	}
 
@@ -512,7 +512,7 @@ public class Make7 : MonoBehaviour
 		}
 		else
 		{
-			this.costOfUndo = (int)(100f * Mathf.Pow(2f, (float)this.useOfUndo));
+			this.costOfUndo = (int)(100f * Mathf.Pow(2f, this.useOfUndo));
 		}
 	}
 
@@ -524,7 +524,7 @@ public class Make7 : MonoBehaviour
 		}
 		else
 		{
-			this.costOfHammer = (int)(100f * Mathf.Pow(2f, (float)this.useOfHammer));
+			this.costOfHammer = (int)(100f * Mathf.Pow(2f, this.useOfHammer));
 		}
 	}
 
@@ -2076,27 +2076,27 @@ public class Make7 : MonoBehaviour
 		int result = 0;
 		if (this.currentScore <= 60)
 		{
-			result = (int)((float)this.currentScore * 0.35f);
+			result = (int)(this.currentScore * 0.35f);
 		}
 		else if (this.currentScore <= 100)
 		{
-			result = (int)((float)this.currentScore * 0.3f + 3f);
+			result = (int)(this.currentScore * 0.3f + 3f);
 		}
 		else if (this.currentScore <= 150)
 		{
-			result = (int)((float)this.currentScore * 0.25f + 8f);
+			result = (int)(this.currentScore * 0.25f + 8f);
 		}
 		else if (this.currentScore <= 350)
 		{
-			result = (int)((float)this.currentScore * 0.2f + 15f);
+			result = (int)(this.currentScore * 0.2f + 15f);
 		}
 		else if (this.currentScore <= 1000)
 		{
-			result = (int)((float)this.currentScore * 0.15f + 33f);
+			result = (int)(this.currentScore * 0.15f + 33f);
 		}
 		else
 		{
-			result = (int)((float)this.currentScore * 0.1f + 83f);
+			result = (int)(this.currentScore * 0.1f + 83f);
 		}
 		return result;
 	}
