@@ -596,7 +596,7 @@ public class Make7 : MonoBehaviour
 
 	protected virtual List<BoardTile> CheckTargetBoardTile(Block b)
 	{
-		List<BoardTile> list = new List<BoardTile>();
+		List<BoardTile> targetTiles = new List<BoardTile>();
 		// Every block tile must land on a distinct placeable board tile. Any miss rejects the
 		// whole placement.
 		for (int i = 0; i < this.selectedBlock.Tiles.Count; i++)
@@ -610,13 +610,13 @@ public class Make7 : MonoBehaviour
 			{
 				return null;
 			}
-			list.Add(tileByPos);
+			targetTiles.Add(tileByPos);
 		}
-		if (this.selectedBlock.Tiles.Count != list.Count)
+		if (this.selectedBlock.Tiles.Count != targetTiles.Count)
 		{
 			return null;
 		}
-		return list;
+		return targetTiles;
 	}
 
 	private Wastebasket CheckWasteBasketArea()
@@ -633,10 +633,10 @@ public class Make7 : MonoBehaviour
 				}
 				if (raycastHit.collider.name == "Wastebasket")
 				{
-					Wastebasket component = raycastHit.transform.GetComponent<Wastebasket>();
-					if (component != null)
+					Wastebasket hitWastebasket = raycastHit.transform.GetComponent<Wastebasket>();
+					if (hitWastebasket != null)
 					{
-						return component;
+						return hitWastebasket;
 					}
 					return null;
 				}
@@ -663,8 +663,8 @@ public class Make7 : MonoBehaviour
 		{
 			this.tapTutorial.SetActive = false;
 		}
-		Wastebasket wastebasket = this.CheckWasteBasketArea();
-		if (wastebasket != null)
+		Wastebasket hitWastebasket = this.CheckWasteBasketArea();
+		if (hitWastebasket != null)
 		{
 			// Coins are checked and spent before the discard. With too few coins the block returns
 			// to its slot and the store opens.
@@ -734,11 +734,11 @@ public class Make7 : MonoBehaviour
 			this.didEscapeFromRotateArea = false;
 			this.blockManager.RotateAreaSetActive(true);
 			Bounds renderBound = Scene.GetRenderBound(this.selectedBlock.gameObject);
-			Vector3 waseColliderSize = this.wastebasket.wasteColliderSize;
+			Vector3 baseColliderSize = this.wastebasket.wasteColliderSize;
 			// The wastebasket hit box is widened by part of the block's size, so dropping a large
 			// block near its edge still counts.
 			Vector3 colliderPadding = new Vector3(renderBound.extents.x * 0.7f, renderBound.extents.y * 0.2f, 1f);
-			this.wastebasket.SetColliderSize(waseColliderSize + colliderPadding);
+			this.wastebasket.SetColliderSize(baseColliderSize + colliderPadding);
 		}
 	}
 
@@ -774,16 +774,16 @@ public class Make7 : MonoBehaviour
 		Vector3 selectedBlockPickUpPos = this.GetSelectedBlockPickUpPos();
 		this.selectedBlock.transform.position = selectedBlockPickUpPos;
 		this.board.HideAllShadows();
-		List<BoardTile> list = this.CheckTargetBoardTile(this.selectedBlock);
-		if (list != null)
+		List<BoardTile> targetTiles = this.CheckTargetBoardTile(this.selectedBlock);
+		if (targetTiles != null)
 		{
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < targetTiles.Count; i++)
 			{
-				list[i].ShowShadow(this.selectedBlock.Tiles[i]);
+				targetTiles[i].ShowShadow(this.selectedBlock.Tiles[i]);
 			}
 		}
-		Wastebasket wastebasket = this.CheckWasteBasketArea();
-		if (wastebasket != null)
+		Wastebasket hitWastebasket = this.CheckWasteBasketArea();
+		if (hitWastebasket != null)
 		{
 			this.selectedBlock.SetTilesAlpha(0.5f);
 			this.selectedBlock.transform.localScale = Vector3.one * this.selectedBlock.scale * 0.5f;
@@ -1595,12 +1595,12 @@ public class Make7 : MonoBehaviour
 		this.seq.Append(HOTween.To(this.blockManager.CurrentBlock.transform, 0.5f, parms));
 		parms = new TweenParms().Prop("localScale", Vector3.one * this.blockManager.CurrentBlock.scale * 0.5f).Ease(EaseType.EaseOutQuad);
 		this.seq.Insert(0f, HOTween.To(this.blockManager.CurrentBlock.transform, 0.5f, parms));
-		float d = 0.22f;
+		float dumpDelay = 0.22f;
 		this.seq.InsertCallback(0.3f, delegate
 		{
 			this.wastebasket.AnimateOpen();
 		});
-		this.seq.InsertCallback(0.3f + d, delegate
+		this.seq.InsertCallback(0.3f + dumpDelay, delegate
 		{
 			this.blockManager.CurrentBlock.SetTilesAlpha(0.5f);
 			this.wastebasket.StopAnimation();
