@@ -857,7 +857,7 @@ public class Make7 : MonoBehaviour
 			// Combo is zero-based: the first merge of a placement is combo 0 and shows no combo
 			// popup, while the second merge is combo 1.
 			int combo = mergedInfos.Count - 1;
-			int groupBombCount = this.IsHaveBombTileCount(mao);
+			int groupBombCount = this.GetBombTileCount(mao);
 			explosionBombCount += groupBombCount;
 			// Only this group's bombs are added: with two bomb-bearing groups of 1 and 2 bombs,
 			// the saved total grows by 1 and then by 2.
@@ -1747,7 +1747,6 @@ public class Make7 : MonoBehaviour
 			if (dir == ConstData.DIR.MAX)
 			{
 				Make7.MergedOrder temp = mo[i - 1];
-				temp = mo[i - 1];
 				mo[i - 1] = mo[i - 2];
 				mo[i - 2] = temp;
 			}
@@ -2387,7 +2386,7 @@ public class Make7 : MonoBehaviour
 		this.board.BlinkBoard(false, bt);
 	}
 
-	private int IsHaveBombTileCount(List<Make7.MergedOrder> list)
+	private int GetBombTileCount(List<Make7.MergedOrder> list)
 	{
 		int count = 0;
 		for (int i = 0; i < list.Count; i++)
