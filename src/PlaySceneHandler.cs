@@ -231,7 +231,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		// The position is reset before measuring, so the bounds are not offset by the previous
 		// placement.
 		board.gameObject.transform.localPosition = Vector3.zero;
-		var size = Scene.GetBound(board.gameObject);
+		var bounds = Scene.GetBound(board.gameObject);
 		var lb = cam.camera.ViewportToWorldPoint(new Vector3(0, 0, cam.camera.nearClipPlane));
 		var rt = cam.camera.ViewportToWorldPoint(new Vector3(1, 1, cam.camera.nearClipPlane));
 		float coreY = (rt.y + lb.y) / 2;
@@ -246,7 +246,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		
 		// The vertical centre of the span between the board top and the lower edge of the rotate
 		// area is placed on coreY.
-		board.gameObject.transform.localPosition = new Vector3(0, coreY - (size.max.y + (rotateArea.position.y - rotateArea.localScale.y * 0.868f)) / 2, 0);
+		board.gameObject.transform.localPosition = new Vector3(0, coreY - (bounds.max.y + (rotateArea.position.y - rotateArea.localScale.y * 0.868f)) / 2, 0);
 		make7.bandLucky7.gameObject.transform.localPosition = new Vector3(board.gameObject.transform.localPosition.x,
 				board.gameObject.transform.localPosition.y, -1);
 	}
@@ -318,18 +318,18 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	private void OnClickSize()
 	{
 		Scene.QueuePopup("BoardSizePopup", null, result=> {			
-			string board = (string)result;
+			string size = (string)result;
 
 			// Any other string keeps the current size, but the game is still reset and restarted.
-			if(board == "3")
+			if(size == "3")
 			{
 				make7.BOARD_SIZE = new Point(3,3);
 			}
-			else if(board == "4")
+			else if(size == "4")
 			{
 				make7.BOARD_SIZE = new Point(4,4);
 			}
-			else if(board == "5")
+			else if(size == "5")
 			{
 				make7.BOARD_SIZE = new Point(5,5);
 			}
@@ -347,7 +347,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		{
 			// Only classic mode charges coins for the wastebasket. The other modes just toggle its
 			// message.
-			if((int)GameData.GameMode == 0)
+			if(GameData.GameMode == GAME_MODE.NORMAL)
 			{
 				int cost = make7.GetWastebasketCost();
 				// When coins are short, the store opens and no coins are deducted.
@@ -498,11 +498,11 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		}
 	}
 	
-	private void ResetHammer (object obj) 
+	private void ResetHammer (object tile) 
 	{
 		// Restores the background colour that OnClickHammer uses for the non-hammer state.
 		hammerBg.color = new Color(52/255.0f,58/255.0f,80/255.0f, 1.0f);
-		make7.ResetHammer ((BoardTile)obj);
+		make7.ResetHammer ((BoardTile)tile);
 	}
 	
 	private void OnCloseRandomBoxPopup(object box) {
@@ -627,7 +627,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	{
 		int bestScore = 0;
 		// Mode 0 is the classic mode, matching the index used by UpdateGameUI.
-		if((int)GameData.GameMode == 0) 
+		if(GameData.GameMode == GAME_MODE.NORMAL) 
 		{
 			bestScore = GameData.BlockNormalMode.bestScore;
 		}
