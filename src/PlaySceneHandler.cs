@@ -119,7 +119,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		
 		// param must be a boxed int of 0, 1 or 2, the GAME_MODE value; any other boxed type throws
 		// on this cast.
-		if((int)param == 2 && PlayerPrefs.GetInt(FIRST_BOMBROTATION, 0) == 0) {
+		if((GAME_MODE)(int)param == GAME_MODE.BOMB && PlayerPrefs.GetInt(FIRST_BOMBROTATION, 0) == 0) {
 			Scene.QueuePopup ("BombTutorialPopup", null, (result)=> {
 				PlayerPrefs.SetInt(FIRST_BOMBROTATION, 1);
 				PlayerPrefs.Save ();
@@ -139,18 +139,18 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		
 		// A saved board for the current mode resumes that game; with no saved board a new game
 		// starts.
-		if((int)param == 0) {
+		if((GAME_MODE)(int)param == GAME_MODE.NORMAL) {
 			make7.BOARD_SIZE = new Point(3,3);
 		}
-		else if((int)param == 1) {
+		else if((GAME_MODE)(int)param == GAME_MODE.BLOCK3) {
 			make7.BOARD_SIZE = new Point(4,4); // 이미 설정 되어있다.
 		}
 
-		else if((int)param == 2) {
+		else if((GAME_MODE)(int)param == GAME_MODE.BOMB) {
 			make7.BOARD_SIZE = new Point(4,4); // 이미 설정 되어있다.
 		}
 
-		if((int)param == 0) {
+		if((GAME_MODE)(int)param == GAME_MODE.NORMAL) {
 			if(GameData.BlockNormalMode.savedBoard is object) {
 				make7.ContinueGame();
 			}
@@ -158,7 +158,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 				make7.NewGame();
 			}
 		}
-		else if((int)param == 1) {
+		else if((GAME_MODE)(int)param == GAME_MODE.BLOCK3) {
 			if(GameData.Block3Mode.savedBoard is object) {
 				make7.ContinueGame();
 			}
@@ -167,7 +167,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 			}
 		}
 
-        else if((int)param == 2) {
+        else if((GAME_MODE)(int)param == GAME_MODE.BOMB) {
 			if(GameData.BlockBombMode.savedBoard is object) {
 				make7.ContinueGame();
 			}
@@ -815,7 +815,6 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 				}
 			}
 		}
-		int padding = 10;
 		
 		int width = x2-x1+1;
 		int height = y2-y1+1;
