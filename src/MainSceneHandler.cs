@@ -317,12 +317,12 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
 	{
 		bool ret = false;
 		
-		string saveRewardStartKey 	= PlayerPrefs.GetString("REWARD_START", "NONE");
-		string saveTimeKey 			= PlayerPrefs.GetString("REWARD_TIME", "NONE");
+		string rewardStart 	= PlayerPrefs.GetString("REWARD_START", "NONE");
+		string rewardTime 			= PlayerPrefs.GetString("REWARD_TIME", "NONE");
 
 		// The first launch stores the start time. Only the reward popup writes REWARD_TIME, so
 		// until it does, the popup shows on every entry.
-		if(saveRewardStartKey.Equals("NONE")) // 첫 Kind Day Reward 발동
+		if(rewardStart.Equals("NONE")) // 첫 Kind Day Reward 발동
 		{			
 			PlayerPrefs.SetString("REWARD_START", DateTime.Now.ToString());
 			PlayerPrefs.Save();
@@ -335,7 +335,7 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
               	M7Alarm.RegisterDailyRewardAlarm();
           });
 		}
-		else if(saveTimeKey.Equals("NONE"))
+		else if(rewardTime.Equals("NONE"))
 		{
 			ret = true;
 			
@@ -350,14 +350,14 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
 		{
 			// Rewards run only during the first 7 whole days after REWARD_START. The saved strings
 			// use the current culture, so parsing can fail if the device locale changes.
-			TimeSpan t1 = DateTime.Now - DateTime.Parse(saveRewardStartKey);
-			if(t1.Days < 7)
+			TimeSpan sinceStart = DateTime.Now - DateTime.Parse(rewardStart);
+			if(sinceStart.Days < 7)
 			{
-				TimeSpan t2 = DateTime.Now - DateTime.Parse(saveTimeKey);
+				TimeSpan sinceReward = DateTime.Now - DateTime.Parse(rewardTime);
 				
 				// Needs at least 24 hours since the last reward, not a new calendar day. E.g. a
 				// claim at 23:00 allows the next one at 23:00 the following day.
-				if(t2.Days > 0)
+				if(sinceReward.Days > 0)
 				{
 					ret = true;
 					
@@ -484,20 +484,20 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
 		
 		// The "new" badge shows from the first day seen and is hidden from the next calendar day
 		// on. The saved date string must parse with DateTime.Parse under the current culture.
-		string dateKey = PlayerPrefs.GetString(BLOCK3_NEW_ICON_KEY);
-		if(string.IsNullOrEmpty(dateKey)) {
+		string savedDate = PlayerPrefs.GetString(BLOCK3_NEW_ICON_KEY);
+		if(string.IsNullOrEmpty(savedDate)) {
 			block3NewIcon.SetActive(true);
 			string saveToday = DateTime.Today.ToString("yyyy/MM/dd");
 			PlayerPrefs.SetString(BLOCK3_NEW_ICON_KEY, saveToday);
 			PlayerPrefs.Save();
 		}
 		else {
-			DateTime latestDay = DateTime.Parse(dateKey);
+			DateTime latestDay = DateTime.Parse(savedDate);
 			
-			TimeSpan t1 = DateTime.Today - latestDay;
+			TimeSpan elapsed = DateTime.Today - latestDay;
 			// Whole days between midnights, so the badge stays visible for the rest of the first
 			// day.
-			if(1 <= t1.Days) {
+			if(1 <= elapsed.Days) {
 				block3NewIcon.SetActive(false);
 			}
 			else {
@@ -507,18 +507,18 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene {
 
 		unlockBombRotation.SetActive(!(DataContainer<Data.Root>.Data.gameData.record.isUnLockBomb));
 		
-		dateKey = PlayerPrefs.GetString(BOMBROTATION_NEW_ICON_KEY);
-		if(string.IsNullOrEmpty(dateKey)) {
+		savedDate = PlayerPrefs.GetString(BOMBROTATION_NEW_ICON_KEY);
+		if(string.IsNullOrEmpty(savedDate)) {
 			bombRotationIcon.SetActive(true);
 			string saveToday = DateTime.Today.ToString("yyyy/MM/dd");
 			PlayerPrefs.SetString(BOMBROTATION_NEW_ICON_KEY, saveToday);
 			PlayerPrefs.Save();
 		}
 		else {
-			DateTime latestDay = DateTime.Parse(dateKey);
+			DateTime latestDay = DateTime.Parse(savedDate);
 			
-			TimeSpan t1 = DateTime.Today - latestDay;
-			if(1 <= t1.Days) {
+			TimeSpan elapsed = DateTime.Today - latestDay;
+			if(1 <= elapsed.Days) {
 				bombRotationIcon.SetActive(false);
 			}
 			else {
