@@ -19,12 +19,10 @@ public static class CommonFunc
         }
         float addLength = BMTool.ConvertMillimeterToWorldLength(cam, _offsetMilli);
 
-        float bannerHeight = 0;
-        bannerHeight = AdManagerV3.GetBannerHeightInPixel();
+        float bannerPixels = AdManagerV3.GetBannerHeightInPixel();
 		// The banner's pixel height plus a margin given in millimetres, both turned into world
 		// units.
-		float resultBannerHeight = BMTool.ConvertPixelToWorldLength(cam, bannerHeight) + addLength;
-		return resultBannerHeight;
+		return BMTool.ConvertPixelToWorldLength(cam, bannerPixels) + addLength;
     }
 
     /// <summary>
@@ -38,7 +36,7 @@ public static class CommonFunc
 
         float usableHeight = extents.height;
         float usableWidth = extents.width;
-        if ((int)GameData.GameMode == (int)GAME_MODE.BOMB)
+        if (GameData.GameMode == GAME_MODE.BOMB)
         {
             // Bomb mode keeps 10% of the width as a margin.
             usableWidth = extents.width * 0.9f;
