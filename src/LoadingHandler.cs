@@ -21,18 +21,18 @@ public class LoadingHandler : MonoBehaviour
 	{
 		var tex = renderer.sharedMaterial.mainTexture;
 		var windowRect = cam.ScreenExtents;
-		float wws_r = (float)tex.width / (float)tex.height;
-		float wndratio = windowRect.width / windowRect.height;
+		float texRatio = (float)tex.width / tex.height;
+		float windowRatio = windowRect.width / windowRect.height;
 		
 		// Scales to cover the screen and keep the texture aspect; the wider side overflows, e.g.
 		// 2:1 art on 1.5:1 height 10 gives 20 x 10.
-		if(wws_r > wndratio)
+		if(texRatio > windowRatio)
 		{
-			transform.localScale = new Vector3(windowRect.height * wws_r , windowRect.height, 1);
+			transform.localScale = new Vector3(windowRect.height * texRatio , windowRect.height, 1);
 		}
 		else
 		{
-			transform.localScale = new Vector3(windowRect.width, windowRect.width / wws_r, 1);
+			transform.localScale = new Vector3(windowRect.width, windowRect.width / texRatio, 1);
 		}
 	}
 }
