@@ -132,12 +132,12 @@ public class RandomBoxManager : MonoBehaviour {
         string finalSeenTime = PlayerPrefs.GetString("RANDOM_BOX_FINAL_DATE", System.DateTime.Now.ToString());
         Debug.Log(finalSeenTime);
 
-        var elapsedTime = System.DateTime.Now - System.DateTime.Parse(finalSeenTime);
+        var sinceFinalSeen = System.DateTime.Now - System.DateTime.Parse(finalSeenTime);
 
-        if (elapsedTime.Days > 0)
+        if (sinceFinalSeen.Days > 0)
             PlayerPrefs.SetInt("RANDOM_BOXES_SEEN", 0);
 
-        if (elapsedTime.Days > 0 || !PlayerPrefs.HasKey("RANDOM_BOX_FINAL_DATE"))
+        if (sinceFinalSeen.Days > 0 || !PlayerPrefs.HasKey("RANDOM_BOX_FINAL_DATE"))
             PlayerPrefs.SetString("RANDOM_BOX_FINAL_DATE", System.DateTime.Now.ToString());
     }
 }
