@@ -78,7 +78,7 @@ public static class M7Alarm {
 
 		// 오후 6시에 알림을 줍니다.
 		if (now.Hours < DAILY_ALARM_HOUR) {
-			for (int day = 0; day < 5; day++) {
+			for (int day = 0; day < DAILY_ALARM_DAYS; day++) {
 				int n = Random.Range(0, texts.Length);
 
 				string title = "Make7! Hexa Puzzle";
