@@ -141,10 +141,10 @@ public class Director : MonoBehaviour
     /// pushMessages is replaced on each arrival, and set to null when
     /// ControlCenter.IsMessageArrived is false.
     /// </summary>
-    private void OnPushMessageArrived(ControlCenter.Msg[] msg)
+    private void OnPushMessageArrived(ControlCenter.Msg[] messages)
     {
         if(ControlCenter.IsMessageArrived)
-            pushMessages = new List<ControlCenter.Msg>(msg);
+            pushMessages = new List<ControlCenter.Msg>(messages);
         else
             pushMessages = null;
     }

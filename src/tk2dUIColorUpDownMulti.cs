@@ -20,13 +20,13 @@ public class tk2dUIColorUpDownMulti : MonoBehaviour
 
     private void OnDown(tk2dUIItem item)
     {
-        foreach (tk2dUIColorUpDownItem up in upDownItems)
-            up.Down();
+        foreach (tk2dUIColorUpDownItem upDownItem in upDownItems)
+            upDownItem.Down();
     }
 
     private void OnUp(tk2dUIItem item)
     {
-        foreach (tk2dUIColorUpDownItem up in upDownItems)
-            up.Up();
+        foreach (tk2dUIColorUpDownItem upDownItem in upDownItems)
+            upDownItem.Up();
     }
 }
