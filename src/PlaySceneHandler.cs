@@ -626,7 +626,6 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	private void OnUpdateBestScore(bool isAnimation = true)
 	{
 		int bestScore = 0;
-		// Mode 0 is the classic mode, matching the index used by UpdateGameUI.
 		if(GameData.GameMode == GAME_MODE.NORMAL) 
 		{
 			bestScore = GameData.BlockNormalMode.bestScore;
