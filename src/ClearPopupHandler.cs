@@ -177,17 +177,17 @@ public class ClearPopupHandler : BaseClearPopup, IHandlerBase, IPopupWnd
 	void UpdateInfoCoin(int coins = 0)
 	{
 		BMSoundHelper.Play("coin");
-		int cc = 0;
+		int shownCoins = 0;
 		if(coins == 0)
 		{
-			cc = coin;
+			shownCoins = coin;
 		}
 		else
 		{
-			cc = coins;
+			shownCoins = coins;
 		}
-		coinText.GetComponent<CountAnimation>().Do(cc, 1.3f, false, string.Empty, "F0");
-		coinText.text = cc + "";
+		coinText.GetComponent<CountAnimation>().Do(shownCoins, 1.3f, false, string.Empty, "F0");
+		coinText.text = shownCoins + "";
 	}
 
 	/// <summary>
@@ -236,9 +236,8 @@ public class ClearPopupHandler : BaseClearPopup, IHandlerBase, IPopupWnd
 					Wallet.Gain("coin", coin, "rewardcoin2x");
 					coin2X.gameObject.SetActive(false);
 					resume.gameObject.SetActive(false);
-					int cc = coin * 2;
 
-					UpdateInfoCoin(cc);
+					UpdateInfoCoin(coin * 2);
 
 					// Restores the layout used when no video is available.
 					retry.transform.Find("Bg").GetComponent<AnimateScaleUpAndDown>().enabled = true;
@@ -275,12 +274,12 @@ public class ClearPopupHandler : BaseClearPopup, IHandlerBase, IPopupWnd
 		
 		// Result 1 shows a notice and asks for permission first; result 2 captures the screen
 		// right away.
-		var permision = NativeInterface.HasPermission("android.permission.WRITE_EXTERNAL_STORAGE");
-		if(permision == 1)
+		var permission = NativeInterface.HasPermission("android.permission.WRITE_EXTERNAL_STORAGE");
+		if(permission == 1)
 		{
 			Scene.ShowPopup("SharedNoticePopup", null, CallbackShare);
 		}
-		else if(permision == 2)
+		else if(permission == 2)
 		{
 			// Locks only if not already locked, so a single Unlock in CoMergeShareImage releases
 			// it.
@@ -315,21 +314,21 @@ public class ClearPopupHandler : BaseClearPopup, IHandlerBase, IPopupWnd
 	/// Receives the captured board texture from the capture step, writes the score into the share
 	/// text and commits the mesh before rendering.
 	/// </summary>
-	void MakeShareImage(object obj)
+	void MakeShareImage(object boardTexture)
 	{
 		shareScoreText.text = string.Format("{0}", currentScore);
 		shareScoreText.Commit();
 		
-		StartCoroutine(CoMergeShareImage(obj));
+		StartCoroutine(CoMergeShareImage(boardTexture));
 	}
 	
-	IEnumerator CoMergeShareImage(object obj)
+	IEnumerator CoMergeShareImage(object boardTexture)
 	{
 		// The short wait lets the committed text and board texture appear before the render camera
 		// captures them.
 		yield return new WaitForSeconds(0.1f);
 		
-		shareBoardImage.renderer.material.mainTexture = (Texture2D) obj;
+		shareBoardImage.renderer.material.mainTexture = (Texture2D) boardTexture;
 		renderTextureCamera.gameObject.SetActive(true);
 		Texture2D texture = renderTextureCamera.BuildTexture2D();
 		// On this early exit the render camera is turned off and the scene unlocked, as below.
@@ -361,8 +360,7 @@ public class ClearPopupHandler : BaseClearPopup, IHandlerBase, IPopupWnd
 	{
 		// Range with int bounds excludes the maximum, so this returns 0 to 3; sprites 4 and 5 are
 		// reserved for best score and bomb mode.
-		var random = UnityEngine.Random.Range(0, 4);
-		return messageSprites[random];
+		return messageSprites[UnityEngine.Random.Range(0, 4)];
 	}
 
 	bool IsBestScore()
