@@ -33,16 +33,16 @@ public class DailyRewardPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
         PlayerPrefs.SetString("REWARD_CHECK", "OK");
         PlayerPrefs.Save();
         
-        string time1 = PlayerPrefs.GetString("REWARD_START", "NONE");
-        string time2 = PlayerPrefs.GetString("REWARD_TIME", "NONE");
+        string startTime = PlayerPrefs.GetString("REWARD_START", "NONE");
+        string rewardTime = PlayerPrefs.GetString("REWARD_TIME", "NONE");
 
         coloredPapaer.SetActive(false);
 
         //처음
-        if (time2.Equals("NONE"))
+        if (rewardTime.Equals("NONE"))
         {
 
-            PlayerPrefs.SetString("REWARD_TIME", time1);
+            PlayerPrefs.SetString("REWARD_TIME", startTime);
             PlayerPrefs.Save();
 
             PlayerPrefs.SetString("REWARD_0", "REWARD");
@@ -57,16 +57,16 @@ public class DailyRewardPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
             
 
             // Days elapsed since the start. For example, a start three days and a few hours ago
-            // gives sp.Days = 3, so slots 0 to 3 are walked.
-            TimeSpan sp = DateTime.Now - DateTime.Parse(time1);
-            // The loop stops at the last of the seven slots when sp.Days is 7 or more.
-            for (int i = 0; i < sp.Days + 1 && i < daily.Length; ++i)
+            // gives elapsed.Days = 3, so slots 0 to 3 are walked.
+            TimeSpan elapsed = DateTime.Now - DateTime.Parse(startTime);
+            // The loop stops at the last of the seven slots when elapsed.Days is 7 or more.
+            for (int i = 0; i < elapsed.Days + 1 && i < daily.Length; ++i)
             {
                 //데이터 없음
                 if (PlayerPrefs.GetString("REWARD_" + i, "NONE").Equals("NONE"))
                 {
                     //체크인
-                    if (i == sp.Days)
+                    if (i == elapsed.Days)
                     {
                         PlayerPrefs.SetString("REWARD_TIME", DateTime.Now.ToString());
                         PlayerPrefs.SetString("REWARD_" + i, "REWARD");
