@@ -122,7 +122,7 @@ public class RandomBoxPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 		// Counts the claim now being offered. For example, stored 2 gives claim 3, so progressLeft
 		// is 2.
 		currentRewardsClaimed = PlayerPrefs.GetInt("RANDOM_BOXES_OPENED") + 1;
-		progressLeft = (-currentRewardsClaimed) + 5;
+		progressLeft = 5 - currentRewardsClaimed;
 		popupDescription.text = "Watch an ad for extra coins";
 
 		if (currentRewardsClaimed > 1)
