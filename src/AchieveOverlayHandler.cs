@@ -9,7 +9,7 @@ public class AchieveOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 	[SerializeField] Camera cam;
 	[SerializeField] GameObject curtain;
 	public GameObject achieve;
-	static Action<bool> ajd = null;
+	static Action<bool> authCallback = null;
 
 	public void DoDataExchange()
 	{
@@ -46,8 +46,8 @@ public class AchieveOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 										{
 											PriveLio.SocialInfoReporter.SyncAchievements();
 											PriveLio.Context.SocialPlatformBase.ShowAchievementsUI();
-											// ajd is never assigned here, so this passes null.
-											PriveLio.Context.SocialPlatformBase.Authenticate(ajd);
+											// authCallback is never assigned here, so this passes null.
+											PriveLio.Context.SocialPlatformBase.Authenticate(authCallback);
 										}
 										else
 										{
