@@ -69,15 +69,15 @@ public static class AchievementHandler
     /// </summary>
     private static void ReportAchievements(List<int> indices)
     {
-        bool complete = false;
+        bool anyCompleted = false;
         for(int i = 0; i < indices.Count; ++i)
         {
             if(ReportAchievement(indices[i], false))
             {
-                complete = true;
+                anyCompleted = true;
             }
         }
-        if (complete && OnAchiementCompleted != null)
+        if (anyCompleted && OnAchiementCompleted != null)
         {
             OnAchiementCompleted();
         }
@@ -173,12 +173,12 @@ public static class AchievementHandler
         int index	= target - 2;
         
         List<int> ids = new List<int>();
-        int[] count = GameData.BlockNormalMode.makeCount;
+        int[] makeCounts = GameData.BlockNormalMode.makeCount;
 
         // Counts come from BlockNormalMode whatever the current mode is.
         for ( int i = 0 ; i < 3 ; ++i )
         {
-            if ( count[ index ] >= Mathf.Pow( /*needCount*/10, i + 1/*1, 2, 3*/ ) )
+            if ( makeCounts[ index ] >= Mathf.Pow( /*needCount*/10, i + 1/*1, 2, 3*/ ) )
                 ids.Add( startID + ( index * 3 ) + i );
         }
         
@@ -291,9 +291,9 @@ public static class AchievementHandler
         {
             // Parsing relies on the "yyyy/MM/dd" string written above being readable under the
             // current culture.
-            System.DateTime lastTimeCompleteTheGame = System.DateTime.Parse(lastDateDataStr);
+            System.DateTime savedDate = System.DateTime.Parse(lastDateDataStr);
             
-            System.TimeSpan diffTime = System.DateTime.Today - lastTimeCompleteTheGame;
+            System.TimeSpan diffTime = System.DateTime.Today - savedDate;
             if (diffTime.Days <= 7 && GameData.BlockNormalMode.bestScore >= 7000 && GameData.Block3Mode.bestScore >= 7000 && GameData.BlockBombMode.bestScore >= 7000)
             {
                 ReportAchievement(65);
