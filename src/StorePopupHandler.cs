@@ -269,9 +269,9 @@ public class StorePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
 	void CheckVideoAd()
 	{
-		bool videoAdIcon = IsAvailableVideoAd();
-		PriveLio.Diagnostics.Debugger.Log("StorePopupHandler.OnEnterPopup vadAvail : " + videoAdIcon );
-		items[items.Length - 2].gameObject.SetActive(videoAdIcon);
+		bool isVideoAdAvailable = IsAvailableVideoAd();
+		PriveLio.Diagnostics.Debugger.Log("StorePopupHandler.OnEnterPopup vadAvail : " + isVideoAdAvailable );
+		items[items.Length - 2].gameObject.SetActive(isVideoAdAvailable);
 	}
 
 	/// <summary>
