@@ -11,7 +11,7 @@ using PriveLio.Diagnostics;
 /// </summary>
 public static class AchievementHandler
 {
-	public static System.Action OnAchiementCompleted;
+	public static System.Action OnAchievementCompleted;
 	
 	/// <summary>
 	/// Picks the leaderboard by game mode. With any other mode the score stays -1 and the id null,
@@ -54,9 +54,9 @@ public static class AchievementHandler
         {
             SocialInfoReporter.ReportProgress(100, id);
             SaveCompletedKey(completedKey);
-            if (withCallback && OnAchiementCompleted != null)
+            if (withCallback && OnAchievementCompleted != null)
             {
-                OnAchiementCompleted();
+                OnAchievementCompleted();
             }
             return true;
         }
@@ -64,7 +64,7 @@ public static class AchievementHandler
     }
     
     /// <summary>
-    /// Reports every index in the list but raises OnAchiementCompleted at most once, and only if at
+    /// Reports every index in the list but raises OnAchievementCompleted at most once, and only if at
     /// least one of them was newly completed.
     /// </summary>
     private static void ReportAchievements(List<int> indices)
@@ -77,9 +77,9 @@ public static class AchievementHandler
                 anyCompleted = true;
             }
         }
-        if (anyCompleted && OnAchiementCompleted != null)
+        if (anyCompleted && OnAchievementCompleted != null)
         {
-            OnAchiementCompleted();
+            OnAchievementCompleted();
         }
     }
     

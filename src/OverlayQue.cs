@@ -7,12 +7,12 @@ using UnityEngine;
 /// </summary>
 public static class OverlayQue
 {
-    private class OverlayIInfo
+    private class OverlayInfo
     {
         public string name;
         public object param;
 
-        public OverlayIInfo(string _name, object _param)
+        public OverlayInfo(string _name, object _param)
         {
             name = _name;
             param = _param;
@@ -21,7 +21,7 @@ public static class OverlayQue
 
     public static bool isOpenedOverlay = false;
 
-    private static List<OverlayIInfo> overlayInfos = new List<OverlayIInfo>();
+    private static List<OverlayInfo> overlayInfos = new List<OverlayInfo>();
     public static event System.Action<bool, string> onOverlayAction;
 
     public static bool available = true;
@@ -31,12 +31,12 @@ public static class OverlayQue
     /// </summary>
     public static void ResetOverlays()
     {
-        overlayInfos = new List<OverlayIInfo>();
+        overlayInfos = new List<OverlayInfo>();
     }
 
     public static void Add(string overlayName, object param=null)
     {
-        overlayInfos.Add(new OverlayIInfo(overlayName, param));
+        overlayInfos.Add(new OverlayInfo(overlayName, param));
     }
 
     /// <summary>

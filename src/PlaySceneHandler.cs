@@ -104,7 +104,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		Make7.OnUpdateHammerButton += ChangeHammerButtonState;
 		Make7.OnUpdateUndoCost += OnUpdateUndoCost;
 		Make7.OnUpdateHammerCost += OnUpdateHammerCost;
-		AchievementHandler.OnAchiementCompleted += OnAchievementCompleted;
+		AchievementHandler.OnAchievementCompleted += OnAchievementCompleted;
 		board.onChangeBoard += UpdatePosition;
 		if (BMSoundHelper.IsPlaying("bgm") == false) {
 			BMSoundHelper.PlayBGM("bgm", 0, true, true);
@@ -211,7 +211,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		Make7.OnUpdateHammerButton -= ChangeHammerButtonState;
 		Make7.OnUpdateUndoCost -= OnUpdateUndoCost;
 		Make7.OnUpdateHammerCost -= OnUpdateHammerCost;
-		AchievementHandler.OnAchiementCompleted -= OnAchievementCompleted;
+		AchievementHandler.OnAchievementCompleted -= OnAchievementCompleted;
 		// Static subscriptions are removed first, so no callback reaches this handler after it has
 		// left the scene.
 		make7.DeleteEvent();
@@ -560,7 +560,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		currentScoreLabel.text = score.ToString();
 	}
 	
-	private void OnUpdateItemCose(tk2dTextMesh[] costLabel, int cost)
+	private void OnUpdateItemCost(tk2dTextMesh[] costLabel, int cost)
 	{
 		var cnt = cost.ToString().Length;
 		
@@ -586,7 +586,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	
 	private void OnUpdateWasteBasketCost(int cost)
 	{
-		OnUpdateItemCose (currentWastebasketCostLabel, cost);
+		OnUpdateItemCost (currentWastebasketCostLabel, cost);
 	}
 	
 	private void OnUpdateCoin(bool isSound, bool isBlink = false, bool isAnimation = true)
@@ -655,12 +655,12 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	
 	private void OnUpdateUndoCost(int cost)
 	{
-		OnUpdateItemCose (currentUndoCostLabel, cost);
+		OnUpdateItemCost (currentUndoCostLabel, cost);
 	}
 	
 	private void OnUpdateHammerCost(int cost)
 	{
-		OnUpdateItemCose (currentHammerCostLabel, cost);
+		OnUpdateItemCost (currentHammerCostLabel, cost);
 	}
 	
 	private void ActPausedPopupClosed(PAUSED_CLOSE_TYPE type)
@@ -752,10 +752,10 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	
 	private void CaptureScene() 
 	{
-		StartCoroutine(CoCaptueBoard());
+		StartCoroutine(CoCaptureBoard());
 	}
 	
-	private IEnumerator CoCaptueBoard()
+	private IEnumerator CoCaptureBoard()
 	{
 		// Waits briefly before the camera renders, so the board reflects the latest frame.
 		yield return new WaitForSeconds(0.1f);
