@@ -644,9 +644,9 @@ public class Board : MonoBehaviour
 		
 		int _boardCols = Size.x / 2 + 1;
 		// Size.x = 2*cols-1, so this recovers the configured column count: Size.x 9 gives 9/2+1 =
-		// 5, which is odd, so _isEvenBoard is true. The flag follows the row offsets chosen in
+		// 5, which is odd, so _isOddBoard is true. The flag follows the row offsets chosen in
 		// CalcTilePosition.
-		bool _isEvenBoard = _boardCols % 2 != 0 ? true : false;
+		bool _isOddBoard = _boardCols % 2 != 0;
 		
 		switch (_dir)
 		{
@@ -654,14 +654,14 @@ public class Board : MonoBehaviour
 				
 				if (_bt.PT.y % 2 == 0)
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y + 1);
 					else
 						_nbt = GetTile(_bt.PT.x + 1, _bt.PT.y + 1);
 				}
 				else
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x + 1, _bt.PT.y + 1);
 					else
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y + 1);
@@ -679,14 +679,14 @@ public class Board : MonoBehaviour
 				
 				if (_bt.PT.y % 2 == 0)
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y - 1);
 					else
 						_nbt = GetTile(_bt.PT.x + 1, _bt.PT.y - 1);
 				}
 				else
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x + 1, _bt.PT.y - 1);
 					else
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y - 1);
@@ -698,14 +698,14 @@ public class Board : MonoBehaviour
 				
 				if (_bt.PT.y % 2 == 0)
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x - 1, _bt.PT.y - 1);
 					else
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y - 1);
 				}
 				else
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y - 1);
 					else
 						_nbt = GetTile(_bt.PT.x - 1, _bt.PT.y - 1);
@@ -723,14 +723,14 @@ public class Board : MonoBehaviour
 				
 				if (_bt.PT.y % 2 == 0)
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x - 1, _bt.PT.y + 1);
 					else
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y + 1);
 				}
 				else
 				{
-					if (_isEvenBoard)
+					if (_isOddBoard)
 						_nbt = GetTile(_bt.PT.x + 0, _bt.PT.y + 1);
 					else
 						_nbt = GetTile(_bt.PT.x - 1, _bt.PT.y + 1);
