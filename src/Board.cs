@@ -831,9 +831,9 @@ public class Board : MonoBehaviour
 		BoardTile selTile = null;
 		for (int i = 0; i < tiles.Count; i++)
 		{
-			Vector3 pos1 = new Vector3(pos.x, pos.y, 0);
-			Vector3 pos2 = new Vector3(tiles[i].transform.position.x, tiles[i].transform.position.y, 0);
-			float distance = Vector3.Distance(pos1, pos2);
+			Vector3 touchPos = new Vector3(pos.x, pos.y, 0);
+			Vector3 tilePos = new Vector3(tiles[i].transform.position.x, tiles[i].transform.position.y, 0);
+			float distance = Vector3.Distance(touchPos, tilePos);
 			// 0.8 is compared in world units, but tiles are scaled by boardRatio, so the effective
 			// pick radius changes with board scale. The first tile found within range wins.
 			if (distance <= 0.8f)
@@ -1011,18 +1011,18 @@ public class Board : MonoBehaviour
 			GameData.saveData.currentBlockId[i] = i;
 		}
 		
-		int index2 = 0;
+		int blockTileIndex = 0;
 		for (int i = 0; i < bList.Count; i++)
 		{
 			for (int j = 0; j < 2; j++)
 			{
 				// GetId selects the slot, so each block must have a distinct id below the slot
 				// count.
-				index2 = bList[i].GetId * 2 + j;
+				blockTileIndex = bList[i].GetId * 2 + j;
 				if (bList[i].Tiles.Count > j)
-					GameData.saveData.currentBlock[index2] = (int)bList[i].Tiles[j].Type;
+					GameData.saveData.currentBlock[blockTileIndex] = (int)bList[i].Tiles[j].Type;
 				else
-					GameData.saveData.currentBlock[index2] = 0;
+					GameData.saveData.currentBlock[blockTileIndex] = 0;
 			}
 			
 			GameData.saveData.currentBlockRot[bList[i].GetId] = bList[i].GetRotation;
@@ -1104,17 +1104,17 @@ public class Board : MonoBehaviour
 			GameData.saveData.prevBlockId[i] = i;
 		}
 		
-		int index2 = 0;
+		int blockTileIndex = 0;
 		for (int i = 0; i < bList.Count; i++)
 		{
 			for (int j = 0; j < 2; j++)
 			{
-				index2 = bList[i].GetId * 2 + j;
+				blockTileIndex = bList[i].GetId * 2 + j;
 				
 				if (bList[i].Tiles.Count >	j)
-					GameData.saveData.prevBlock[index2] = (int)bList[i].Tiles[j].Type;
+					GameData.saveData.prevBlock[blockTileIndex] = (int)bList[i].Tiles[j].Type;
 				else
-					GameData.saveData.prevBlock[index2] = 0;
+					GameData.saveData.prevBlock[blockTileIndex] = 0;
 			}
 			
 			GameData.saveData.prevBlockRot[bList[i].GetId] = bList[i].GetRotation;
