@@ -1149,14 +1149,14 @@ public class Board : MonoBehaviour
 			// This counts tiles whose type is non-negative, while the filled count depends on
 			// whether the tile image is visible. With no countable tiles, the division gives NaN
 			// or infinity.
-			if (tiles[i].Type >= 0)
+			if (tiles[i].Type >= Tile.TYPE.EMPTY)
 				placeableCount++;
 
 			if (tiles[i].tileImg.gameObject.activeSelf == true)
 				placeCount++;
 		}
 
-		fillRate = (float)placeCount / (float)placeableCount * 100;
+		fillRate = (float)placeCount / placeableCount * 100;
 
 		return fillRate;
 	}
