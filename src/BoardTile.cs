@@ -128,42 +128,42 @@ public class BoardTile : Tile
 			this.pad_LD.gameObject.SetActive(_active);
 			// Type 0 has no colour entry; colours are indexed from Type 1, so colour = colors[Type
 			// - 1].
-			if(Type != 0)
+			if(Type != TYPE.EMPTY)
 			{
 				pad_LD.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 			}
 			break;
 		case ConstData.DIR.R:
 			this.pad_L.gameObject.SetActive(_active);
-			if(Type != 0)
+			if(Type != TYPE.EMPTY)
 			{
 				this.pad_L.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 			}
 			break;
 		case ConstData.DIR.RD:
 			this.pad_LU.gameObject.SetActive(_active);
-			if(Type != 0)
+			if(Type != TYPE.EMPTY)
 			{
 				this.pad_LU.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 			}
 			break;
 		case ConstData.DIR.LD:
 			this.pad_RU.gameObject.SetActive(_active);
-			if(Type != 0)
+			if(Type != TYPE.EMPTY)
 			{
 				this.pad_RU.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 			}
 			break;
 		case ConstData.DIR.L:
 			this.pad_R.gameObject.SetActive(_active);
-			if(Type != 0)
+			if(Type != TYPE.EMPTY)
 			{
 				this.pad_R.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 			}
 			break;
 		case ConstData.DIR.LU:
 			this.pad_RD.gameObject.SetActive(_active);
-			if(Type != 0)
+			if(Type != TYPE.EMPTY)
 			{
 				this.pad_RD.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 			}
@@ -395,7 +395,7 @@ public class BoardTile : Tile
 
 		moveAni.gameObject.SetActive(true);
 
-		if(Type != 0)
+		if(Type != TYPE.EMPTY)
 		{
 			moveAni.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 		}
@@ -604,7 +604,7 @@ public class BoardTile : Tile
 
 	public void ActiveTileAndNumber()
 	{
-		if(Type != 0)
+		if(Type != TYPE.EMPTY)
 		{
 			SetActualTileActive(true);
 			SetNumberTextActive(true);
@@ -780,7 +780,7 @@ public class BoardTile : Tile
 		
 		// Only numbers 1 to 6 show the plain tile and its digit; the S piece is drawn by tile7
 		// instead.
-		tileImg.gameObject.SetActive(Number > 0 && Number < 7 ? true : false);
+		tileImg.gameObject.SetActive(Number > 0 && Number < 7);
 
 		if(tile7 != null)
 		{
