@@ -240,19 +240,19 @@ public class BoardTile : Tile
 					{
 						animationImg.gameObject.SetActive(true);
 						
-						GameObject effect2 = BMPool.GetItem("Fireworks");
-						effect2.transform.position = transform.position;
+						GameObject fireworksObj = BMPool.GetItem("Fireworks");
+						fireworksObj.transform.position = transform.position;
 						
-						Fireworks works = effect2.GetComponent<Fireworks>();
-						works.SetColor2(Color.white);
+						Fireworks fireworks = fireworksObj.GetComponent<Fireworks>();
+						fireworks.SetColor2(Color.white);
 						
 						
-						Vector3 ne = effect2.transform.localPosition;
+						Vector3 ne = fireworksObj.transform.localPosition;
 						ne.x += 0.3f;
 						ne.y -= 0.3f;
 						ne.z = -10;
 						
-						effect2.transform.localPosition = ne;
+						fireworksObj.transform.localPosition = ne;
 					})
 						.OnComplete(() =>
 						{
@@ -337,39 +337,37 @@ public class BoardTile : Tile
 		
 		// The sprite is first moved out by the direction offset and then flies to a fixed local
 		// point, while the cell is cleared as soon as the flight starts.
-		Vector3 Effect7Position = new Vector3(-13, 10, 0);
+		Vector3 targetPosition = new Vector3(-13, 10, 0);
 		
-		Vector3 EndEffect7Position = animationImg.transform.localPosition;
-		CalcExplodeAnimationDistance(dir, ref EndEffect7Position);
-		animationImg.transform.localPosition = EndEffect7Position;
+		Vector3 startPosition = animationImg.transform.localPosition;
+		CalcExplodeAnimationDistance(dir, ref startPosition);
+		animationImg.transform.localPosition = startPosition;
 		
 		
 		TweenParms parms = new TweenParms()
-			.Prop("localPosition", new Vector3(Effect7Position.x, Effect7Position.y, EndEffect7Position.z))
+			.Prop("localPosition", new Vector3(targetPosition.x, targetPosition.y, startPosition.z))
 				.Ease(EaseType.EaseInExpo).IntId(aniGUID)
 					.OnStart(() =>
 					{
 						animationImg.gameObject.SetActive(true);
 
-						GameObject e7Aniobj = animationImg.gameObject;
-						
 						// Spins two full turns either way at random so that neighbouring pieces do
 						// not all spin alike.
-						e7Aniobj.Rotate(UnityEngine.Random.Range(0, 2) == 0 ? -720.0f : 720.0f, 2.0f);
+						animationImg.gameObject.Rotate(UnityEngine.Random.Range(0, 2) == 0 ? -720.0f : 720.0f, 2.0f);
 						
-						GameObject effect2 = BMPool.GetItem("Fireworks");
-						effect2.transform.position = animationImg.transform.position;
+						GameObject fireworksObj = BMPool.GetItem("Fireworks");
+						fireworksObj.transform.position = animationImg.transform.position;
 						
-						Fireworks works = effect2.GetComponent<Fireworks>();
-						works.SetColor2(Color.white);
+						Fireworks fireworks = fireworksObj.GetComponent<Fireworks>();
+						fireworks.SetColor2(Color.white);
 						
 						
-						Vector3 ne = effect2.transform.localPosition;
+						Vector3 ne = fireworksObj.transform.localPosition;
 						ne.x += 0.3f;
 						ne.y -= 0.3f;
 						ne.z = -10;
 						
-						effect2.transform.localPosition = ne;
+						fireworksObj.transform.localPosition = ne;
 						
 						// The cell empties when the flight begins, not when it ends, so the board
 						// sees the space as free during the 0.3 s tween.
@@ -948,9 +946,9 @@ public class BoardTile : Tile
 							TextMesh number = (TextMesh)(((object[])(data.parms))[0]);
 							number.gameObject.SetActive(false);
 							
-							GameObject bombObj = (GameObject)(((object[])(data.parms))[1]);
+							GameObject bomb = (GameObject)(((object[])(data.parms))[1]);
 							
-							bombObj.SetActive(true);
+							bomb.SetActive(true);
 							BMSoundHelper.Play("spark", false);
 						}
 						
