@@ -466,11 +466,11 @@ public class BoardTile : Tile
 
 	public void ShowShadow(BlockTile b)
 	{
-		Color tempColor = ConstData.colors[(int)b.Type - 1];
+		Color shadowColor = ConstData.colors[(int)b.Type - 1];
 		// A ghost preview at alpha 100/255, about 39 percent, in the colour of the piece being
 		// dragged.
-		tempColor.a = 100.0f / 255.0f;
-		shadowImg.color = tempColor;
+		shadowColor.a = 100.0f / 255.0f;
+		shadowImg.color = shadowColor;
 		shadowImg.gameObject.SetActive(true);
 	}
 
@@ -494,22 +494,22 @@ public class BoardTile : Tile
 		hammerAni.gameObject.SetActive(false);
 	}
 	
-	private void OnMergeAniTrigger(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip aniClip, int i)
+	private void OnMergeAniTrigger(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip aniClip, int frame)
 	{
 		// Frame event 6 recolours the merge sprite and event 18 does nothing; any other event
 		// index turns the tile image and number back on.
 		int count = aniClip.frames.Length;
 		
-		Debugger.Assert(i < count);
+		Debugger.Assert(frame < count);
 		
-		if(i < count && i == 6)
+		if(frame < count && frame == 6)
 		{
 			if((int)Type - 1 < ConstData.colors.Length)
 			{
 				mergeAni.GetComponent<tk2dSprite>().color = ConstData.colors[(int)Type - 1];
 			}
 		}
-		else if(!(i < count && i == 18))
+		else if(!(frame < count && frame == 18))
 		{
 			tileImg.gameObject.SetActive(true);
 			SetNumberTextActive(true);
