@@ -84,7 +84,7 @@ public class Block : BMRecycler
 
         // Centres the row of tiles: 0.866 is the hex spacing. For three tiles, offset =
         // 2*0.866*0.5 = 0.866, so x = -0.866, 0, 0.866.
-        offset = (float)(_types.Length - 1) * 0.866f * 0.5f;
+        offset = (_types.Length - 1) * 0.866f * 0.5f;
 
         for (int i = 0; i < _types.Length; ++i)
         {
@@ -323,7 +323,7 @@ public class Block : BMRecycler
         switch (rotation)
         {
 
-            case ROTATION.A0: { position.x += success ? (float)offset * scale : 0f; }
+            case ROTATION.A0: { position.x += success ? offset * scale : 0f; }
                 break;
 
             case ROTATION.A60: { rad = Mathf.Deg2Rad * 60f; }

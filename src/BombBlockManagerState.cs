@@ -84,7 +84,7 @@ public class BombBlockManagerState : BlockManagerState
                 {
                     Block temp = bm.GetDefaultBlock();
                     // Pair index: i = 1, 3, 5 gives idx 0, 1, 2.
-                    int idx = (int)((float)i * 0.5f);
+                    int idx = (int)(i * 0.5f);
                     float boardSize = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
                     // The saved id, not the loop position, picks the slot, so a block keeps its
                     // place.
@@ -113,7 +113,7 @@ public class BombBlockManagerState : BlockManagerState
                 if (tt.Count > 0)
                 {
                     Block temp = bm.GetDefaultBlock();
-                    int idx = (int)((float)i * 0.5f);
+                    int idx = (int)(i * 0.5f);
                     float boardSize = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
                     temp.transform.localPosition = new Vector3(GameData.BlockBombMode.currentBlockId[idx] * boardSize - boardSize, 0, -3);
                     temp.GenerateBlock(GameData.BlockBombMode.currentBlockId[idx], tt.ToArray(), bm.board.boardRatio);

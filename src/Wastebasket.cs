@@ -137,7 +137,7 @@ public class Wastebasket : MonoBehaviour {
 	{
 		// Clip length in seconds, e.g. 12 frames at 24 fps gives 0.5. A clip with fps 0 gives
 		// infinity or NaN.
-		return (float)clip.frames.Length / (float)clip.fps;
+		return clip.frames.Length / clip.fps;
 	}
 	
 	void OnCloseAniComplete(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip aniClip)
