@@ -51,21 +51,21 @@ public class BombBlockManagerState : BlockManagerState
         {
             List<Tile.TYPE> tt = GetTileTypes(emptyTileCount > 3 ? bm.GetTileCountWithProbability(tileCount) : blockCountTable[i]);
 
-            Block temp = bm.GetDefaultBlock();
+            Block block = bm.GetDefaultBlock();
             // Slot spacing: with boardRatio 1 it is 0.866 * 1.3 ≈ 1.126, so slots 0, 1 and 2 sit
             // at x ≈ -1.126, 0 and 1.126.
-            float boardSize = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
-            Vector3 originPos = new Vector3((i * boardSize) - boardSize, 0, -3);
+            float slotSpacing = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
+            Vector3 originPos = new Vector3((i * slotSpacing) - slotSpacing, 0, -3);
 
             // Starts 10 units to the right of the slot; BlockAppearAnimation then moves it to
             // originPos.
-            temp.transform.localPosition = new Vector3(originPos.x + 10, originPos.y, originPos.z);   // for effect to fly from right to left
-            temp.GenerateBlock(i, tt.ToArray(), bm.board.boardRatio);
-            temp.AnimateRotateIndicator(tt.Count >= 2);
-            temp.SetEnableChildCollider(true);
-            bm.blocks.Add(temp);
+            block.transform.localPosition = new Vector3(originPos.x + 10, originPos.y, originPos.z);   // for effect to fly from right to left
+            block.GenerateBlock(i, tt.ToArray(), bm.board.boardRatio);
+            block.AnimateRotateIndicator(tt.Count >= 2);
+            block.SetEnableChildCollider(true);
+            bm.blocks.Add(block);
 
-            bm.BlockAppearAnimation(temp, originPos);
+            bm.BlockAppearAnimation(block, originPos);
         }
     }
 
@@ -82,17 +82,17 @@ public class BombBlockManagerState : BlockManagerState
             {
                 if (tt.Count > 0)
                 {
-                    Block temp = bm.GetDefaultBlock();
+                    Block block = bm.GetDefaultBlock();
                     // Pair index: i = 1, 3, 5 gives idx 0, 1, 2.
                     int idx = (int)(i * 0.5f);
-                    float boardSize = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
+                    float slotSpacing = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
                     // The saved id, not the loop position, picks the slot, so a block keeps its
                     // place.
-                    temp.transform.localPosition = new Vector3(GameData.BlockBombMode.prevBlockId[idx] * boardSize - boardSize, 0, -3);
-                    temp.GenerateBlock(GameData.BlockBombMode.prevBlockId[idx], tt.ToArray(), bm.board.boardRatio);
-                    temp.AnimateRotateIndicator(tt.Count >= 2);
-                    temp.SetEnableChildCollider(true);
-                    bm.blocks.Add(temp);
+                    block.transform.localPosition = new Vector3(GameData.BlockBombMode.prevBlockId[idx] * slotSpacing - slotSpacing, 0, -3);
+                    block.GenerateBlock(GameData.BlockBombMode.prevBlockId[idx], tt.ToArray(), bm.board.boardRatio);
+                    block.AnimateRotateIndicator(tt.Count >= 2);
+                    block.SetEnableChildCollider(true);
+                    bm.blocks.Add(block);
                     // Cleared only once a block is built; a pair that is all zero leaves the list
                     // empty anyway.
                     tt.Clear();
@@ -112,14 +112,14 @@ public class BombBlockManagerState : BlockManagerState
             {
                 if (tt.Count > 0)
                 {
-                    Block temp = bm.GetDefaultBlock();
+                    Block block = bm.GetDefaultBlock();
                     int idx = (int)(i * 0.5f);
-                    float boardSize = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
-                    temp.transform.localPosition = new Vector3(GameData.BlockBombMode.currentBlockId[idx] * boardSize - boardSize, 0, -3);
-                    temp.GenerateBlock(GameData.BlockBombMode.currentBlockId[idx], tt.ToArray(), bm.board.boardRatio);
-                    temp.AnimateRotateIndicator(tt.Count >= 2);
-                    temp.SetEnableChildCollider(true);
-                    bm.blocks.Add(temp);
+                    float slotSpacing = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
+                    block.transform.localPosition = new Vector3(GameData.BlockBombMode.currentBlockId[idx] * slotSpacing - slotSpacing, 0, -3);
+                    block.GenerateBlock(GameData.BlockBombMode.currentBlockId[idx], tt.ToArray(), bm.board.boardRatio);
+                    block.AnimateRotateIndicator(tt.Count >= 2);
+                    block.SetEnableChildCollider(true);
+                    bm.blocks.Add(block);
                     tt.Clear();
                 }
             }
@@ -131,8 +131,7 @@ public class BombBlockManagerState : BlockManagerState
         // Removes only the first match from the end, so one block leaves per call.
         for (int i = bm.blocks.Count - 1; i >= 0; i--)
         {
-            Block temp = bm.blocks[i];
-            if (temp.GetId == id)
+            if (bm.blocks[i].GetId == id)
             {
                 bm.blocks.RemoveAt(i);
                 break;
@@ -141,9 +140,9 @@ public class BombBlockManagerState : BlockManagerState
 
         List<Tile.TYPE> tt = GetTileTypesByTrash();
         Block newBlock = bm.GetDefaultBlock();
-        float boardSize = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
+        float slotSpacing = ConstData.TILE_WIDTH * 1.3f * bm.board.boardRatio;
         // The new block reuses the removed block's slot position and id.
-        newBlock.transform.localPosition = new Vector3((id * boardSize) - boardSize, 0, -3);
+        newBlock.transform.localPosition = new Vector3((id * slotSpacing) - slotSpacing, 0, -3);
         newBlock.GenerateBlock(id, tt.ToArray(), bm.board.boardRatio);
         newBlock.AnimateRotateIndicator(tt.Count >= 2);
         newBlock.SetEnableChildCollider(true);
