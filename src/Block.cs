@@ -74,9 +74,9 @@ public class Block : BMRecycler
         get { return Id; }
     }
 
-    public void GenerateBlock(int Id, Tile.TYPE[] _types, float ratio)
+    public void GenerateBlock(int id, Tile.TYPE[] _types, float ratio)
     {
-        this.Id = Id;
+        this.Id = id;
 
         tiles.Clear();
 

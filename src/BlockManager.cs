@@ -700,22 +700,22 @@ public class BlockManager : MonoBehaviour
 	public List<Tile.TYPE> GetRandomTileType(int rTileCount)
 	{
 		int count = 0;
-		List<Tile.TYPE> tempTyJoint = new List<Tile.TYPE>();
+		List<Tile.TYPE> types = new List<Tile.TYPE>();
 		// Draws until there are rTileCount distinct types; this never ends if fewer types are
 		// usable.
 		while ( rTileCount != count )
 		{
 			Tile.TYPE type = GetTileTypeWithProbability();
-			if ( tempTyJoint.Contains(type) == true )
+			if ( types.Contains(type) == true )
 			{
 				continue;
 			}
 			
-			tempTyJoint.Add(type);
+			types.Add(type);
 			count++;
 		}
 		
-		return tempTyJoint;
+		return types;
 	}
 	
 	// 쓰레기통에 들어갈 타일 타입을 리턴

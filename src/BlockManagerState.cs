@@ -57,15 +57,15 @@ public abstract class BlockManagerState
 		// Undo후 3연속 블록이 뜨는 경우가 있어 추가로 예외처리
 		if ( bm.board.GetAvailableRotateFor2Tiles().Length <= 0  )
 		{
-			bool bHas2Blocks = false;
+			bool hasSingleTileBlock = false;
 			for ( int i = 0 ; i < bm.blocks.Count ; i++ )
 			{
 				if ( bm.blocks[i].Tiles.Count < 2 )
 				{
-					bHas2Blocks = true;
+					hasSingleTileBlock = true;
 				}
 			}
-			if ( ! bHas2Blocks )
+			if ( ! hasSingleTileBlock )
 				tileCount = 1;
 		}
 

@@ -89,10 +89,10 @@ public class BombTutorialManager : BaseTutorialManager
     {
         Vector3 touchPos = cam.ScreenToWorldPoint(Input.mousePosition);
         Bounds bound = Scene.GetBound(selectedBlock.gameObject);
-        float boardSize = ConstData.TILE_HEIGHT * board.boardRatio;
+        float liftHeight = ConstData.TILE_HEIGHT * board.boardRatio;
         // Lifts the block one scaled tile height above the finger so it stays visible; z -30 draws
         // it on top.
-        return new Vector3(touchPos.x, touchPos.y + boardSize, -30);
+        return new Vector3(touchPos.x, touchPos.y + liftHeight, -30);
     }
 
     protected override void OnUpMouse()

@@ -14,25 +14,24 @@ public class NormalBlockManagerState : BlockManagerState
     /// </summary>
     protected override List<Tile.TYPE> GetTileTypes(int tileCount)
     {
-        List<Tile.TYPE> _tt = new List<Tile.TYPE>();
+        List<Tile.TYPE> tt = new List<Tile.TYPE>();
 
-        int count = 0;
-        count = bm.GetTileCountWithProbability(tileCount);
-        _tt = bm.GetRandomTileType(count);
+        int count = bm.GetTileCountWithProbability(tileCount);
+        tt = bm.GetRandomTileType(count);
 
         // Hard mode with more than six usable types rerolls until the types differ from the
         // current block.
         if (bm.isHardMode == true && bm.canUseTypes.Count > 6)
         {
-            while (bm.IsExistCurrentBlock(count, _tt) == true)
+            while (bm.IsExistCurrentBlock(count, tt) == true)
             {
-                _tt = bm.GetRandomTileType(count);
+                tt = bm.GetRandomTileType(count);
             }
         }
         else
         {
             // Otherwise rerolls while the new types would repeat the previous block.
-            while (bm.IsStraightSameBlock(count, _tt) == true)
+            while (bm.IsStraightSameBlock(count, tt) == true)
             {
                 if (bm.maxSameBlockCount == 0 || bm.straightSameBlockCnt > bm.maxSameBlockCount)
                 {
@@ -44,11 +43,11 @@ public class NormalBlockManagerState : BlockManagerState
                     }
                 }
 
-                _tt = bm.GetRandomTileType(count);
+                tt = bm.GetRandomTileType(count);
             }
         }
         
-        return _tt;
+        return tt;
     }
 
     /// <summary>
@@ -56,13 +55,13 @@ public class NormalBlockManagerState : BlockManagerState
     /// </summary>
     protected override List<Tile.TYPE> GetTileTypesByUndo(int tileCount)
     {
-        List<Tile.TYPE> _tt = new List<Tile.TYPE>();
+        List<Tile.TYPE> tt = new List<Tile.TYPE>();
 
         for (int i = 0; i < GameData.BlockNormalMode.undoNextBlock.Length; i++)
         {
             if (GameData.BlockNormalMode.undoNextBlock[i] != 0)
             {
-                _tt.Add((Tile.TYPE)GameData.BlockNormalMode.undoNextBlock[i]);
+                tt.Add((Tile.TYPE)GameData.BlockNormalMode.undoNextBlock[i]);
             }
         }
 
@@ -71,7 +70,7 @@ public class NormalBlockManagerState : BlockManagerState
         GameData.BlockNormalMode.undoNextBlock = null;
         GameData.SaveBlock();
         
-        return _tt;
+        return tt;
     }
 
     /// <summary>
