@@ -114,7 +114,7 @@ public class BlockManager : MonoBehaviour
 	public void TurnOn()
 	{
         Reset();
-        UpdateList(2);
+        UpdateList(MAX_TILE_COUNT);
 	}
 	
 	public void TurnOff()
@@ -168,7 +168,7 @@ public class BlockManager : MonoBehaviour
 		}
 		else
 		{
-            UpdateList(2);
+            UpdateList(MAX_TILE_COUNT);
 		}
 	}
 
@@ -189,7 +189,7 @@ public class BlockManager : MonoBehaviour
         }
         else
         {
-            UpdateList(2);
+            UpdateList(MAX_TILE_COUNT);
         }
 	}
 
@@ -210,7 +210,7 @@ public class BlockManager : MonoBehaviour
 		}
 		else
 		{
-			UpdateList(2);
+			UpdateList(MAX_TILE_COUNT);
 		}
 	}
 
