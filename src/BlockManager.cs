@@ -160,8 +160,7 @@ public class BlockManager : MonoBehaviour
 			canUseTypes.Clear();
 			for ( int i = 1 ; i <= maxUseNumber ; i++ )
 			{
-				Tile.TYPE type = (Tile.TYPE)i;
-				canUseTypes.Add(type);
+				canUseTypes.Add((Tile.TYPE)i);
 			}
 			
 			GetSavedBlock();
@@ -181,8 +180,7 @@ public class BlockManager : MonoBehaviour
 			canUseTypes.Clear();
 			for ( int i = 1 ; i <= maxUseNumber ; i++ )
 			{
-				Tile.TYPE type = (Tile.TYPE)i;
-				canUseTypes.Add(type);
+				canUseTypes.Add((Tile.TYPE)i);
 			}
 			
 			GetSavedBlock();
@@ -202,8 +200,7 @@ public class BlockManager : MonoBehaviour
 			canUseTypes.Clear();
 			for ( int i = 1 ; i <= maxUseNumber ; i++ )
 			{
-				Tile.TYPE type = (Tile.TYPE)i;
-				canUseTypes.Add(type);
+				canUseTypes.Add((Tile.TYPE)i);
 			}
 			
 			GetSavedBlock();
@@ -366,8 +363,7 @@ public class BlockManager : MonoBehaviour
 		canUseTypes.Clear();
 		for ( int i = 1 ; i <= maxUseNumber ; i++ )
 		{
-			Tile.TYPE type = (Tile.TYPE)i;
-			canUseTypes.Add(type);
+			canUseTypes.Add((Tile.TYPE)i);
 		}
 	}
 
@@ -378,8 +374,7 @@ public class BlockManager : MonoBehaviour
 		canUseTypes.Clear();
 		for ( int i = 1 ; i <= maxUseNumber ; i++ )
 		{
-			Tile.TYPE type = (Tile.TYPE)i;
-			canUseTypes.Add(type);
+			canUseTypes.Add((Tile.TYPE)i);
 		}
 	}
 	
@@ -390,8 +385,7 @@ public class BlockManager : MonoBehaviour
 		canUseTypes.Clear();
 		for ( int i = 1 ; i <= maxUseNumber ; i++ )
 		{
-			Tile.TYPE type = (Tile.TYPE)i;
-			canUseTypes.Add(type);
+			canUseTypes.Add((Tile.TYPE)i);
 		}
 	}
 
