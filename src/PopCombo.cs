@@ -22,10 +22,7 @@ public class PopCombo : BMRecycler
 			seq.Complete();
 		}
 
-		string c = combo + "c";
-		int id = sprite.GetSpriteIdByName(c);
-
-		sprite.spriteId = id;
+		sprite.spriteId = sprite.GetSpriteIdByName(combo + "c");
 
 		seq = new Sequence(new SequenceParms().IntId(transform.GetInstanceID()).OnComplete(delegate() {
 			// The reset state of x 2 and y 0 is the collapsed start that the first tween scales up
@@ -38,8 +35,7 @@ public class PopCombo : BMRecycler
 			}
 		}));
 
-		TweenParms p = null;
-		p = new TweenParms().Prop("localScale", Vector3.one);
+		TweenParms p = new TweenParms().Prop("localScale", Vector3.one);
 		seq.Insert(delay, HOTween.To(transform, 0.2f, p));
 
 		p = new TweenParms().Prop("localPosition", new Vector3(8, 0, -1.5f)).Ease(EaseType.EaseOutExpo);

@@ -34,8 +34,7 @@ public class PopScore : BMRecycler
 			}
 		}));
 
-		TweenParms p = null;
-		p = new TweenParms().Prop("localPosition", new Vector3(initPos.x, initPos.y + 2f, -3f)).Ease(EaseType.EaseOutExpo);
+		TweenParms p = new TweenParms().Prop("localPosition", new Vector3(initPos.x, initPos.y + 2f, -3f)).Ease(EaseType.EaseOutExpo);
 		seq.Insert(delay, HOTween.To(transform, 1, p));
 
 		p = new TweenParms().Prop("color", targetTextColor);
