@@ -187,13 +187,13 @@ public class Block : BMRecycler
 	{
 		int index = UnityEngine.Random.Range( 0, range.Length );
 
-		GetRotateSavedZ60( range[index] );
+		SetRotationZ60( range[index] );
 	}
 
 	/// <summary>
 	/// rotInfo must be between 0 and 5, because it indexes degreeRotation.
 	/// </summary>
-	public void GetRotateSavedZ60( int rotInfo )
+	public void SetRotationZ60( int rotInfo )
 	{
 		transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, degreeRotation[rotInfo]));
         

@@ -111,7 +111,7 @@ public class Block3BlockManagerState : BlockManagerState
 				
 				if ( tt.Count >= 2 )
 				{
-					block.GetRotateSavedZ60(GameData.Block3Mode.prevBlockRot[index]);
+					block.SetRotationZ60(GameData.Block3Mode.prevBlockRot[index]);
 				}
 				
 				block.SetEnableChildCollider(true);
@@ -147,7 +147,7 @@ public class Block3BlockManagerState : BlockManagerState
 				
 				if ( tt.Count >= 2 )
 				{
-					block.GetRotateSavedZ60(GameData.Block3Mode.currentBlockRot[index]);
+					block.SetRotationZ60(GameData.Block3Mode.currentBlockRot[index]);
 				}
 				
 				block.SetEnableChildCollider(true);
