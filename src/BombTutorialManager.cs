@@ -152,7 +152,7 @@ public class BombTutorialManager : BaseTutorialManager
 		#region
         int cnt = GameData.BlockBombMode.tutorialCount;
 
-        // Increments the count in GameData.BlockBombMode and stores it in saveData before
+        // Increments the count read from GameData.BlockBombMode and stores it in saveData before
         // SaveBlock persists it.
         GameData.saveData.tutorialCount = ++cnt;
 
