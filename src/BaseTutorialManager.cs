@@ -116,20 +116,20 @@ public class BaseTutorialManager : Make7
 		    if (targetTiles[i].Type == Tile.TYPE.EMPTY) 
 			    continue;
 					    
-		    List<MergedOrder> mao = new List<MergedOrder>();
-		    mao.Add(new MergedOrder(null, targetTiles[i], 0));
+		    List<MergedOrder> mergedOrders = new List<MergedOrder>();
+		    mergedOrders.Add(new MergedOrder(null, targetTiles[i], 0));
 			    
-		    mao = GetConnectedTileWithSameNumber(targetTiles[i], mao, -1);
+		    mergedOrders = GetConnectedTileWithSameNumber(targetTiles[i], mergedOrders, -1);
 
 		    if (i == 1) 
 			    isFinal = true;
 
-		    if (mao.Count >= CAN_MERGE_MIN_COUNT)
+		    if (mergedOrders.Count >= CAN_MERGE_MIN_COUNT)
 		    {
-			    mergedInfos.Add(new MergedTypeCount(mao[0].boardTile.Type, mao.Count));
+			    mergedInfos.Add(new MergedTypeCount(mergedOrders[0].boardTile.Type, mergedOrders.Count));
 			    int combo = mergedInfos.Count - 1;
 
-			    yield return StartCoroutine(coMergeTiles(mao, targetTiles[i], isFinal, combo));
+			    yield return StartCoroutine(coMergeTiles(mergedOrders, targetTiles[i], isFinal, combo));
 			    // Re-examines the same index after a merge, since the merged tile may now join a
 			    // further chain.
 			    i--;

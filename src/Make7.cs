@@ -837,27 +837,27 @@ public class Make7 : MonoBehaviour
 				i++;
 				continue;
 			}
-			List<Make7.MergedOrder> mao = new List<Make7.MergedOrder>();
-			mao.Add(new Make7.MergedOrder(null, targetTiles[i], 0));
+			List<Make7.MergedOrder> mergedOrders = new List<Make7.MergedOrder>();
+			mergedOrders.Add(new Make7.MergedOrder(null, targetTiles[i], 0));
 			// The flood fill starts from the pivot at order 0 and gathers every connected tile
 			// with the same number. The returned list always holds the pivot first.
-			mao = this.GetConnectedTileWithSameNumber(targetTiles[i], mao, -1);
+			mergedOrders = this.GetConnectedTileWithSameNumber(targetTiles[i], mergedOrders, -1);
 			if (i == targetTiles.Count - 1)
 			{
 				isFinal = true;
 			}
 			// Groups smaller than three do not merge. The scan still advances, so single placed
 			// tiles are only checked once.
-			if (mao.Count < CAN_MERGE_MIN_COUNT)
+			if (mergedOrders.Count < CAN_MERGE_MIN_COUNT)
 			{
 				i++;
 				continue;
 			}
-			mergedInfos.Add(new Make7.MergedTypeCount(mao[0].boardTile.Type, mao.Count));
+			mergedInfos.Add(new Make7.MergedTypeCount(mergedOrders[0].boardTile.Type, mergedOrders.Count));
 			// Combo is zero-based: the first merge of a placement is combo 0 and shows no combo
 			// popup, while the second merge is combo 1.
 			int combo = mergedInfos.Count - 1;
-			int groupBombCount = this.GetBombTileCount(mao);
+			int groupBombCount = this.GetBombTileCount(mergedOrders);
 			explosionBombCount += groupBombCount;
 			// Only this group's bombs are added: with two bomb-bearing groups of 1 and 2 bombs,
 			// the saved total grows by 1 and then by 2.
@@ -866,7 +866,7 @@ public class Make7 : MonoBehaviour
 			AchievementHandler.ReportRemoved7BombinOndeRoundinBombMode();
 			// Merges run one after another. A later group is found only after the earlier merge
 			// has rewritten the board, which lets cascaded numbers chain.
-			yield return base.StartCoroutine(this.coMergeTiles(mao, targetTiles[i], isFinal, combo));
+			yield return base.StartCoroutine(this.coMergeTiles(mergedOrders, targetTiles[i], isFinal, combo));
 		}
 		if (mergedInfos.Count > 0)
 		{
