@@ -2287,7 +2287,7 @@ public class Make7 : MonoBehaviour
 	{
 		if (this.mode != PLAY_MODE.TUTORIAL && this.mode != PLAY_MODE.BOMBTUTORIAL)
 		{
-			DWATTHelper.startStageEvent(string.Format("{0}", "MODE1"));
+			DWATTHelper.startStageEvent("MODE1");
 			this.isDWATTend = false;
 		}
 	}
