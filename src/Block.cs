@@ -84,12 +84,12 @@ public class Block : BMRecycler
 
         // Centres the row of tiles: 0.866 is the hex spacing. For three tiles, offset =
         // 2*0.866*0.5 = 0.866, so x = -0.866, 0, 0.866.
-        offset = (_types.Length - 1) * 0.866f * 0.5f;
+        offset = (_types.Length - 1) * ConstData.TILE_WIDTH * 0.5f;
 
         for (int i = 0; i < _types.Length; ++i)
         {
             BlockTile blockTile = BMPool.GetItem<BlockTile>("BlockTile", transform);
-            blockTile.transform.localPosition = new Vector3(0.866f * i - offset, 0f, 0f);
+            blockTile.transform.localPosition = new Vector3(ConstData.TILE_WIDTH * i - offset, 0f, 0f);
             blockTile.transform.localScale = Vector3.one;
             blockTile.transform.rotation = Quaternion.identity;
             blockTile.SetTile(_types[i], false);

@@ -69,7 +69,7 @@ public class Board : MonoBehaviour
 		
 		// Rows are 0.75 apart and columns 0.866 apart, matching the spacing of pointy-top unit
 		// hexes. Alternate rows shift by half a column (0.433).
-		_position.y = y * 1f * 0.75f;
+		_position.y = y * ConstData.TILE_HEIGHT * 0.75f;
 		
 		// Which parity of row is shifted depends on whether the board column count is even, so the
 		// middle row stays aligned with the board centre.
@@ -77,22 +77,22 @@ public class Board : MonoBehaviour
 		{
 			if (_boardSize.x % 2 == 0)
 			{
-				_position.x = x * 0.866f + 0.433f;
+				_position.x = x * ConstData.TILE_WIDTH + 0.433f;
 			}
 			else
 			{
-				_position.x = x * 0.866f;
+				_position.x = x * ConstData.TILE_WIDTH;
 			}	
 		}
 		else// 홀수
 		{
 			if (_boardSize.x % 2 == 0)
 			{
-				_position.x = x * 0.866f;
+				_position.x = x * ConstData.TILE_WIDTH;
 			}
 			else
 			{
-				_position.x = x * 0.866f + 0.433f;
+				_position.x = x * ConstData.TILE_WIDTH + 0.433f;
 			}	
 		}
 		
@@ -159,15 +159,15 @@ public class Board : MonoBehaviour
 				BoardTile _bt = BMPool.GetItem<BoardTile>("BoardTile", container);
 
 				Vector3 _position = Vector3.zero;
-				_position.y = y * 1f * 0.75f;
+				_position.y = y * ConstData.TILE_HEIGHT * 0.75f;
 
 				if (y % 2 == 0)// 짝수
 				{
-					_position.x = x * 0.866f;
+					_position.x = x * ConstData.TILE_WIDTH;
 				}
 				else// 홀수
 				{
-					_position.x = x * 0.866f + 0.433f;
+					_position.x = x * ConstData.TILE_WIDTH + 0.433f;
 				}
 
 				_bt.transform.localPosition = _position;
@@ -900,7 +900,7 @@ public class Board : MonoBehaviour
 
 	public void SetBoardPositionAndScale(bool isTutorial = false)
 	{
-		boardWidth = 0.866f * Size.x;
+		boardWidth = ConstData.TILE_WIDTH * Size.x;
 		// Height is measured centre to centre plus one full tile: with 9 rows, 0.75*8+1 = 7.
 		boardHeight = 0.75f * (Size.y - 1) + 1;
 
@@ -925,21 +925,21 @@ public class Board : MonoBehaviour
 			{
 				// The container is shifted left by half its scaled width so the board is centred
 				// horizontally.
-				container.localPosition = new Vector3( -(Size.x -1) * 0.866f / 2 * boardRatio, -(Size.x - (rotateAnchorHeight * 1.2f)) * 1f/2 * boardRatio, 0 );
+				container.localPosition = new Vector3( -(Size.x -1) * ConstData.TILE_WIDTH / 2 * boardRatio, -(Size.x - (rotateAnchorHeight * 1.2f)) * 1f/2 * boardRatio, 0 );
 				if (rotateArea != null)
 					rotateArea.localPosition = new Vector3( 0, -5.2f, 0 );
 			}
 			else
 			{
 				// When UncleBill.IsRich is true, the board is moved down by the banner height.
-				container.localPosition = new Vector3( -(Size.x -1) * 0.866f / 2 * boardRatio, -(Size.x - (rotateAnchorHeight * 1.2f)) * 1f/2 * boardRatio - bannerHeight, 0 );
+				container.localPosition = new Vector3( -(Size.x -1) * ConstData.TILE_WIDTH / 2 * boardRatio, -(Size.x - (rotateAnchorHeight * 1.2f)) * 1f/2 * boardRatio - bannerHeight, 0 );
 				if (rotateArea != null)
 					rotateArea.localPosition = new Vector3( 0, -5.2f, 0 );
 			}
 		}
 		else
 		{
-			container.localPosition = new Vector3( -(Size.x -1) * 0.866f / 2 * boardRatio, -(Size.x - rotateAnchorHeight) * 1f/2 * boardRatio, 0 );
+			container.localPosition = new Vector3( -(Size.x -1) * ConstData.TILE_WIDTH / 2 * boardRatio, -(Size.x - rotateAnchorHeight) * 1f/2 * boardRatio, 0 );
 			if (rotateArea != null)
 				rotateArea.localPosition = new Vector3( 0, -(Size.x - rotateOffsetY) * 1f/2 * boardRatio, 0 );
 

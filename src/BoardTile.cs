@@ -793,7 +793,7 @@ public class BoardTile : Tile
 		// board scale of 0.44.
 		if(!isEffectFor)
 		{
-			this.transform.localScale = Vector3.one * 0.44f;
+			this.transform.localScale = Vector3.one * ConstData.TILE_SPRITE_SCALE;
 		}
 
 		

@@ -44,7 +44,7 @@ public class Tile : BMRecycler {
         numberText.text = Number > 0 && Number < 7 ? Number.ToString() : string.Empty;
 
         if (!isEffectFor)
-            transform.localScale = Vector3.one * 0.44f;
+            transform.localScale = Vector3.one * ConstData.TILE_SPRITE_SCALE;
 
         if (_type != TYPE.EMPTY && _type != TYPE.HIDDEN && _type != TYPE.S)
         {
