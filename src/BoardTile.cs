@@ -841,7 +841,7 @@ public class BoardTile : Tile
 
 		// Bombs at 3 or fewer turns left get red digits and the looping warning pulse; everything
 		// else black and still.
-		if(isBomb && bombCountDown <= 3)
+		if(isBomb && bombCountDown <= BOMB_MARK_ANI_COUNT)
 		{
 			bombCountTxT.color = Color.red;
 			AnimateBombMark();
@@ -881,7 +881,7 @@ public class BoardTile : Tile
 		bombCountTxT.color = Color.black;
 		removeParticle.SetActive(false);
 
-		if(isBomb && bombCountDown <= 3)
+		if(isBomb && bombCountDown <= BOMB_MARK_ANI_COUNT)
 		{
 			bombCountTxT.color = Color.red;
 			AnimateBombMark();
@@ -982,13 +982,13 @@ public class BoardTile : Tile
 			
 			// The warning pulse starts only on the turn it reaches exactly 3; lower counts only
 			// replay the sound.
-			if(bombCountDown == 3)
+			if(bombCountDown == BOMB_MARK_ANI_COUNT)
 			{
 				AnimateBombMark();
 				bombCountTxT.color = Color.red;
 			}
 			
-			if(bombCountDown <= 3)
+			if(bombCountDown <= BOMB_MARK_ANI_COUNT)
 			{
 				BMSoundHelper.Play("ready_explode", false);
 			}

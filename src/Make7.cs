@@ -496,11 +496,11 @@ public class Make7 : MonoBehaviour
 	{
 		if (this.useOfWastebasket >= WASTEBASKET_USE_LIMIT)
 		{
-			this.costOfWastebasket = (int)(100f * Mathf.Pow(2f, 23f));
+			this.costOfWastebasket = (int)(COSTWASTEBASKET * Mathf.Pow(2f, 23f));
 		}
 		else
 		{
-			this.costOfWastebasket = (int)(100f * Mathf.Pow(2f, this.useOfWastebasket));
+			this.costOfWastebasket = (int)(COSTWASTEBASKET * Mathf.Pow(2f, this.useOfWastebasket));
 		}
 	}
 
@@ -508,11 +508,11 @@ public class Make7 : MonoBehaviour
 	{
 		if (this.useOfUndo >= UNDO_USE_LIMIT)
 		{
-			this.costOfUndo = (int)(100f * Mathf.Pow(2f, 23f));
+			this.costOfUndo = (int)(COSTUNDO * Mathf.Pow(2f, 23f));
 		}
 		else
 		{
-			this.costOfUndo = (int)(100f * Mathf.Pow(2f, this.useOfUndo));
+			this.costOfUndo = (int)(COSTUNDO * Mathf.Pow(2f, this.useOfUndo));
 		}
 	}
 
@@ -520,11 +520,11 @@ public class Make7 : MonoBehaviour
 	{
 		if (this.useOfHammer >= HAMMER_USE_LIMIT)
 		{
-			this.costOfHammer = (int)(100f * Mathf.Pow(2f, 23f));
+			this.costOfHammer = (int)(COSTHAMMER * Mathf.Pow(2f, 23f));
 		}
 		else
 		{
-			this.costOfHammer = (int)(100f * Mathf.Pow(2f, this.useOfHammer));
+			this.costOfHammer = (int)(COSTHAMMER * Mathf.Pow(2f, this.useOfHammer));
 		}
 	}
 
@@ -590,7 +590,7 @@ public class Make7 : MonoBehaviour
 	{
 		Vector3 mouseWorldPos = this.cam.ScreenToWorldPoint(Input.mousePosition);
 		Bounds bound = Scene.GetBound(this.selectedBlock.gameObject);
-		float offsetY = 1f * this.board.boardRatio;
+		float offsetY = ConstData.TILE_HEIGHT * this.board.boardRatio;
 		return new Vector3(mouseWorldPos.x, mouseWorldPos.y + offsetY, this.selectedBlockOriginPos.z - 1f);
 	}
 
