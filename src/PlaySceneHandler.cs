@@ -139,18 +139,18 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		
 		// A saved board for the current mode resumes that game; with no saved board a new game
 		// starts.
-		if((GAME_MODE)(int)param == GAME_MODE.NORMAL) {
+		if(GameData.GameMode == GAME_MODE.NORMAL) {
 			make7.BOARD_SIZE = new Point(3,3);
 		}
-		else if((GAME_MODE)(int)param == GAME_MODE.BLOCK3) {
+		else if(GameData.GameMode == GAME_MODE.BLOCK3) {
 			make7.BOARD_SIZE = new Point(4,4); // 이미 설정 되어있다.
 		}
 
-		else if((GAME_MODE)(int)param == GAME_MODE.BOMB) {
+		else if(GameData.GameMode == GAME_MODE.BOMB) {
 			make7.BOARD_SIZE = new Point(4,4); // 이미 설정 되어있다.
 		}
 
-		if((GAME_MODE)(int)param == GAME_MODE.NORMAL) {
+		if(GameData.GameMode == GAME_MODE.NORMAL) {
 			if(GameData.BlockNormalMode.savedBoard is object) {
 				make7.ContinueGame();
 			}
@@ -158,7 +158,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 				make7.NewGame();
 			}
 		}
-		else if((GAME_MODE)(int)param == GAME_MODE.BLOCK3) {
+		else if(GameData.GameMode == GAME_MODE.BLOCK3) {
 			if(GameData.Block3Mode.savedBoard is object) {
 				make7.ContinueGame();
 			}
@@ -167,7 +167,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 			}
 		}
 
-        else if((GAME_MODE)(int)param == GAME_MODE.BOMB) {
+        else if(GameData.GameMode == GAME_MODE.BOMB) {
 			if(GameData.BlockBombMode.savedBoard is object) {
 				make7.ContinueGame();
 			}
